@@ -1,0 +1,20 @@
+namespace HideNSeek.Utils
+{
+
+
+
+
+    using HideNSeek.Managers;
+    using HideNSeek.Net;
+
+    using UnityEngine;
+
+    public class HSDevCheats : MonoBehaviour
+    {
+
+
+
+
+
+    }
+}

@@ -1,0 +1,10 @@
+namespace Nore {
+    /// <summary>
+    /// Being internal, this enum is only usable inside its own assembly.
+    /// </summary>
+    internal enum NTouchType
+    {
+        SlideH,
+        Touch
+    }
+}

@@ -1,0 +1,18 @@
+using System;
+using UnityEngine;
+
+namespace Personalization
+{
+    [Serializable]
+    public class FlatShoes : FlatItem
+    {
+        public GameObject item;
+
+        /// <summary>
+        /// Reads item directly, so an unassigned item throws when the name is read.
+        /// </summary>
+        public override string name => item.name;
+
+        public override UnityEngine.Object Pitem => item;
+    }
+}

@@ -1,0 +1,10 @@
+using UnityEngine.Bradetec;
+
+/// <summary>
+/// ShadowCasters is 0, so a default RenderingCategory reads ShadowCasters.
+/// </summary>
+public enum RenderingCategory {
+    ShadowCasters,
+    Occludees,
+    Lit
+}

@@ -1,0 +1,11 @@
+using System;
+using UnityEngine.Bradetec;
+
+/// <summary>
+/// Occludee is 0, so a default SortingType reads Occludee.
+/// </summary>
+[Serializable]
+public enum SortingType {
+    Occludee,
+    Occluder
+}

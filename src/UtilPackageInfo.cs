@@ -1,0 +1,10 @@
+using UnityEngine;
+using UnityEngine.SceneManagement;
+
+/// <summary>
+/// Holds only a name.
+/// </summary>
+public class UtilPackageInfo
+{
+    public string name;
+}
