@@ -1,4 +1,3 @@
-using City.Missions;
 using FMODUnity;
 using System;
 using System.Collections;

@@ -44,7 +44,8 @@ public class Character : MonoBehaviour
     {
         boy,
         girl,
-        robot
+        robot,
+        none
     }
     public GameObject Pboy
     {

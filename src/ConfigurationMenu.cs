@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using Toolkit.Extensions;
 
 /// <summary>
 /// Button that shows or hides the Options panel by scaling it on Y.

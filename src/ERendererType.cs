@@ -1,5 +1,4 @@
 using System;
-using UnityEngine.Bradetec;
 
 /// <summary>
 /// Bits start at 1 &lt;&lt; 1. For example, TwoDimension|Image = 2+16 = 18.

@@ -634,7 +634,7 @@ public class GameData
     /// Posts the whole current object; showError decides whether a failure is also shown to the
     /// player.
     /// </summary>
-    public static void Save(System.Action onSuccess, System.Action onError, bool showError = false)
+    public static void Save(System.Action onSuccess = null, System.Action onError = null, bool showError = false)
     {
         if(Resources.Load<Configuration>("Configuration").Psave == Configuration.Save.web)
         {

@@ -5,11 +5,11 @@ public class GeneralPauseHandler : PauseGameHandler
 {
     protected override void HandlePause(PauseReason reason)
     {
-        // Stops time for every pause reason. The music and bus changes below only happen for
-        // InGame pauses.
+        // Stops time for every pause reason. The music and bus changes below only happen for pauses
+        // by the user.
         Time.timeScale = 0;
 
-        if (reason == PauseReason.InGame)
+        if (reason == PauseReason.PausedByUser)
         {
             // The "Pause" parameter is set to 1 on every music event, so whichever track is
             // playing reacts to it.
@@ -35,7 +35,7 @@ public class GeneralPauseHandler : PauseGameHandler
         // Resets timeScale to 1 rather than to any value it had before the pause.
         Time.timeScale = 1;
 
-        if (reason == PauseReason.InGame)
+        if (reason == PauseReason.PausedByUser)
         {
             // Mirrors HandlePause exactly. An event added there must also be added here, or it
             // stays paused.

@@ -78,7 +78,7 @@ public class HSGameStateObserver : MonoBehaviour
     }
 
     void SetGameMode(bool online) {
-        _IsOnline = online;
+        _IsOnline = gameData._Online = online;
 
         if(online){
             // Each manager component is added once and reused on later calls.

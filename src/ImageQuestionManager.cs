@@ -1,7 +1,6 @@
 using UnityEngine;
 using TMPro;
 using System.Collections.Generic;
-using Models;
 using System.Net;
 using System;
 using Attributes;

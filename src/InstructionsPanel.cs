@@ -1,3 +1,4 @@
+using Nore;
 using Attributes;
 using TMPro;
 using UnityEngine;

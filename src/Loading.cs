@@ -33,7 +33,7 @@ public class Loading : MonoBehaviour
 
     public static bool _IsTutorialScene => SceneManager.GetActiveScene().name == "Tutorial";
 
-    public static bool _IsBelvivexScene => SceneManager.GetActiveScene().name == "Belvivex 1";
+    public static bool _IsBelvivexScene => SceneManager.GetActiveScene().name == "Ulumina 1";
 
     public static bool _IsPersonalizationScene => SceneManager.GetActiveScene().name == "Personalization";
 

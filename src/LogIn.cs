@@ -32,7 +32,7 @@ public class LogIn : MonoBehaviour
 
     [SerializeField] private RectTransform panelIngreso;
 
-    private UIManager uiManager;
+    private Login.UIManager uiManager;
 
     public string _EmailField
     {
@@ -48,7 +48,7 @@ public class LogIn : MonoBehaviour
 
     private void Awake()
     {
-        uiManager = gameObject.GetComponent<UIManager>();
+        uiManager = gameObject.GetComponent<Login.UIManager>();
 
         // Resets the shared start transition material, which a previous wipe may have left partly
         // open.
@@ -60,7 +60,7 @@ public class LogIn : MonoBehaviour
     {
         // With local saving there is no login request; a token-less LogConfiguration is created so
         // later code finds an instance.
-        if (Resources.Load<Configuration>("Configuration").Psave == Configuration.SaveMethod.local)
+        if (Resources.Load<Configuration>("Configuration").Psave == Configuration.Save.local)
         {
             new GameObject("Log Configuration", typeof(LogConfiguration)).GetComponent<LogConfiguration>();
             panelIngreso.gameObject.SetActive(false);
@@ -214,7 +214,7 @@ public class LogIn : MonoBehaviour
                             }
                             else
                             {
-                                Resources.Load<SceneRedirector>("Scene Redirector").ToBelvivex1();
+                                Resources.Load<SceneRedirector>("Scene Redirector").ToUlumina1();
                             }
                         });
                     });
@@ -260,10 +260,10 @@ public class LogIn : MonoBehaviour
     public void CheckPersonalization(Button button, Action<bool> toScene)
     {
         var configuration = Resources.Load<Configuration>("Configuration");
-        if (configuration.Psave == Configuration.SaveMethod.local)
+        if (configuration.Psave == Configuration.Save.local)
         {
             // In local mode the existence of the save file alone decides.
-            toScene(File.Exists(Application.persistentDataPath + "/Belvivex Personalization.json"));
+            toScene(File.Exists(Application.persistentDataPath + "/Ulumina Personalization.json"));
             return;
         }
 

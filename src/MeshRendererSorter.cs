@@ -37,7 +37,7 @@ public class MeshRendererSorter : MonoBehaviour
         if (!other.gameObject.CompareTag(PLAYER_TAG))
             return;
 
-        if (sortingTargetType == SortingType.Occluded)
+        if (sortingTargetType == SortingType.Occludee)
         {
             if (targetRenderer != null)
                 targetRenderer.sortingOrder = GetMinRendererSortingOrder(other.gameObject) - 2;

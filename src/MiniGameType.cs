@@ -1,6 +1,5 @@
 using System;
 using FMODUnity;
-using MapProgression;
 using Photon.Pun;
 using UnityEngine;
 using UnityEngine.SceneManagement;

@@ -115,7 +115,7 @@ public class Money : MonoBehaviour
         }
         else
         {
-            BannerContainer._Instance.SetUnfocus("Not Enough Money");
+            BannerContainer._Instance.SetUnfocus("Not Enough Money", 0, false);
             BannerContainer._Instance.StartSequence("Not Enough Money");
         }
     }
@@ -151,7 +151,7 @@ public class Money : MonoBehaviour
                 if (onFail != null)
                     onFail(); 
                 ErrorReceiver.ViewError((string)obj);
-            }, webHeaderCollection, headers: true);
+            }, webHeaderCollection, showLoading: true);
         }
         else
         {
@@ -180,7 +180,7 @@ public class Money : MonoBehaviour
             {
                 Debug.Log("Save Coins Error: " + (string)obj);
                 ErrorReceiver.ViewError((string)obj);
-            }, webHeaderCollection, headers : true);
+            }, webHeaderCollection, showLoading: true);
         }
     }
 
@@ -211,6 +211,6 @@ public class Money : MonoBehaviour
                 if (output != null)
                     output();
             }
-        }, webHeaderCollection, headers : true);
+        }, webHeaderCollection, showLoading: true);
     }
 }

@@ -1,6 +1,5 @@
 using Attributes;
 using UnityEngine;
-using UnityEngine.Serialization;
 
 /// <summary>
 /// Runs in edit mode too, so a changed sort order shows in the scene view without entering play.

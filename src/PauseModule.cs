@@ -1,8 +1,6 @@
 using System;
 using System.Linq;
 using Attributes;
-using Dialogue_Manager.MinigameUIModules.Modules;
-using Minigames;
 using UnityEngine;
 using UnityEngine.UI;
 

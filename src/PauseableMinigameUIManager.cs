@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
 using System.Linq;
-using Dialogue_Manager.MinigameUIModules.Modules;
 using UnityEngine;
 
 /// <summary>
@@ -68,7 +67,7 @@ public abstract class PauseableMinigameUIManager : MinigameUIManager
     {
         // The callback clears itself so that the subscription happens only once.
         OnVerifyingFirstMove = (firstInputDetector) => { instructions.ValidateUserInput(firstInputDetector); SuscribeEvents(); OnVerifyingFirstMove = null; };
-        EnlistModules(new MinigameUIModule[] { pause, countdown, wd, instructions });
+        EnlistModules(new MinigameUIModule[] { pause, countdown, soundModule, instructions });
         base.SetUp();
     }
    
@@ -121,8 +120,8 @@ public abstract class PauseableMinigameUIManager : MinigameUIManager
 
     void OnCountdown()
     {
-        wd.SetEventsParams("event:/MUSICAS/MusicaTowerBox","event:/MUSICAS/MusicaTaxy","event:/MUSICAS/MusicaUrbanK","event:/MUSICAS/MusicaFlappy");
-        wd.SetBusesVolume(1f, "bus:/MUSIC");
+        soundModule.SetEventsParams("event:/MUSICAS/MusicaTowerBox","event:/MUSICAS/MusicaTaxy","event:/MUSICAS/MusicaUrbanK","event:/MUSICAS/MusicaFlappy");
+        soundModule.SetBusesVolume(1f, "bus:/MUSIC");
         
         ExecuteModuleByName(_SOUND);
     }

@@ -1,3 +1,4 @@
+using UnityEngine.Rendering.PostProcessing;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -2,8 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Attributes;
-using Dialogue_Manager.Scripts.Utils;
-using Minigames;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -14,13 +12,13 @@ using UnityEngine.UI;
 [Serializable]
 public class RankingModule : MinigameUIModule
 {
-    [Header("Minigame Name"), Indent] [SerializeField] MiniGameType minigameName;
+    [Header("Minigame Name"), Indent(1)] [SerializeField] MiniGameType minigameName;
 
-    [Header("Panels"), Indent]
+    [Header("Panels"), Indent(1)]
     [SerializeField] protected RectTransform endPanel;
-    [Indent] [SerializeField] protected RectTransform resultPanel;
-    [Indent] [SerializeField] protected RectTransform friendsPanel;
-    [Indent] [SerializeField] protected RectTransform worldPanel;
+    [Indent(1)] [SerializeField] protected RectTransform resultPanel;
+    [Indent(1)] [SerializeField] protected RectTransform friendsPanel;
+    [Indent(1)] [SerializeField] protected RectTransform worldPanel;
 
     Button resultActiveBtn, friendsActiveBtn, worldActiveBtn, resultUnactiveBtn, friendsUnactiveBtn, worldUnactiveBtn, exitBtn, shareBtn;
     Transform exitPosResults, exitPosRanking, sharePosResults, sharePosRanking;

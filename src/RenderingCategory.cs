@@ -1,4 +1,3 @@
-using UnityEngine.Bradetec;
 
 /// <summary>
 /// ShadowCasters is 0, so a default RenderingCategory reads ShadowCasters.

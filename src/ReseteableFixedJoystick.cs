@@ -13,7 +13,7 @@ public class ReseteableFixedJoystick : FixedJoystick
         // does not stay held behind the UI.
         ToggleGeneral.OnToggleOpen += ResetPosition;  
         UIManager.OnActive += ResetPosition; 
-        Banners.Banner.OnStaticOpen += ResetPosition;
+        Banner.OnStaticOpen += ResetPosition;
     }
 
     /// <summary>
@@ -23,7 +23,7 @@ public class ReseteableFixedJoystick : FixedJoystick
     {
         ToggleGeneral.OnToggleOpen -= ResetPosition;
         UIManager.OnActive -= ResetPosition; 
-        Banners.Banner.OnStaticOpen -= ResetPosition;
+        Banner.OnStaticOpen -= ResetPosition;
     }
 
 }

@@ -84,19 +84,19 @@ public class SceneRedirector : ScriptableObject
 
     public void ToConduction()
     {
-        // The three mini-game routes pass screnOrientation: true; the other routes leave it at its
+        // The three mini-game routes pass pauseBeforeStart: true; the other routes leave it at its
         // default.
-        Instantiate(Resources.Load<GameObject>("Prefabs/Loading")).GetComponent<Loading>().Load(conduction, conductionSplash, conductionOrientation, screnOrientation:true);
+        Instantiate(Resources.Load<GameObject>("Prefabs/Loading")).GetComponent<Loading>().Load(conduction, conductionSplash, conductionOrientation, pauseBeforeStart: true);
     }
 
     public void ToTowerBlox()
     {
-        Instantiate(Resources.Load<GameObject>("Prefabs/Loading")).GetComponent<Loading>().Load(towerBlox, towerBloxSplash, towerBloxOrientation, screnOrientation: true);
+        Instantiate(Resources.Load<GameObject>("Prefabs/Loading")).GetComponent<Loading>().Load(towerBlox, towerBloxSplash, towerBloxOrientation, pauseBeforeStart: true);
     }
 
     public void ToUrbanKeeper()
     {
-        Instantiate(Resources.Load<GameObject>("Prefabs/Loading")).GetComponent<Loading>().Load(urbanKeeper, urbanKeeperSplash, urbanKeeperOrientation, screnOrientation: true);
+        Instantiate(Resources.Load<GameObject>("Prefabs/Loading")).GetComponent<Loading>().Load(urbanKeeper, urbanKeeperSplash, urbanKeeperOrientation, pauseBeforeStart: true);
     }
 
     public void ToPets()

@@ -15,6 +15,7 @@ using Banners;
 using Personalization;
 using Shop;
 using PetBehaviours;
+using UIManager = City.UIManager;
 
 public enum PurchaseType
 {
@@ -529,7 +530,7 @@ public class ShopPopUp : MonoBehaviour
         if (LogConfiguration.instance == null)
         {
             LogConfiguration.instance = new GameObject("Log Configuration", typeof(LogConfiguration)).GetComponent<LogConfiguration>();
-            LogConfiguration.instance._Pet = new Pet.Personalization
+            LogConfiguration.instance._Pet = new Personalization.Pet.Personalization
             {
                 pet = "none",
 

@@ -1,5 +1,4 @@
 using System;
-using UnityEngine.Bradetec;
 
 /// <summary>
 /// Occludee is 0, so a default SortingType reads Occludee.

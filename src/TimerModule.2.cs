@@ -4,7 +4,6 @@ using UnityEngine.Events;
 using TMPro;
 using System;
 using Random = UnityEngine.Random;
-using MyBox;
 
 /// <summary>
 /// exitFunction defaults to null, so handlers must null-check it before invoking.

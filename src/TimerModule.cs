@@ -1,6 +1,5 @@
 using System;
 using UnityEngine;
-using Utils;
 
 /// <summary>
 /// Countdown module. The ticking itself runs in TimerPanel, which subscribes to OnTimerExecuted.

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
-using Dialogue_Manager.Scripts.Utils;
 using System;
 
 public class TimerPanel : MonoBehaviour 

@@ -8,7 +8,7 @@ public static class TouchUtils
    /// Overlay canvases test the rect on press; other render modes raycast from cam on press and
    /// release, ignoring usableArea.
    /// </summary>
-   public static bool GetUsableTouchatDown(RectTransform usableArea, Camera cam)
+   public static bool GetUsableTouchatDown(this RectTransform usableArea, Camera cam)
    {
       if ( usableArea == null)
          return false;

@@ -4,8 +4,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using TMPro;
-using Toolkit;
-using Toolkit.Extensions;
 using UnityEngine;
 using UnityEngine.UI;
 

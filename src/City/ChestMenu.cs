@@ -6,7 +6,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.IO;
-using TouchUtils;
 using TMPro;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -52,7 +51,7 @@ namespace City
         {
             // Chest taps are hit-tested against this canvas, so it is set before the first Update
             // polls for a touch.
-            TouchUtils.TouchUtils.currentCanvas = transform.root.GetComponentInChildren<Canvas>();
+            TouchUtils.currentCanvas = transform.root.GetComponentInChildren<Canvas>();
         }
 
         private void OnEnable()
@@ -166,9 +165,9 @@ namespace City
             {
                 // Se deserealiza la configuración de la personalización
                 Personalization.Personalization personalization = null;
-                // Personalization is read from the JSON file only in dataScriptable mode; a
+                // Personalization is read from the JSON file only in local mode; a
                 // missing file falls back to a new default object.
-                if (Resources.Load<Configuration>("Configuration").Psave == Configuration.Save.dataScriptable)
+                if (Resources.Load<Configuration>("Configuration").Psave == Configuration.Save.local)
                 {
                     if (File.Exists(Application.persistentDataPath + "/Ulumina Personalization.json"))
                     {
@@ -309,7 +308,7 @@ namespace City
                     craftItem = Craft.Inventory.GetInventory(false).GetRandomItem();
 
                     Personalization.Personalization personalization = null;
-                    if (Resources.Load<Configuration>("Configuration").Psave == Configuration.Save.dataScriptable)
+                    if (Resources.Load<Configuration>("Configuration").Psave == Configuration.Save.local)
                     {
                         if (File.Exists(Application.persistentDataPath + "/Ulumina Personalization.json"))
                         {

@@ -1,5 +1,5 @@
 using UnityEngine;
-using static City.PopupHandler;
+using static PopupHandler;
 
 namespace City
 {

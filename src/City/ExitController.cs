@@ -39,7 +39,7 @@ namespace City
         public static void CloseExit()
         {
             isOpen = false;
-            YesNoPopUp._instance.Close();
+            YesNoPopUp._instance.Close(0.2f);
         }
 
 
@@ -51,7 +51,7 @@ namespace City
         {
             // Escape runs only the newest registered action, and it is ignored while a banner or
             // the question reward popup is open.
-            if (Input.GetKeyDown(KeyCode.Escape) && !Banners.Banner.IsOpen && !QuestionRewardPopup._IsOpen && pauseActions.Count > 0)
+            if (Input.GetKeyDown(KeyCode.Escape) && !Banner.IsOpen && !QuestionRewardPopup._IsOpen && pauseActions.Count > 0)
             {
                 pauseActions[pauseActions.Count - 1]?.Invoke();
             }

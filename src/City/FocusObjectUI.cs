@@ -5,7 +5,6 @@ using UnityEngine.UI;
 using Attributes;
 using City;
 using FMODUnity;
-using TouchUtils;
 
 namespace City
 {

@@ -1,6 +1,5 @@
-using City.Lights;
 using UnityEngine;
-using static UIManager;
+using static City.UIManager;
 
 namespace City
 {

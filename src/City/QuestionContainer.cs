@@ -386,7 +386,7 @@ namespace City
                     {
                         Debug.Log($"Save Answer {q.id.ToString()}: 200");
                         BeforeSaveSuccess?.Invoke();
-                        GoalsController.ModifieGoalsValues("_AnsweredQuestions");
+                        GoalsController.ModifieGoalsValues("_AnsweredQuestions", 1);
                         onSent?.Invoke();
 
                         QuestionCounter.instance.Add();

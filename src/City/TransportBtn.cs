@@ -1,4 +1,3 @@
-using Character;
 using FMODUnity;
 using System.Collections.Generic;
 using TMPro;
@@ -69,7 +68,7 @@ namespace City
         GameObject player;
         UIManager uiManager;
         string namePlace;
-        Character.Character character;
+        Character character;
         #endregion
         #region Core methods to the object
 
@@ -107,7 +106,7 @@ namespace City
                         uiManager.HidePopUp();
                         GoalsController.ModifieGoalsValues("_TravelTimes", 1);
 
-                        character = GameObject.FindGameObjectWithTag("Player").GetComponent<Character.Character>();
+                        character = GameObject.FindGameObjectWithTag("Player").GetComponent<Character>();
                         switch (character.Ptype)
                         {
                             case Character.Type.boy:

@@ -12,7 +12,6 @@ using UnityEngine.Video;
 using UnityEngine.Events;
 using FMODUnity;
 using Banners;
-using NativeShareNamespace;
 using Personalization;
 
 namespace City

@@ -39,6 +39,12 @@ namespace Conduction
             Money.Pinstance.Pmoney++;
         }
 
+        public void UpdateCoins(int coins)
+        {
+            ExecuteModuleByName(MONEY, coins);
+            Money.Pinstance.Pmoney += coins;
+        }
+
         public void UpdateCoins(System.Action onCoinsUpdate)
         {
             ExecuteModuleByName(MONEY, onCoinsUpdate);

@@ -143,7 +143,7 @@ namespace Craft
             return ((IEnumerable)items).GetEnumerator();
         }
 
-        public static Inventory GetInventory(bool debug)
+        public static Inventory GetInventory(bool debug = false)
         {
             if (instance == null)
             {
@@ -247,7 +247,7 @@ namespace Craft
             jsonData += "]";
             jsonData += "}";
 
-            if(Resources.Load<Configuration>("Configuration").Psave == Configuration.Save.Local)
+            if(Resources.Load<Configuration>("Configuration").Psave == Configuration.Save.local)
             {
                 // A local save calls Set on the same data, so the list is rebuilt from the string
                 // that was written.
@@ -291,7 +291,7 @@ namespace Craft
 
         public void Load(Action output = null)
         {
-            if (Resources.Load<Configuration>("Configuration").Psave == Configuration.Save.Local)
+            if (Resources.Load<Configuration>("Configuration").Psave == Configuration.Save.local)
             {
                 if (File.Exists(Application.persistentDataPath + "/" + "Ulumina Craft Inventory" + ".json"))
                 {

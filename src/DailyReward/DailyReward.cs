@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Net;
 using TMPro;
 using UnityEngine;
-using UnityEngine.PlayerLoop;
 using Attributes;
 
 namespace DailyReward
@@ -44,7 +43,7 @@ namespace DailyReward
                             Debug.Log(parms["gift"]);
                             if (parms["gift"] == "true")
                             {
-                                FocusObjectUI.instance.FocusUI(hud: true);
+                                FocusObjectUI.instance.FocusUI(true);
                                 control.gameObject.SetActive(true);
                                 chestReward.gameObject.SetActive(true);
                                 // The chest cannot be clicked at first. onOpen only changes the

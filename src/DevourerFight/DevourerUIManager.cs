@@ -267,7 +267,7 @@ namespace DevourerFight
             // means nothing was recognised.
             manager.Detector.FigureDetected += (Figures fig) =>
             {
-                if (fig == Figures.NONE) return;
+                if (fig == Figures.none) return;
 
                 StartCoroutine(FlashLight());
             };

@@ -123,7 +123,7 @@ namespace DevourerFight
         /// </summary>
         public override IEnumerator BeginCoroutine()
         {
-            City.FocusObjectUI.instance.FocusUI(hud: true);
+            City.FocusObjectUI.instance.FocusUI(true);
 
             yield return new WaitForSeconds(BEGIN_WAIT);
             // Reset the bar so the tween fills it from empty over BEGIN_WAIT, which is 1.5 s.

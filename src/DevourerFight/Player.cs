@@ -44,7 +44,7 @@ namespace DevourerFight
             // animation calls OnAttackPerform.
             detector.FigureDetected += (Figures fig) => 
             {
-                if(fig != Figures.None)
+                if(fig != Figures.none)
                 {
                     attackQueue.Enqueue(fig);
                     SetTriggers("Attack");            

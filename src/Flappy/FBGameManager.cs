@@ -32,7 +32,7 @@ namespace Flappy
         [MinMaxSlider("PCaps", 0, 20)]
         [SerializeField, Tooltip("Progression Caps (PCaps)")] private Vector2 progressionCaps;
         [SerializeField] private AnimationCurve progressionCurve;
-        [Subtitle("Progression Gradient", Subtitle.Size.Small)]
+        [Subtitle("Progression Gradient")]
         [SerializeField] private float progressionTimer = 0f;
         [SerializeField, Range(0, 1)] private float difficultyIncreaseRate = 0f;
         [SerializeField] private float difficultyStepDuration = 3f;

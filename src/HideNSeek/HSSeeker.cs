@@ -1,5 +1,4 @@
 using Attributes;
-using Helpers;
 using System.Collections.Generic;
 using UnityEngine;
 

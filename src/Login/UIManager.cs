@@ -2,7 +2,6 @@ using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
 using Attributes;
-using Configuration = City.Configuration;
 using ExitController = City.ExitController;
 
 namespace Login {

@@ -4,7 +4,7 @@ namespace Nore {
     /// </summary>
     internal enum NTouchType
     {
-        SlideH,
+        Slide,
         Touch
     }
 }

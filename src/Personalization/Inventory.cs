@@ -234,7 +234,7 @@ namespace Personalization
         /// Lazily creates the single inventory on the first call and returns the same object on
         /// later calls. The parameters do not affect the result.
         /// </summary>
-        public static Inventory GetInventory(bool debug, bool requeireByEditor = false)
+        public static Inventory GetInventory(bool debug = false, bool requeireByEditor = false)
         {
             if (instance == null)
             {
@@ -1477,7 +1477,7 @@ namespace Personalization
 
             // The Configuration asset decides whether to save to a local file or to the web
             // service.
-            if (Resources.Load<Configuration>("Configuration").Psave == Configuration.Save.Local)
+            if (Resources.Load<Configuration>("Configuration").Psave == Configuration.Save.local)
             {
                 // The file is overwritten on each save, so it holds only the last saved character
                 // kind.
@@ -1522,7 +1522,7 @@ namespace Personalization
         /// </summary>
         public void Load(Action output = null)
         {
-            if (Resources.Load<Configuration>("Configuration").Psave == Configuration.Save.Local)
+            if (Resources.Load<Configuration>("Configuration").Psave == Configuration.Save.local)
             {
                 //LOCAL_SAVE\\
                 if (File.Exists(Application.persistentDataPath + "/Belvivex Personalization Inventory.json"))

@@ -1770,7 +1770,7 @@ namespace Personalization
                                                     (nestedObj) => {
                                                         Debug.Log($"Send Hash Error: {(string)nestedObj}");
                                                         ErrorReceiver.ViewError((string)nestedObj);
-                                                    }, headers: headers, timeout: 5, muted: true);
+                                                    }, headers: headers, timeout: 5, showLoading: false);
                                             }
                                             else
                                             {
@@ -1797,7 +1797,7 @@ namespace Personalization
                          blocker.SetActive(false);
                          Debug.Log($"Set Personalization Error: {(string)obj}");
                          ErrorReceiver.ViewError((string)obj);
-                     }, headers: headers, timeout: 5, muted: true);
+                     }, headers: headers, timeout: 5, showLoading: false);
                 }
             }
         }
@@ -1837,7 +1837,7 @@ namespace Personalization
                 {
                     Debug.Log($"Save Answer Error: {(string)obj}");
                     ErrorReceiver.ViewError((string)obj);
-                }, headers: headers, timeout: 5, muted: true);
+                }, headers: headers, timeout: 5, showLoading: false);
         }
     }
 }

@@ -60,6 +60,12 @@ namespace Tubing
 
         }
 
+        public void UpdateCoins(int coins)
+        {
+            ExecuteModuleByName(MONEY, coins);
+            Money.Pinstance.Pmoney += coins;
+        }
+
         public void UpdateCoins(Action onCoinsUpdate)
         {
             ExecuteModuleByName(MONEY, onCoinsUpdate);

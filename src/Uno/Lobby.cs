@@ -161,7 +161,7 @@ namespace Uno
         #endregion
 
         #region Player Methods
-        public override void OnPlayerEnteredRoom(Player player)
+        public override void OnPlayerEnteredRoom(Photon.Realtime.Player player)
         {
             // When another player fills the room, the lobby is hidden, but Run is not called here.
             if(PhotonNetwork.CurrentRoom.PlayerCount == PhotonNetwork.CurrentRoom.MaxPlayers)
@@ -194,7 +194,7 @@ namespace Uno
             }
         }
 
-        public override void OnPlayerLeftRoom(Player player)
+        public override void OnPlayerLeftRoom(Photon.Realtime.Player player)
         {
             if (PhotonNetwork.CurrentRoom != null)
             {

@@ -113,7 +113,7 @@ namespace Uno {
 							// This is the seat after the current turn in the current direction,
 							// wrapped to 0..3. For example, turn 3 going right gives 4, which
 							// wraps to 0, and turn 0 going left gives -1, which wraps to 3. It
-							// assumes PosTable values are 0..3.
+							// assumes Player.Position values are 0..3.
 							int _position = (int)Manager.instance._turn + (Manager.instance._sense == Manager.Sense.right ? 1 : -1);
 							if (_position > 3)
 								_position = 0;
@@ -121,7 +121,7 @@ namespace Uno {
 								_position = 3;
 							// Only the bottom seat passes true as the third argument to Deal;
 							// every other seat passes false.
-							if(Manager.instance._bottomPlayer.position == (Manager.PosTable)_position) {
+							if(Manager.instance._bottomPlayer.position == (Player.Position)_position) {
 								// A player still marked as in Uno leaves that state before
 								// receiving the penalty cards.
 								if (Manager.instance._bottomPlayer.IsInUno())
@@ -131,13 +131,13 @@ namespace Uno {
 									// also skips the player who drew.
 									Manager.instance.NextTurn(2);
 								});
-							} else if(Manager.instance._rightPlayer.position == (Manager.PosTable)_position) {
+							} else if(Manager.instance._rightPlayer.position == (Player.Position)_position) {
 								if (Manager.instance._rightPlayer.IsInUno())
 									Manager.instance._rightPlayer.DeactiveUno();
 								Manager.instance.Deal(Manager.instance._rightPlayer._hand, 2, false, () => {
 									Manager.instance.NextTurn(2);
 								});
-							} else if(Manager.instance._topPlayer.position == (Manager.PosTable)_position) {
+							} else if(Manager.instance._topPlayer.position == (Player.Position)_position) {
 								if (Manager.instance._topPlayer.IsInUno())
 									Manager.instance._topPlayer.DeactiveUno();
 								Manager.instance.Deal(Manager.instance._topPlayer._hand, 2, false, () => {
@@ -160,19 +160,19 @@ namespace Uno {
 							_position = 0;
 						else if (_position < 0)
 							_position = 3;
-						if(Manager.instance._bottomPlayer.position == (Manager.PosTable)_position) {
+						if(Manager.instance._bottomPlayer.position == (Player.Position)_position) {
 							if (Manager.instance._bottomPlayer.IsInUno())
 								Manager.instance._bottomPlayer.DeactiveUno();
 							Manager.instance.Deal(Manager.instance._bottomPlayer._hand, 2, true, () => {
 								Manager.instance.NextTurn(2);
 							});
-						} else if(Manager.instance._rightPlayer.position == (Manager.PosTable)_position) {
+						} else if(Manager.instance._rightPlayer.position == (Player.Position)_position) {
 							if (Manager.instance._rightPlayer.IsInUno())
 								Manager.instance._rightPlayer.DeactiveUno();
 							Manager.instance.Deal(Manager.instance._rightPlayer._hand, 2, false, () => {
 								Manager.instance.NextTurn(2);
 							});
-						} else if(Manager.instance._topPlayer.position == (Manager.PosTable)_position) {
+						} else if(Manager.instance._topPlayer.position == (Player.Position)_position) {
 							if (Manager.instance._topPlayer.IsInUno())
 								Manager.instance._topPlayer.DeactiveUno();
 							Manager.instance.Deal(Manager.instance._topPlayer._hand, 2, false, () => {
@@ -272,7 +272,7 @@ namespace Uno {
 								_position = 0;
 							else if (_position < 0)
 								_position = 3;
-							if(Manager.instance._bottomPlayer.position == (Manager.PosTable)_position) {
+							if(Manager.instance._bottomPlayer.position == (Player.Position)_position) {
 								if (Manager.instance._bottomPlayer.IsInUno())
 									Manager.instance._bottomPlayer.DeactiveUno();
 								Manager.instance.Deal(Manager.instance._bottomPlayer._hand, 4, true, () => {
@@ -304,7 +304,7 @@ namespace Uno {
 										Manager.instance.NextTurn(2);
 									}
 								});
-							} else if(Manager.instance._rightPlayer.position == (Manager.PosTable)_position) {
+							} else if(Manager.instance._rightPlayer.position == (Player.Position)_position) {
 								if (Manager.instance._rightPlayer.IsInUno())
 									Manager.instance._rightPlayer.DeactiveUno();
 								Manager.instance.Deal(Manager.instance._rightPlayer._hand, 4, false, () => {
@@ -333,7 +333,7 @@ namespace Uno {
 											Manager.instance.NextTurn(2);
 										}
 									});
-							} else if(Manager.instance._topPlayer.position == (Manager.PosTable)_position) {
+							} else if(Manager.instance._topPlayer.position == (Player.Position)_position) {
 								if (Manager.instance._topPlayer.IsInUno())
 									Manager.instance._topPlayer.DeactiveUno();
 								Manager.instance.Deal(Manager.instance._topPlayer._hand, 4, false, () => {
@@ -402,7 +402,7 @@ namespace Uno {
 							_position = 0;
 						else if (_position < 0)
 							_position = 3;
-						if(Manager.instance._bottomPlayer.position == (Manager.PosTable)_position) {
+						if(Manager.instance._bottomPlayer.position == (Player.Position)_position) {
 							if (Manager.instance._bottomPlayer.IsInUno())
 								Manager.instance._bottomPlayer.DeactiveUno();
 							Manager.instance.Deal(Manager.instance._bottomPlayer._hand, 4, true, () => {
@@ -433,7 +433,7 @@ namespace Uno {
 									Manager.instance.NextTurn(2);
 								}
 							});
-						} else if(Manager.instance._rightPlayer.position == (Manager.PosTable)_position) {
+						} else if(Manager.instance._rightPlayer.position == (Player.Position)_position) {
 							if (Manager.instance._rightPlayer.IsInUno())
 								Manager.instance._rightPlayer.DeactiveUno();
 							Manager.instance.Deal(Manager.instance._rightPlayer._hand, 4, false, () => {
@@ -462,7 +462,7 @@ namespace Uno {
 										Manager.instance.NextTurn(2);
 									}
 								});
-						} else if(Manager.instance._topPlayer.position == (Manager.PosTable)_position) {
+						} else if(Manager.instance._topPlayer.position == (Player.Position)_position) {
 							if (Manager.instance._topPlayer.IsInUno())
 								Manager.instance._topPlayer.DeactiveUno();
 							Manager.instance.Deal(Manager.instance._topPlayer._hand, 4, false, () => {

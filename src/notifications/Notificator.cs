@@ -1,6 +1,5 @@
 using Attributes;
 using City;
-using City.Friends;
 using System.Collections;
 using TMPro;
 using UnityEngine;
@@ -72,7 +71,7 @@ namespace notifications
                 }
             },
             (object obj) => { loader.gameObject.SetActive(false); ErrorReceiver.ViewError((string)obj); Debug.Log("Get Notifications Error: " + (string)obj); },
-            header: headerCollection);
+            headers: headerCollection);
         }
         #region Acceso directo UI
         public void Show()
@@ -171,7 +170,7 @@ namespace notifications
                     scrollRect.gameObject.SetActive(true);
                 },
                 (object obj) => { loader.gameObject.SetActive(false); ErrorReceiver.ViewError((string)obj); Debug.Log("Get Notifications Error: " + (string)obj); },
-                header: headerCollection);
+                headers: headerCollection);
             }
         }
         #endregion

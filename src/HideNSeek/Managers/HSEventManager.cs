@@ -1,5 +1,4 @@
 using ExitGames.Client.Photon;
-using HideNSeek.UI;
 using Photon.Pun;
 using Photon.Realtime;
 using System;

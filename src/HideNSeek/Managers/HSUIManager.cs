@@ -2,8 +2,6 @@ using System;
 using System.Collections;
 using UnityEngine;
 using UnityEngine.UI;
-using HideNSeek.Base;
-using HideNSeek.Data;
 using Photon.Pun;
 using TMPro;
 

@@ -21,11 +21,11 @@ namespace TalleRa.Net {
     public static System.Action OnDisconnectedEvent;
     private void Start() {
       #region Personalization
-      // With saving to resources, the name is read from the stored JSON file. If the file is
+      // With local saving, the name is read from the stored JSON file. If the file is
       // missing, the nickname is left as it was.
-      if (Resources.Load<Configuration>("Configuration").Psave == Save.Resources) {
-        if (File.Exists(Application.persistentDataPath + "/Belvivex Personalization.json"))
-          PhotonNetwork.NickName = JsonConvert.DeserializeObject<Personalization.Personalization>(File.ReadAllText(Application.persistentDataPath + "/Belvivex Personalization.json")).name;
+      if (Resources.Load<Configuration>("Configuration").Psave == Configuration.Save.local) {
+        if (File.Exists(Application.persistentDataPath + "/Ulumina Personalization.json"))
+          PhotonNetwork.NickName = JsonConvert.DeserializeObject<Personalization.Personalization>(File.ReadAllText(Application.persistentDataPath + "/Ulumina Personalization.json")).name;
       } else {
         // Without a stored configuration, one is created with a five-character name taken from a
         // new GUID, for example "3f2a9".

@@ -1,0 +1,12 @@
+namespace Conduction
+{
+    /// <summary>
+    /// Lane of the older taxi runner's character.
+    /// </summary>
+    public enum Side
+    {
+        Left,
+        Midle,
+        Rigth
+    }
+}

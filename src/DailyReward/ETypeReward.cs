@@ -1,0 +1,11 @@
+namespace DailyReward
+{
+    /// <summary>
+    /// What a daily reward gives: coins or a chest.
+    /// </summary>
+    public enum ETypeReward
+    {
+        coins,
+        chest
+    }
+}

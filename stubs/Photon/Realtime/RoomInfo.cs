@@ -1,0 +1,22 @@
+// Stand-in for Photon.Realtime.RoomInfo (a room as listed in the lobby).
+namespace Photon.Realtime
+{
+    /// <summary>
+    /// A room as the lobby lists it: a snapshot of its name and player counts.
+    /// </summary>
+    public class RoomInfo
+    {
+        private readonly int playerCount;
+
+        internal RoomInfo(string name, int maxPlayers, int playerCount)
+        {
+            Name = name;
+            MaxPlayers = maxPlayers;
+            this.playerCount = playerCount;
+        }
+
+        public string Name { get; }
+        public int MaxPlayers { get; }
+        public virtual int PlayerCount => playerCount;
+    }
+}

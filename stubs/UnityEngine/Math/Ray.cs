@@ -1,0 +1,25 @@
+// Stand-in for UnityEngine.Ray (engine math).
+using System;
+using Newtonsoft.Json;
+
+namespace UnityEngine
+{
+    /// <summary>Half-line from an origin along a unit direction.</summary>
+    [Serializable]
+    [JsonObject(MemberSerialization.Fields)]
+    public struct Ray
+    {
+        public Vector3 origin;
+        public Vector3 direction;
+
+        public Ray(Vector3 origin, Vector3 direction)
+        {
+            this.origin = origin;
+            this.direction = direction.normalized;
+        }
+
+        public Vector3 GetPoint(float distance) => origin + direction * distance;
+
+        public override string ToString() => $"Origin: {origin}, Dir: {direction}";
+    }
+}

@@ -1,0 +1,21 @@
+// Stand-in for UnityEngine.Networking.UnityWebRequestAsyncOperation (engine HTTP request in flight).
+namespace UnityEngine.Networking
+{
+    /// <summary>
+    /// What SendWebRequest returns; a coroutine that yields it resumes once the request is done.
+    /// </summary>
+    public class UnityWebRequestAsyncOperation : AsyncOperation
+    {
+        public UnityWebRequest webRequest { get; }
+
+        internal UnityWebRequestAsyncOperation(UnityWebRequest request)
+        {
+            webRequest = request;
+        }
+
+        internal void Finish()
+        {
+            StandInComplete();
+        }
+    }
+}

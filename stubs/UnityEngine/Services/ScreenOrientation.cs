@@ -1,0 +1,12 @@
+// Stand-in for UnityEngine.ScreenOrientation (engine screen orientation).
+namespace UnityEngine
+{
+    /// <summary>
+    /// The orientations the game asks for.
+    /// </summary>
+    public enum ScreenOrientation
+    {
+        Portrait,
+        LandscapeLeft,
+    }
+}
