@@ -180,12 +180,11 @@ public class GameData
     }
 
     /// <summary>
-    /// Auto-property with its own hidden field, so it is not backed by lightAmount, and Json.NET
-    /// writes it under its own property name.
+    /// Backed by lightAmount, which is saved as "light_amount".
     /// </summary>
     public float _LightAmount
     {
-        get; set;
+        get { return lightAmount; } set { lightAmount = value; }
     }
 
     public LighthouseData[] _DataCompletedLighthouses

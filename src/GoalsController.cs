@@ -93,14 +93,14 @@ public class GoalsController : MonoBehaviour
             case "_DefeatedDevourers":
                 GameData.Current._DefeatedDevourers += valueToPlus;
                 break;
-            case "_MaxConductionKilometers":
-                GameData.Current._MaxConductionKilometers += valueToPlus;
+            case "_TotalConductionKilometers":
+                GameData.Current._TotalConductionKilometers += valueToPlus;
                 break;
-            case "_MaxBoxexStacked":
-                GameData.Current._MaxBoxesStacked += valueToPlus;
+            case "_TotalBoxexStacked":
+                GameData.Current._TotalBoxexStacked += valueToPlus;
                 break;
-            case "_MaxBuildingsPassed":
-                GameData.Current._MaxBuildingsPassed += valueToPlus;
+            case "_TotalBuildingsPassed":
+                GameData.Current._TotalBuildingsPassed += valueToPlus;
                 break;
             case "_TravelTimes":
                 GameData.Current._TravelTimes += valueToPlus;

@@ -12,6 +12,29 @@ public class ServerRequestMinigames : MonoBehaviour
     #region BACK
     public static void Save(MiniGameType minigameName, int score, Action onSuccess = null, Action onFail = null)
     {
+        if (Configuration._Instance._IsWebSaved)
+        {
+            WebHeaderCollection headers = new WebHeaderCollection();
+            headers.Add("access-token:" + LogConfiguration.instance.Ptoken);
+
+            Rest._Instance.POST("saveScore",
+            "{" +
+                "\"nameHash\":" + "\"" + PlayerName + "\"" + "," +
+                "\"minigame\":" + "\"" + minigameName.ToString() + "\"" + "," +
+                "\"score\":" + score +
+            "}",
+            (obj) =>
+            {
+                Debug.Log("Saved score: 200");
+                onSuccess?.Invoke();
+            },
+            (obj) =>
+            {
+                Debug.Log("Saved score Error: " + (string)obj);
+                ErrorReceiver.ViewError((string)obj);
+                onFail?.Invoke();
+            }, headers, 5);
+        }
     }
 
     public static void GetFriends(MiniGameType minigameName, Action<List<string[]>> onFinish = null)

@@ -108,6 +108,7 @@ namespace Conduction
             character = FindObjectOfType<Character>();
             impulse = GetComponent<CinemachineImpulseSource>();
             fov = GetComponent<FOVController>();
+            uiManager = FindObjectOfType<TheUIManager>();
             score = 0;
             canAccelerate = true;
             accelerateTimer = 0;

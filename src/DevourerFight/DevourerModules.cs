@@ -128,7 +128,7 @@ namespace DevourerFight
 
     public class DevourerSounds : DevourerModule
     {
-        public void OnEable()
+        public void OnEnable()
         {
             FModHandler.Play("event:/UserInteface/DevTension");
         }

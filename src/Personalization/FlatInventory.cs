@@ -470,8 +470,7 @@ public class FlatInventory : MonoBehaviour
         // then throw.
         Configuration configuration = Resources.Load<Configuration>("Configuration");
         
-        // For any save mode other than web, nothing is sent and output is never invoked, so
-        // callers waiting on the callback are not notified.
+        // For any save mode other than web, nothing is sent and output is invoked straight away.
         if (configuration.Psave == Configuration.Save.web) {
             // The token is read from LogConfiguration.instance when the headers are built, so that
             // instance must already exist.
@@ -492,7 +491,7 @@ public class FlatInventory : MonoBehaviour
                     output();
                 }
             }, headers, 5, true);
-        }
+        } else if (output != null) { output(); }
     }
 
     /// <summary>

@@ -1056,17 +1056,17 @@ namespace Personalization
                     StartCoroutine(MoveCoroutine(personalizationManager.ProbotCircleTransform, sense,
                         personalizationManager.ProbotShadowCircleTransform, () =>
                         {
-                            // Steps the selected type by sense and wraps it at both ends of
-                            // Character.Type. For example, with three values, -1 wraps to 2 and 3
-                            // wraps to 0. This assumes the enum values are 0..N-1 in the same
-                            // order the characters sit on the circle.
+                            // Steps the selected type by sense and wraps it over the three
+                            // kinds boy..robot (Character.Type.none is not on the carousel): -1
+                            // wraps to 2 and 3 wraps to 0. This assumes the kinds sit on the
+                            // circle in the enum's order.
                             int pCharacter = ((int)personalizationManager.Pcharacter) + sense;
 
                             if (pCharacter < 0)
                             {
-                                pCharacter = Enum.GetNames(typeof(Character.Type)).Length - 1;
+                                pCharacter = (int)Character.Type.robot;
                             }
-                            else if (pCharacter == Enum.GetNames(typeof(Character.Type)).Length)
+                            else if (pCharacter > (int)Character.Type.robot)
                             {
                                 pCharacter = 0;
                             }

@@ -125,7 +125,7 @@ namespace TalleRa
 
         public RectTransform _Field
         {
-            get { return field; }
+            get { return this.field; }
         }
         #endregion
 

@@ -71,7 +71,7 @@ namespace TowerBlox
         {
             // isPosibleRealese stays false from a release until the next block spawns. This blocks
             // a double drop while a block is still falling.
-            if (isPosibleRealese && !MonoBehaviourSingleton<PauseGameManager>.Instance.softPaused)
+            if (isPosibleRealese && (!MonoBehaviourSingleton<PauseGameManager>.Instance.softPaused || !firstMoveMade))
             {
                 if (TouchUtils.GetUsableTouchAtDown() || Input.GetKeyDown(KeyCode.DownArrow) ||
                     Input.GetKeyDown(KeyCode.S))

@@ -19,7 +19,7 @@ namespace Tutorial
             if (other.CompareTag("Player"))
             {
                 BannerContainer._Instance.SetInfo("One Banner", 0, "¿Ves ese objeto amarillo en el suelo?\nAcércate y pulsa el botón <sprite=1> para interactuar.",
-                TypePose.instruction1, BannerType.Little);
+                TypePose.instruction1, BannerType.Little, autoStart: true);
                 Destroy(gameObject);
             }
         }

@@ -46,7 +46,7 @@ namespace Tutorial
             OnUnactiveMovement?.Invoke();
             //mostrar el banner del botón de acciones
             BannerContainer._Instance.SetInfo("One Banner", 0, "Si quieres interactuar con los elementos del juego recuerda que este botón <sprite=1> te puede ayudar.",
-            TypePose.instruction1, BannerType.Little, null, OnActiveMovement);
+            TypePose.instruction1, BannerType.Little, null, OnActiveMovement, autoStart: true);
             // Unsubscribes itself so the banner is shown only once.
             ManagerCinematics.OnFinish -= CallBanner;
         }

@@ -97,7 +97,7 @@ namespace Uno {
 							// moving the turn.
 							Manager.instance.NextTurn(2);
 						});
-					} else if(Manager.instance._currentPlayer._hand.Count == 0) {
+					} else if(Manager.instance._currentPlayer._hand.Count == 0) { Manager.instance._isRunning = false; Manager.instance.GameOver(Manager.instance._bottomPlayer.position == Manager.instance._turn);
 					} else {
 						Manager.instance.NextTurn(2);
 					}
@@ -151,7 +151,7 @@ namespace Uno {
 								});
 							}
 						});
-					} else if(Manager.instance._currentPlayer._hand.Count == 0) {
+					} else if(Manager.instance._currentPlayer._hand.Count == 0) { Manager.instance._isRunning = false; Manager.instance.GameOver(Manager.instance._bottomPlayer.position == Manager.instance._turn);
 					} else {
 						// The same wrap as in the Uno path: the next seat in the current
 						// direction, kept in 0..3.
@@ -228,7 +228,7 @@ namespace Uno {
 							}
 						});
 						return;
-					} else if(Manager.instance._currentPlayer._hand.Count == 0) {
+					} else if(Manager.instance._currentPlayer._hand.Count == 0) { Manager.instance._isRunning = false; Manager.instance.GameOver(Manager.instance._bottomPlayer.position == Manager.instance._turn);
 					} else {
 						if (Manager.instance._bottomPlayer.position == Manager.instance._turn) {
 							Manager.instance._chooseColorPanel.gameObject.SetActive(true);
@@ -393,7 +393,7 @@ namespace Uno {
 								});
 							}
 						});
-					} else if(Manager.instance._currentPlayer._hand.Count == 0) {
+					} else if(Manager.instance._currentPlayer._hand.Count == 0) { Manager.instance._isRunning = false; Manager.instance.GameOver(Manager.instance._bottomPlayer.position == Manager.instance._turn);
 					} else {
 						// The same 0..3 wrap gives the seat that draws four when the player is not
 						// left with one card.

@@ -221,6 +221,8 @@ namespace GameServer
                 case "POST gifts":
                     JObject gift = Parse(text);
                     return Gift(me, (string)gift["iduser"], (string)gift["message"]);
+                case "POST saveScore":
+                    return SaveScore(me, Parse(text));
                 case "POST getGlobalRanking":
                     return Ranking(accounts, (string)Parse(text)["minigame"]);
                 case "POST getFriendsRanking":
@@ -398,6 +400,17 @@ namespace GameServer
 
             Send(other, 3, me, NameOf(me) + " te ha enviado @" + gift);
             return Ok("1");
+        }
+
+        /// <summary>
+        /// Keeps the player's best score of the minigame.
+        /// </summary>
+        (int, string) SaveScore(Account me, JObject request)
+        {
+            string minigame = (string)request["minigame"];
+            int score = (int)request["score"];
+            me.Scores[minigame] = me.Scores.TryGetValue(minigame, out int best) ? Math.Max(best, score) : score;
+            return Ok(me.Scores[minigame].ToString());
         }
 
         /// <summary>

@@ -20,6 +20,15 @@ namespace Program.Tests
         {
             Server.Start();
             LoginScene.Prepare(Server.BaseUrl);
+            // Each test is a new run of the game: statics outlive the engine's reset.
+            Money.minigameMoney = null;
+            Loading.isPlaying = false;
+            UnityEngine.Random.InitState(1);
+            SetStatic(typeof(Banner), "IsOpen", false);
+            SetStatic(typeof(YesNoPopUp), "IsOpen", false);
+            SetStatic(typeof(City.QuestionRewardPopup), "_IsOpen", false);
+            SetStatic(typeof(City.PauseUIModule), "IsOpen", false);
+            ((System.Collections.IList)typeof(City.ExitController).GetField("pauseActions", Flags).GetValue(null)).Clear();
             Application.StandInPersistentDataPath = Path.Combine(Path.GetTempPath(), "program-tests", Guid.NewGuid().ToString("N"));
         }
 
@@ -28,6 +37,10 @@ namespace Program.Tests
             StandIn.Reset();
             Server.Dispose();
         }
+
+        const System.Reflection.BindingFlags Flags = System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic;
+
+        static void SetStatic(Type type, string property, object value) => type.GetProperty(property, Flags).SetValue(null, value);
 
         protected static bool Until(Func<bool> condition, float seconds = 10f) => StandIn.RunUntil(condition, seconds);
 

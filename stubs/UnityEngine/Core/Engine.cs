@@ -695,7 +695,7 @@ namespace UnityEngine
                 {
                     invokes.Remove(call);
                 }
-                MethodInfo m = MessageMethod(call.owner.GetType(), call.method);
+                MethodInfo m = Find(call.owner.GetType(), call.method) ?? MessageMethod(call.owner.GetType(), call.method);
                 if (m == null || m.GetParameters().Length != 0)
                 {
                     Debug.LogError("Trying to Invoke method: " + call.owner.GetType().Name + "." + call.method + " couldn't be called.");

@@ -121,11 +121,6 @@ namespace UnityEngine.Networking
                 }
             }
             message.Dispose();
-            lock (Flight)
-            {
-                inFlight--;
-                Monitor.PulseAll(Flight);
-            }
             StandIn.Enqueue(() =>
             {
                 responseCode = code;
@@ -137,6 +132,12 @@ namespace UnityEngine.Networking
                 isDone = true;
                 operation.Finish();
             });
+            // Counted out only once the result is queued, so no frame runs unpaced before it is handed on.
+            lock (Flight)
+            {
+                inFlight--;
+                Monitor.PulseAll(Flight);
+            }
         }
     }
 }

@@ -1,0 +1,250 @@
+using System.IO;
+using System.Linq;
+using Example;
+using HideNSeek;
+using HideNSeek.Managers;
+using TMPro;
+using UnityEngine;
+using UnityEngine.AI;
+using UnityEngine.Rendering;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+using Xunit;
+
+namespace Program.Tests
+{
+    /// <summary>
+    /// Jobs M1–M4: the offline hide-and-seek round, the render overlay and the exit button.
+    /// </summary>
+    public class HideNSeekTests : GameTest
+    {
+        static RectTransform Ui(string name, Transform parent)
+        {
+            var rect = new GameObject(name, typeof(RectTransform)).GetComponent<RectTransform>();
+            rect.SetParent(parent);
+            return rect;
+        }
+
+        static T Ui<T>(string name, Transform parent) where T : Component => Ui(name, parent).gameObject.AddComponent<T>();
+
+        /// <summary>What the hide-and-seek scene holds.</summary>
+        class Scene
+        {
+            public HSGameData Data;
+            public HSUIManager UI;
+            public Button OfflineButton, ExitButton;
+            public GameObject EndPanel;
+            public TMP_Text Time, Title;
+            public Camera Camera;
+            public HideNSeekRenderPipeline Pipeline;
+        }
+
+        static GameObject Template(Transform holder, string name, string tag, bool hiding, params System.Type[] types)
+        {
+            var obj = new GameObject(name, types);
+            obj.transform.SetParent(holder);
+            obj.tag = tag;
+            if (hiding)
+            {
+                obj.layer = LayerMask.NameToLayer("Hiding");
+                obj.AddComponent<BoxCollider>();
+            }
+
+            return obj;
+        }
+
+        static Scene Build(Vector3 spot, int gameTime)
+        {
+            LayerMask.StandInNames["Hiding"] = 8;
+            var s = new Scene();
+            var root = new GameObject("Hide N Seek");
+            root.SetActive(false);
+            var camera = new GameObject("Main Camera", typeof(Camera));
+            camera.tag = "MainCamera";
+            camera.transform.SetParent(root.transform);
+            s.Camera = camera.GetComponent<Camera>();
+            s.Pipeline = camera.AddComponent<HideNSeekRenderPipeline>();
+            LoginScene.Set(s.Pipeline, "renderWindow", s.Camera);
+            new GameObject("Agents").tag = "AgentsContainer";
+            var wall = new GameObject("Wall", typeof(MeshRenderer), typeof(CommandBufferID));
+            wall.transform.SetParent(root.transform);
+
+            var prefabs = new GameObject("Prefabs");
+            prefabs.SetActive(false);
+            var hider = Template(prefabs.transform, "Hider", "Player", true, typeof(HSHider));
+            var seeker = Template(prefabs.transform, "Seeker", "Untagged", false, typeof(HSSeeker));
+            LoginScene.Set(seeker.GetComponent<HSSeeker>(), "detectionMask", (LayerMask)LayerMask.GetMask("Hiding"));
+            var hidingBot = Template(prefabs.transform, "Hiding Bot", "Player", true, typeof(NavMeshAgent), typeof(HidingBot));
+            var seekerBot = Template(prefabs.transform, "Seeker Bot", "Untagged", false, typeof(NavMeshAgent), typeof(SeekingBot));
+
+            var map = new GameObject("Map");
+            map.transform.SetParent(root.transform);
+            for (int i = 0; i < 2; i++)
+            {
+                var hidingSpot = new GameObject("Spot " + i);
+                hidingSpot.tag = "HidingSpot";
+                hidingSpot.transform.SetParent(map.transform);
+                hidingSpot.transform.position = spot;
+            }
+
+            s.Data = new HSGameData();
+            foreach (var (field, prefab) in new[] { ("seekerPlayerPrefab", seeker), ("hidingPlayerPrefab", hider), ("playerMockPrefab", hider) })
+            {
+                var selector = new PrefabSelector();
+                LoginScene.Set(selector, "offline", prefab);
+                LoginScene.Set(s.Data, field, selector);
+            }
+
+            s.Data.hidingbotPrefab = hidingBot;
+            s.Data.seekerBotPrefab = seekerBot;
+            s.Data.jail = new GameObject("Jail");
+            s.Data.jail.transform.position = new Vector3(500f, 0f, 0f);
+            s.Data.SeekerSpawnpoint = new GameObject("Seeker Spawn").transform;
+            s.Data.playerVCam = new GameObject("VCam").AddComponent<Cinemachine.CinemachineVirtualCamera>();
+            s.Data.maps = new[] { map };
+            s.Data.maxSeekerCountdown = 1;
+            s.Data.maxGameTime = gameTime;
+            s.Data.maxPlayers = 3;
+
+            var lobby = new GameObject("Lobby", typeof(RectTransform)).AddComponent<TalleRa.Net.UIManager>();
+            lobby.transform.SetParent(root.transform);
+            LoginScene.Set(lobby, "createBtn", Ui<Button>("Create", lobby.transform));
+            LoginScene.Set(lobby, "roomName", Ui<TMP_InputField>("Room", lobby.transform));
+
+            var canvas = Ui("Canvas", root.transform);
+            s.UI = canvas.gameObject.AddComponent<HSUIManager>();
+            foreach (var panel in new[] { "lobbyUI", "selectorPanel", "seekerCountdownPanel", "hidingCountdownPanel", "hudPanel", "notificationPanel", "endPanel", "focusPanel" })
+            {
+                LoginScene.Set(s.UI, panel, Ui(panel, canvas).gameObject);
+            }
+
+            s.EndPanel = Ui("endPanel", canvas).gameObject;
+            LoginScene.Set(s.UI, "endPanel", s.EndPanel);
+            s.OfflineButton = Ui<Button>("Offline", canvas);
+            s.ExitButton = Ui<Button>("Exit", canvas);
+            LoginScene.Set(s.UI, "offlineBtn", s.OfflineButton);
+            LoginScene.Set(s.UI, "onlineBtn", Ui<Button>("Online", canvas));
+            LoginScene.Set(s.UI, "exitBtn", s.ExitButton);
+            s.Time = Ui<TextMeshProUGUI>("Time", canvas);
+            s.Title = Ui<TextMeshProUGUI>("Title", canvas);
+            LoginScene.Set(s.UI, "timeText", s.Time);
+            LoginScene.Set(s.UI, "notificationTitle", s.Title);
+            foreach (var text in new[] { "seekerCountDownText", "hidingCountDownText", "notificationSubTitle" })
+            {
+                LoginScene.Set(s.UI, text, Ui<TextMeshProUGUI>(text, canvas));
+            }
+
+            var observer = root.AddComponent<HSGameStateObserver>();
+            LoginScene.Set(observer, "gameData", s.Data);
+            var mode = typeof(HSGameStateObserver).GetField("overrideMode", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic);
+            mode.SetValue(observer, System.Enum.ToObject(mode.FieldType, 2));
+            root.SetActive(true);
+            return s;
+        }
+
+        /// <summary>Clicks a button during a frame's Update, as the event system does with a tap.</summary>
+        class Tap : MonoBehaviour
+        {
+            public Button Target;
+
+            void Update()
+            {
+                var button = Target;
+                Target = null;
+                button?.StandInClick();
+            }
+        }
+
+        static void Click(Button button)
+        {
+            new GameObject("Tap").AddComponent<Tap>().Target = button;
+            StandIn.Frame();
+        }
+
+        static GameObject[] Hiders(HSGameData data) =>
+            data._Bots.OfType<HidingBot>().Select(b => b.gameObject).Concat(data._Player.GetComponent<HSHider>() ? new[] { data._Player } : new GameObject[0]).ToArray();
+
+        [Fact]
+        public void OfflineRoundDealsRolesJailsAndRescuesUntilTheSeekerWins()
+        {
+            var s = Build(new Vector3(0.3f, 0f, 0.3f), 120);
+            Click(s.OfflineButton);
+            var data = s.Data;
+            Assert.False(HSGameStateObserver._IsOnline);
+            Assert.False(data._Online);
+            Assert.NotNull(data._Player);
+            Assert.NotNull(data._SeekerObj);
+            Assert.Equal(3, data._PlayerCount);
+            bool playerSeeks = data._Player == data._SeekerObj;
+            Assert.Equal(playerSeeks ? 2 : 1, data._Bots.OfType<HidingBot>().Count());
+            Assert.All(data._Bots.OfType<HidingBot>(), b => Assert.Equal(new Vector3(0.3f, 0f, 0.3f), b.transform.position));
+            Assert.Same(data._Player.transform, data.playerVCam.Follow);
+
+            var seekerStart = data._SeekerObj.transform.position;
+            HSRespawnPointOffline respawn = null;
+            Assert.True(Until(() => (respawn = Object.FindObjectOfType<HSRespawnPointOffline>()) != null, 20f), "nobody was caught");
+            if (!playerSeeks)
+            {
+                Assert.NotEqual(seekerStart, data._SeekerObj.transform.position);
+            }
+
+            var jailed = Hiders(data).Single(h => (h.transform.position - data.jail.transform.position).magnitude < 6f);
+            var free = Hiders(data).First(h => h != jailed);
+            Assert.Equal(2, data._PlayerCount);
+            StandIn.Send(respawn.gameObject, "OnTriggerEnter", free.GetComponent<Collider>());
+            Assert.Equal(3, data._PlayerCount);
+            Assert.True((jailed.transform.position - data.jail.transform.position).magnitude > 100f);
+
+            Assert.True(Until(() => s.EndPanel.activeSelf, 30f), "the seeker did not win");
+            Assert.Equal(1, data._PlayerCount);
+            Assert.Equal(playerSeeks ? "Ganaste" : "Perdiste", s.Title.text);
+            Assert.StartsWith("01 : ", s.Time.text);
+        }
+
+        [Fact]
+        public void OfflineRoundTimeOutIsTheHidersWin()
+        {
+            var s = Build(new Vector3(300f, 0f, 0f), 3);
+            Click(s.OfflineButton);
+            Assert.True(Until(() => s.Time.text == "00 : 01", 5f));
+            Assert.True(Until(() => s.EndPanel.activeSelf, 10f));
+            Assert.Equal(s.Data._Player == s.Data._SeekerObj ? "Perdiste" : "Ganaste", s.Title.text);
+            Assert.All(s.Data._Bots, b => Assert.False(b.enabled));
+        }
+
+        [Fact]
+        public void RenderOverlayInitialisesTakesLaterRenderersAndRemovesItselfWithoutShader()
+        {
+            var s = Build(new Vector3(300f, 0f, 0f), 60);
+            Click(s.OfflineButton);
+            Assert.True(Until(() => s.Pipeline.Initialized, 2f));
+            Assert.Single(s.Camera.GetCommandBuffers(CameraEvent.AfterReflections));
+            Assert.NotNull(GameObject.Find("renderCamera").GetComponent<Camera>());
+            Assert.NotNull(GameObject.Find("renderUI").GetComponent<Canvas>());
+            var later = new GameObject("Later", typeof(MeshRenderer)).GetComponent<MeshRenderer>();
+            later.sharedMaterial = new Material(Resources.Load<Shader>("Shaders/HideNSeekRender"));
+            Assert.True(s.Pipeline.EnqueueRenderer(RenderingCategory.Lit, later));
+            Assert.False(s.Pipeline.EnqueueRenderer(RenderingCategory.Lit, later));
+            Assert.Single(s.Camera.GetCommandBuffers(CameraEvent.AfterReflections));
+
+            var empty = Path.Combine(Path.GetTempPath(), "program-tests", "empty-resources");
+            Directory.CreateDirectory(empty);
+            StandIn.ResourcesRoot = empty;
+            var bare = new GameObject("Bare", typeof(Camera)).AddComponent<HideNSeekRenderPipeline>();
+            bare.Initialize();
+            StandIn.Frame();
+            Assert.False(bare.Initialized);
+            Assert.Null(bare.GetComponent<HideNSeekRenderPipeline>());
+        }
+
+        [Fact]
+        public void ExitButtonReloadsTheHideNSeekScene()
+        {
+            var s = Build(new Vector3(300f, 0f, 0f), 60);
+            Click(s.OfflineButton);
+            Click(s.ExitButton);
+            Assert.True(Until(() => SceneManager.GetActiveScene().name == "Hide N Seek" && !Loading.isPlaying, 15f));
+            Assert.Null(Object.FindObjectOfType<HSGameStateObserver>());
+        }
+    }
+}
