@@ -125,7 +125,7 @@ namespace TalleRa
 
         public RectTransform _Field
         {
-            get { return this.field; }
+            get { return field; }
         }
         #endregion
 

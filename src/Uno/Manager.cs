@@ -38,7 +38,7 @@ namespace Uno
         [Foldout("Information/Players")][SerializeField] Player topPlayer; public Player _topPlayer { get => topPlayer; }
         [Foldout("Information/Players")][SerializeField] Player leftPlayer; public Player _leftPlayer { get => leftPlayer; }
 
-        [Foldout("Information")][SerializeField] RectTransform field; public RectTransform _field { get => this.field; }
+        [Foldout("Information")][SerializeField] RectTransform field; public RectTransform _field { get => field; }
 
         [Foldout("Information/Uno")][SerializeField] RectTransform unoImg = null; public RectTransform _unoImg { get => unoImg; }
         [Foldout("Information/Uno")][SerializeField] AnimationCurve unoCurve; public AnimationCurve _unoCurve { get => unoCurve; }
