@@ -578,7 +578,7 @@ public class GameData
     }
 
     /// <summary>
-    /// Only the web save mode talks to the backend; any other mode leaves current as it is and
+    /// Only the web save mode talks to the backend; any other mode starts from fresh defaults and
     /// reports success at once.
     /// </summary>
     public static void Load(System.Action onSuccess = null)
@@ -618,7 +618,7 @@ public class GameData
             }, webHeaderCollection);
         }
         else
-        { onSuccess?.Invoke(); }
+        { current = new GameData(); onSuccess?.Invoke(); }
     }
 
     /// <summary>

@@ -17,7 +17,7 @@ public class PostEffectCanvas : MonoBehaviour
     private void Awake()
     {
         Canvas canvasParent = canvas = null;
-        if (canvasParent)
+        if (!canvasParent)
         {
             GenerateCanvas();
         }

@@ -30,10 +30,8 @@ public class SafeArea : MonoBehaviour
         var left = safeArea.xMin * ratio;
         // offsetMax is measured from the top-right corner, so the right inset is made negative.
         var right = -(Screen.width - safeArea.xMax) * ratio;
-        // yMin is the bottom inset in screen space, yet it is written into offsetMax.y. Likewise
-        // the top inset from yMax goes into offsetMin.y.
-        var top = -safeArea.yMin * ratio;
-        var bot = (Screen.height - safeArea.yMax) * ratio;
+        var top = -(Screen.height - safeArea.yMax) * ratio;
+        var bot = safeArea.yMin * ratio;
 
         RectTransform panelSafeArea = GetComponent<RectTransform>();
         panelSafeArea.offsetMin = new Vector2(left, bot);

@@ -430,7 +430,7 @@ namespace DevourerFight
 				sendButton.SetActive(true);
 			}
 
-			sendButton.GetComponentInChildren<TextMeshProUGUI>().text = hasQuestion ? "Enviar respuesta" : "Aceptar";
+			sendButton.GetComponentInChildren<TextMeshProUGUI>(true).text = hasQuestion ? "Enviar respuesta" : "Aceptar";
 
 			yield return null;
 
@@ -626,7 +626,7 @@ namespace DevourerFight
 
 			won = false;
 			MonoBehaviourSingleton<PauseGameManager>.Instance.Resume(PauseReason.PausedByApplication);
-			minigameUI.GetComponentInChildren<DevourerUIManager>().Clean();
+			minigameUI.GetComponentInChildren<DevourerUIManager>(true).Clean();
 
 			if (onGameFinished != null)
 			{

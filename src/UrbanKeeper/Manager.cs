@@ -216,7 +216,7 @@ namespace UrbanKeeper
             {
                 for (int i = 0; i < builds.childCount; i++)
                 {
-                    builds.GetChild(i).gameObject.GetComponent<Build>().MoveHorizontalBuild(stage, distanceBetweenBuilds, -distanceBetweenBuilds * (builds.childCount - 2));
+                    builds.GetChild(i).gameObject.GetComponent<Build>().MoveHorizontalBuild(stage, distanceBetweenBuilds, -distanceBetweenBuilds * (builds.childCount - 1) / 2);
                 }
 
                 Move move = null;

@@ -215,6 +215,7 @@ namespace Program.Tests
             LogConfiguration.instance.Ppersonalization = new Personalization.Personalization();
             string file = Application.persistentDataPath + "/Ulumina Personalization.json";
             File.WriteAllText(file, "{}");
+            GameData.Load();
             var s = BuildScreen();
             StandIn.Frame();
             s.Manager.Pcharacter = Character.Type.girl;
@@ -228,6 +229,7 @@ namespace Program.Tests
             Assert.True(Until(() => UnityEngine.SceneManagement.SceneManager.GetActiveScene().name == "Tutorial", 15f));
             Assert.Contains("\"name\":\"Ana\",\"sex\":1", File.ReadAllText(file));
             Assert.Equal(2, LogConfiguration.instance.Ppersonalization.shirt);
+            Assert.DoesNotContain(Debug.StandInLog, l => l.StartsWith("[error]"));
         }
 
         [Fact]
@@ -320,6 +322,30 @@ namespace Program.Tests
             eyes.GetComponent<MeshRenderer>().GetPropertyBlock(block, 0);
             Assert.Equal(1f, block.GetFloat("_OffX"));
             Assert.Equal(2f, block.GetFloat("_OffY"));
+
+            var head = new GameObject("Head");
+            var effector = new GameObject("Eye Effector").transform;
+            effector.SetParent(head.transform);
+            effector.localPosition = new Vector3(0.5f, 1.5f, 0f);
+            var animated = new GameObject("Animated Eyes");
+            animated.SetActive(false);
+            animated.transform.SetParent(head.transform);
+            animated.AddComponent<MeshRenderer>();
+            var animatedSetter = animated.AddComponent<EyeSetter>();
+            animatedSetter.width = 4;
+            animatedSetter.height = 4;
+            var animation = ScriptableObject.CreateInstance<EyeAnimationSolverConfiguration>();
+            animation.effector = "Eye Effector";
+            animation.motionRange = 2f;
+            animation.effectorAxisX = UnityEngine.Animations.Axis.X;
+            animation.effectorAxisY = UnityEngine.Animations.Axis.Y;
+            LoginScene.Set(animated.AddComponent<EyeAnimationSolver>(), "config", animation);
+            animated.SetActive(true);
+            StandIn.Frame();
+            Assert.Equal((1, 3), animatedSetter._CurrentIndex);
+            effector.localPosition = new Vector3(-1f, -1f, 0f);
+            StandIn.Frame();
+            Assert.Equal((2, 0), animatedSetter._CurrentIndex);
         }
 
         [Fact]

@@ -79,6 +79,11 @@ namespace Program.Tests
                 }
             }
 
+            foreach (var card in t.Deck.GetComponentsInChildren<TalleRa.Card>(true))
+            {
+                card.gameObject.name = card.id;
+            }
+
             var seats = new[] { "main", "right", "top", "left" };
             for (int i = 0; i < 4; i++)
             {
@@ -235,6 +240,59 @@ namespace Program.Tests
             Assert.Equal(winner == t.Hands[0] ? TalleRa.Manager.GameState.won : TalleRa.Manager.GameState.losed, t.Manager._GameState);
             Assert.True(plays > 4);
             Assert.True(rejectionSeen || passSeen);
+        }
+
+        [Fact]
+        public void TalleRaOnlineRoomOfFourHandsOutNicknamesDealsInStepAndAppliesRemoteMoves()
+        {
+            var lobbyCanvas = new GameObject("Lobby", typeof(RectTransform), typeof(Canvas));
+            lobbyCanvas.SetActive(false);
+            var lobby = lobbyCanvas.AddComponent<TalleRa.Net.UIManager>();
+            LoginScene.Set(lobby, "canvas", lobbyCanvas.GetComponent<Canvas>());
+            LoginScene.Set(lobby, "roomsDd", Ui<TMP_Dropdown>("Rooms", lobbyCanvas.transform));
+            LoginScene.Set(lobby, "joinBtn", Ui<Button>("Join", lobbyCanvas.transform));
+            var create = Ui<Button>("Create", lobbyCanvas.transform);
+            create.onClick.AddListener(lobby.CreateRoom);
+            LoginScene.Set(lobby, "createBtn", create);
+            var roomName = Ui<TMP_InputField>("Room Name", lobbyCanvas.transform);
+            LoginScene.Set(lobby, "roomName", roomName);
+            LoginScene.Set(lobby, "backBtn", Ui<Button>("Back", lobbyCanvas.transform));
+            var connected = Ui<Image>("Connected", lobbyCanvas.transform);
+            lobbyCanvas.AddComponent<TalleRa.Net.Connector>().isConnected = connected;
+            lobbyCanvas.SetActive(true);
+            new GameObject("View", typeof(Photon.Pun.PhotonView), typeof(TalleRa.Net.View));
+            var t = BuildTalleRa<TalleRa.OnlineManager>();
+
+            Assert.True(Until(() => connected.color == Color.green && create.interactable, 5f), "the lobby was not reached");
+            roomName.text = "Mesa";
+            create.StandInClick();
+            Assert.True(Until(() => Photon.Pun.PhotonNetwork.CurrentRoom != null, 5f), "no room was created");
+            var remote = new[] { "Beto", "Caro", "Dani" }.Select(n => Photon.Pun.StandInCloud.AddRemotePlayer(n)).ToArray();
+            Assert.True(Until(() => t.UI._RightPlayerNickname.text == "Beto", 5f), "the nicknames were not handed out");
+            Assert.False(lobbyCanvas.activeSelf);
+            Assert.Equal(TalleRa.Net.Connector.nickname, t.UI._MainPlayerNickName.text);
+            Assert.Equal("Caro", t.UI._TopPlayerNickname.text);
+            Assert.Equal("Dani", t.UI._LeftPlayerNickname.text);
+            Assert.Contains(Photon.Pun.StandInCloud.SentEvents, e => e.Code == 1 && ((object[])e.Content).Distinct().Count() == 112);
+
+            void AllSend(byte code) { foreach (var p in remote) Photon.Pun.StandInCloud.SendEventFrom(p, code, new object[0]); }
+            AllSend(2);
+            Assert.True(Until(() => t.Hands.All(h => h.Count == 7), 20f), "the cards were not dealt");
+            Assert.Equal(0, t.Field.childCount);
+            AllSend(4);
+            Assert.True(Until(() => t.Field.childCount == 1, 5f), "no first card");
+            Assert.IsType<TalleRa.NumericCard>(Top(t.Field));
+            Assert.Contains(Photon.Pun.StandInCloud.SentEvents, e => e.Code == 7);
+            AllSend(8);
+            Assert.True(Until(() => t.Manager._GameState == TalleRa.Manager.GameState.unfinished, 5f));
+            Assert.Contains(Photon.Pun.StandInCloud.SentEvents, e => e.Code == 9);
+
+            var played = t.Hands[1].GetCardAt(0);
+            Photon.Pun.StandInCloud.SendEventFrom(remote[0], 10, new object[] { "Beto", "0", played.id });
+            Assert.True(Until(() => Top(t.Field) == played, 5f), "the remote play was not applied");
+            Assert.Equal(6, t.Hands[1].Count);
+            Photon.Pun.StandInCloud.SendEventFrom(remote[1], 11, new object[] { "Caro" });
+            Assert.True(Until(() => t.Hands[2].Count == 8, 5f), "the remote pass was not applied");
         }
     }
 }

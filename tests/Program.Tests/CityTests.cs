@@ -44,7 +44,7 @@ namespace Program.Tests
         }
 
 
-        static GameObject Go(string name, Transform parent = null, string tag = null)
+        internal static GameObject Go(string name, Transform parent = null, string tag = null)
         {
             var go = new GameObject(name, typeof(RectTransform));
             if (parent != null)
@@ -61,7 +61,7 @@ namespace Program.Tests
         }
 
         /// <summary>A serialized module as the scene holds it (no constructor run), with its fields set.</summary>
-        static T Module<T>(params (string, object)[] fields)
+        internal static T Module<T>(params (string, object)[] fields)
         {
             var module = (T)System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(typeof(T));
             foreach (var (field, value) in fields)
@@ -76,7 +76,7 @@ namespace Program.Tests
         /// The city canvas (UIManager, FocusObjectUI, PopUpUI on one object tagged "Canvas City"), the player with its
         /// Character, the cinematics player and the GameController object.
         /// </summary>
-        City.UIManager City(Action<GameObject> more = null)
+        internal static City.UIManager City(Action<GameObject> more = null)
         {
             new GameObject("Game Controller").tag = "GameController";
             var player = Go("Player", null, "Player");

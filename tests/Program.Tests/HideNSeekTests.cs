@@ -65,6 +65,7 @@ namespace Program.Tests
             s.Camera = camera.GetComponent<Camera>();
             s.Pipeline = camera.AddComponent<HideNSeekRenderPipeline>();
             LoginScene.Set(s.Pipeline, "renderWindow", s.Camera);
+            LoginScene.Set(s.Pipeline, "trackingPosition", new GameObject("Tracking", typeof(UnityEngine.Animations.ParentConstraint)).GetComponent<UnityEngine.Animations.ParentConstraint>());
             new GameObject("Agents").tag = "AgentsContainer";
             var wall = new GameObject("Wall", typeof(MeshRenderer), typeof(CommandBufferID));
             wall.transform.SetParent(root.transform);
@@ -161,6 +162,21 @@ namespace Program.Tests
             StandIn.Frame();
         }
 
+        /// <summary>A seeking player walks at the nearest free hider with the movement axes, as a player would.</summary>
+        class Chase : MonoBehaviour
+        {
+            public HSGameData Data;
+
+            void Update()
+            {
+                var me = Data._Player.transform.position;
+                var prey = Hiders(Data).Where(h => h.GetComponent<Collider>().enabled).OrderBy(h => (h.transform.position - me).magnitude).FirstOrDefault();
+                var way = prey == null ? Vector3.zero : (prey.transform.position - me).normalized;
+                StandIn.SetAxis("Horizontal", way.x);
+                StandIn.SetAxis("Vertical", way.z);
+            }
+        }
+
         static GameObject[] Hiders(HSGameData data) =>
             data._Bots.OfType<HidingBot>().Select(b => b.gameObject).Concat(data._Player.GetComponent<HSHider>() ? new[] { data._Player } : new GameObject[0]).ToArray();
 
@@ -181,6 +197,13 @@ namespace Program.Tests
             Assert.Same(data._Player.transform, data.playerVCam.Follow);
 
             var seekerStart = data._SeekerObj.transform.position;
+            if (playerSeeks)
+            {
+                s.Camera.transform.rotation = Quaternion.Euler(90f, 0f, 0f);
+                LoginScene.Set(data._Player.GetComponent<HSSeeker>(), "motionSpeed", 12f);
+                new GameObject("Player Input").AddComponent<Chase>().Data = data;
+            }
+
             HSRespawnPointOffline respawn = null;
             Assert.True(Until(() => (respawn = Object.FindObjectOfType<HSRespawnPointOffline>()) != null, 20f), "nobody was caught");
             if (!playerSeeks)

@@ -319,6 +319,15 @@ namespace Program.Tests
 
             var chat = ChatPanel();
             var (friends, _) = FriendsPanel(chat);
+            CityTests.City();
+            var chestPopup = Ui("Chest Popup", Ui("Prefabs", null));
+            chestPopup.parent.gameObject.SetActive(false);
+            var chestUi = Ui("Chest", chestPopup);
+            chestUi.gameObject.SetActive(false);
+            var menu = chestUi.gameObject.AddComponent<City.ChestMenu>();
+            LoginScene.Set(menu, "anim", chestUi.gameObject.AddComponent<Animator>());
+            LoginScene.Set(menu, "clickableArea", chestUi);
+            chestUi.gameObject.SetActive(true);
             var root = Ui("Notifications", null);
             root.gameObject.SetActive(false);
             var badge = Ui("Badge", root);
@@ -331,6 +340,7 @@ namespace Program.Tests
             LoginScene.Set(inbox, "friendInvitation", Row<FriendInvitation>("Invitation"));
             LoginScene.Set(inbox, "friendResolution", Row<FriendResolution>("Resolution"));
             LoginScene.Set(inbox, "gift", Row<GiftInvitation>("Gift"));
+            LoginScene.Set(Field<GameObject>(inbox, "gift").GetComponent<GiftInvitation>(), "popupPrefab", chestPopup.gameObject);
             LoginScene.Set(inbox, "how", badge);
             LoginScene.Set(inbox, "how2", badge);
             LoginScene.Set(inbox, "scrollRect", scroll);
@@ -358,6 +368,8 @@ namespace Program.Tests
             EventSystem.current.SetSelectedGameObject(gift.transform.Find("Accept").gameObject);
             gift.Open();
             Assert.True(Until(() => Me.Messages.Count == 0));
+            Assert.True(Until(() => Object.FindObjectOfType<City.PopUpUI>().PPopUpContainer.GetComponentInChildren<City.ChestMenu>() != null));
+            Assert.Equal("scissors", Object.FindObjectOfType<City.PopUpUI>().PPopUpContainer.GetComponentInChildren<City.ChestMenu>().gift);
         }
 
         [Fact]

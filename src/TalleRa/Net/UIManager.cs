@@ -162,7 +162,6 @@ namespace TalleRa.Net {
 
       if (PhotonNetwork.CurrentRoom.PlayerCount == PhotonNetwork.CurrentRoom.MaxPlayers) {
         canvas.gameObject.SetActive(false);
-        if (nicknames != null && View.instance != null) View.instance.SendNicknames(nicknames);
         OnRoomFilled?.Invoke();
       } else if (PhotonNetwork.CurrentRoom != null) {
         for (int i = 0; i < roomsDd.options.Count; i++) {

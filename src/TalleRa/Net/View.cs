@@ -22,6 +22,7 @@ namespace TalleRa.Net
         private void Awake()
         {
             instance = this;
+            FindObjectOfType<UIManager>().OnRoomFilled += () => { if (UIManager.nicknames != null) SendNicknames(UIManager.nicknames); };
             // The table maps each event code to its handler. A code with no entry is ignored on
             // receipt, so a new event needs both an entry here and a sender below.
             events = new Dictionary<byte, Action<object[]>>
@@ -322,7 +323,7 @@ namespace TalleRa.Net
             object[] content = new object[] { nicknames[0], nicknames[1], nicknames[2], nicknames[3] }; // Array con información del evento
             RaiseEventOptions raiseEventOptions = new RaiseEventOptions { Receivers = ReceiverGroup.All }; // A quiénes les llega
             SendOptions sendOptions = new SendOptions { Reliability = false }; // Protocólo que se usará
-            HSEventManager.RaiseEvent(sendNicknames, content, raiseEventOptions, sendOptions); // Activamos el Evento
+            PhotonNetwork.RaiseEvent(sendNicknames, content, raiseEventOptions, sendOptions); // Activamos el Evento
         }
         public void SendDeck(RectTransform deck) // Método de los Eventos por Código que permite la comunicación
         {
@@ -333,14 +334,14 @@ namespace TalleRa.Net
                 content.Add(card.gameObject.name);
             RaiseEventOptions raiseEventOptions = new RaiseEventOptions { Receivers = ReceiverGroup.All }; // A quiénes les llega
             SendOptions sendOptions = new SendOptions { Reliability = false }; // Protocólo que se usará
-            HSEventManager.RaiseEvent(sendDeck, content.ToArray(), raiseEventOptions, sendOptions); // Activamos el Evento
+            PhotonNetwork.RaiseEvent(sendDeck, content.ToArray(), raiseEventOptions, sendOptions); // Activamos el Evento
         }
         public void SendDeckReady()
         {
             object[] content = new object[] { }; // Array con información del evento
             RaiseEventOptions raiseEventOptions = new RaiseEventOptions { Receivers = ReceiverGroup.All }; // A quiénes les llega
             SendOptions sendOptions = new SendOptions { Reliability = false }; // Protocólo que se usará
-            HSEventManager.RaiseEvent(sendDeckReady, content, raiseEventOptions, sendOptions); // Activamos el Evento
+            PhotonNetwork.RaiseEvent(sendDeckReady, content, raiseEventOptions, sendOptions); // Activamos el Evento
         }
         private void Deal()
         {
@@ -360,14 +361,14 @@ namespace TalleRa.Net
             object[] content = new object[] { }; // Array con información del evento
             RaiseEventOptions raiseEventOptions = new RaiseEventOptions { Receivers = ReceiverGroup.All }; // A quiénes les llega
             SendOptions sendOptions = new SendOptions { Reliability = false }; // Protocólo que se usará
-            HSEventManager.RaiseEvent(deal, content, raiseEventOptions, sendOptions); // Activamos el Evento
+            PhotonNetwork.RaiseEvent(deal, content, raiseEventOptions, sendOptions); // Activamos el Evento
         }
         public void SendHandReady()
         {
             object[] content = new object[] { }; // Array con información del evento
             RaiseEventOptions raiseEventOptions = new RaiseEventOptions { Receivers = ReceiverGroup.All }; // A quiénes les llega
             SendOptions sendOptions = new SendOptions { Reliability = false }; // Protocólo que se usará
-            HSEventManager.RaiseEvent(sendHandReady, content, raiseEventOptions, sendOptions); // Activamos el Evento
+            PhotonNetwork.RaiseEvent(sendHandReady, content, raiseEventOptions, sendOptions); // Activamos el Evento
         }
         public void SendReorderedDeck(RectTransform deck)
         {
@@ -377,14 +378,14 @@ namespace TalleRa.Net
             // The reordered deck goes to Others only, because the sender already holds this order.
             RaiseEventOptions raiseEventOptions = new RaiseEventOptions { Receivers = ReceiverGroup.Others }; // A quiénes les llega
             SendOptions sendOptions = new SendOptions { Reliability = false }; // Protocólo que se usará
-            HSEventManager.RaiseEvent(sendReorderedDeck, content.ToArray(), raiseEventOptions, sendOptions); // Activamos el Evento
+            PhotonNetwork.RaiseEvent(sendReorderedDeck, content.ToArray(), raiseEventOptions, sendOptions); // Activamos el Evento
         }
         public void SendReorderedDeckReady()
         {
             object[] content = new object[] { }; // Array con información del evento
             RaiseEventOptions raiseEventOptions = new RaiseEventOptions { Receivers = ReceiverGroup.All }; // A quiénes les llega
             SendOptions sendOptions = new SendOptions { Reliability = false }; // Protocólo que se usará
-            HSEventManager.RaiseEvent(sendReorderedDeckReady, content, raiseEventOptions, sendOptions); // Activamos el Evento
+            PhotonNetwork.RaiseEvent(sendReorderedDeckReady, content, raiseEventOptions, sendOptions); // Activamos el Evento
         }
         public void SendFirstNumericCard(int siblingIndex)
         {
@@ -393,7 +394,7 @@ namespace TalleRa.Net
             object[] content = new object[] { "" + siblingIndex }; // Array con información del evento
             RaiseEventOptions raiseEventOptions = new RaiseEventOptions { Receivers = ReceiverGroup.Others }; // A quiénes les llega
             SendOptions sendOptions = new SendOptions { Reliability = false }; // Protocólo que se usará
-            HSEventManager.RaiseEvent(sendFirstNumericCard, content, raiseEventOptions, sendOptions); // Activamos el Evento
+            PhotonNetwork.RaiseEvent(sendFirstNumericCard, content, raiseEventOptions, sendOptions); // Activamos el Evento
         }
         public void SendFirstNumericCardReady() // Se envia la orden de actualizar la cantidad de jugadores confirmados
         {
@@ -401,14 +402,14 @@ namespace TalleRa.Net
             object[] content = new object[] { }; // Array con información del evento
             RaiseEventOptions raiseEventOptions = new RaiseEventOptions { Receivers = ReceiverGroup.Others }; // A quiénes les llega
             SendOptions sendOptions = new SendOptions { Reliability = false }; // Protocólo que se usará
-            HSEventManager.RaiseEvent(sendFirstNumericCardReady, content, raiseEventOptions, sendOptions); // Activamos el Evento
+            PhotonNetwork.RaiseEvent(sendFirstNumericCardReady, content, raiseEventOptions, sendOptions); // Activamos el Evento
         }
         public void SendInitialTurn(int turn)
         {
             object[] content = new object[] { "" + turn }; // Array con información del evento
             RaiseEventOptions raiseEventOptions = new RaiseEventOptions { Receivers = ReceiverGroup.Others }; // A quiénes les llega
             SendOptions sendOptions = new SendOptions { Reliability = false }; // Protocólo que se usará
-            HSEventManager.RaiseEvent(sendInitialTurn, content, raiseEventOptions, sendOptions); // Activamos el Evento
+            PhotonNetwork.RaiseEvent(sendInitialTurn, content, raiseEventOptions, sendOptions); // Activamos el Evento
         }
         public void PlayCard(string player, int siblingIndex, string id)
         {
@@ -417,21 +418,21 @@ namespace TalleRa.Net
             object[] content = new object[] { player, "" + siblingIndex, id }; // Array con información del evento
             RaiseEventOptions raiseEventOptions = new RaiseEventOptions { Receivers = ReceiverGroup.Others }; // A quiénes les llega
             SendOptions sendOptions = new SendOptions { Reliability = false }; // Protocólo que se usará
-            HSEventManager.RaiseEvent(playCard, content, raiseEventOptions, sendOptions); // Activamos el Evento
+            PhotonNetwork.RaiseEvent(playCard, content, raiseEventOptions, sendOptions); // Activamos el Evento
         }
         public void Pass(string player)
         {
             object[] content = new object[] { player }; // Array con información del evento
             RaiseEventOptions raiseEventOptions = new RaiseEventOptions { Receivers = ReceiverGroup.Others }; // A quiénes les llega
             SendOptions sendOptions = new SendOptions { Reliability = false }; // Protocólo que se usará
-            HSEventManager.RaiseEvent(pass, content, raiseEventOptions, sendOptions); // Activamos el Evento
+            PhotonNetwork.RaiseEvent(pass, content, raiseEventOptions, sendOptions); // Activamos el Evento
         }
         public void ChangeColor(string color)
         {
             object[] content = new object[] { color }; // Array con información del evento
             RaiseEventOptions raiseEventOptions = new RaiseEventOptions { Receivers = ReceiverGroup.Others }; // A quiénes les llega
             SendOptions sendOptions = new SendOptions { Reliability = false }; // Protocólo que se usará
-            HSEventManager.RaiseEvent(changeColor, content, raiseEventOptions, sendOptions); // Activamos el Evento
+            PhotonNetwork.RaiseEvent(changeColor, content, raiseEventOptions, sendOptions); // Activamos el Evento
         }
         public void PlussTwo(string player)
         {
@@ -440,7 +441,7 @@ namespace TalleRa.Net
             // handler.
             RaiseEventOptions raiseEventOptions = new RaiseEventOptions { Receivers = ReceiverGroup.All }; // A quiénes les llega
             SendOptions sendOptions = new SendOptions { Reliability = false }; // Protocólo que se usará
-            HSEventManager.RaiseEvent(plussTwo, content, raiseEventOptions, sendOptions); // Activamos el Evento
+            PhotonNetwork.RaiseEvent(plussTwo, content, raiseEventOptions, sendOptions); // Activamos el Evento
         }
         public void PlussFour(string player)
         {
@@ -453,14 +454,14 @@ namespace TalleRa.Net
             object[] content = new object[] { player }; // Array con información del evento
             RaiseEventOptions raiseEventOptions = new RaiseEventOptions { Receivers = ReceiverGroup.All }; // A quiénes les llega
             SendOptions sendOptions = new SendOptions { Reliability = false }; // Protocólo que se usará
-            HSEventManager.RaiseEvent(plussFour, content, raiseEventOptions, sendOptions); // Activamos el Evento
+            PhotonNetwork.RaiseEvent(plussFour, content, raiseEventOptions, sendOptions); // Activamos el Evento
         }
         public void PlussFourReady()
         {
             object[] content = new object[] { }; // Array con información del evento
             RaiseEventOptions raiseEventOptions = new RaiseEventOptions { Receivers = ReceiverGroup.All }; // A quiénes les llega
             SendOptions sendOptions = new SendOptions { Reliability = false }; // Protocólo que se usará
-            HSEventManager.RaiseEvent(plussFourReady, content, raiseEventOptions, sendOptions); // Activamos el Evento
+            PhotonNetwork.RaiseEvent(plussFourReady, content, raiseEventOptions, sendOptions); // Activamos el Evento
         }
     }
 }

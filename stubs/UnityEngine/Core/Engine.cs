@@ -192,18 +192,23 @@ namespace UnityEngine
             return c;
         }
 
+        // Types whose requirements are being added, so two types that require each other are added once each.
+        private static readonly HashSet<(GameObject, Type)> requiring = new HashSet<(GameObject, Type)>();
+
         internal static void AddRequired(GameObject go, Type type)
         {
+            requiring.Add((go, type));
             foreach (RequireComponent rc in type.GetCustomAttributes(typeof(RequireComponent), true))
             {
                 foreach (Type t in new[] { rc.m_Type0, rc.m_Type1, rc.m_Type2 })
                 {
-                    if (t != null && go.GetComponent(t) == null)
+                    if (t != null && go.GetComponent(t) == null && !requiring.Contains((go, t)))
                     {
                         AddComponent(go, t, true);
                     }
                 }
             }
+            requiring.Remove((go, type));
         }
 
         /// <summary>Swaps a plain Transform for a RectTransform, keeping hierarchy and placement.</summary>
