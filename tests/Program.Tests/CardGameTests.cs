@@ -294,5 +294,320 @@ namespace Program.Tests
             Photon.Pun.StandInCloud.SendEventFrom(remote[1], 11, new object[] { "Caro" });
             Assert.True(Until(() => t.Hands[2].Count == 8, 5f), "the remote pass was not applied");
         }
+        /// <summary>One Uno card, inactive in the deck: colour overlays (wilds) and the mask image as last child.</summary>
+        static T UnoCard<T>(RectTransform deck, string id, Uno.Card.Color color, int overlays) where T : Uno.Card
+        {
+            var go = new GameObject(id, typeof(RectTransform));
+            go.SetActive(false);
+            go.transform.SetParent(deck);
+            for (int c = 0; c < overlays; c++)
+            {
+                Ui("Colour " + c, go.transform).gameObject.SetActive(false);
+            }
+
+            Ui<Image>("Mask", go.transform).gameObject.SetActive(false);
+            var card = go.AddComponent<T>();
+            typeof(T).GetMethod("SetRect").Invoke(card, null);
+            card.id = id;
+            card.color = color;
+            return card;
+        }
+
+        /// <summary>The Uno scene: lobby with connection, manager with view, four seats, deck, field, panels.</summary>
+        static (Uno.Lobby Lobby, Uno.Manager Manager, Uno.Player[] Seats, Image Connected, TMP_Dropdown Rooms, Button Join) BuildUno()
+        {
+            var lobbyCanvas = new GameObject("Lobby", typeof(RectTransform), typeof(Canvas));
+            lobbyCanvas.SetActive(false);
+            var lobby = lobbyCanvas.AddComponent<Uno.Lobby>();
+            var rooms = Ui<TMP_Dropdown>("Rooms", lobbyCanvas.transform);
+            var join = Ui<Button>("Join", lobbyCanvas.transform);
+            join.onClick.AddListener(lobby.JoinedRoom);
+            LoginScene.Set(lobby, "canvas", lobbyCanvas.GetComponent<Canvas>());
+            LoginScene.Set(lobby, "roomsDpd", rooms);
+            LoginScene.Set(lobby, "joinBtn", join);
+            LoginScene.Set(lobby, "roomName", Ui<TMP_InputField>("Room Name", lobbyCanvas.transform));
+            LoginScene.Set(lobby, "createBtn", Ui<Button>("Create", lobbyCanvas.transform));
+            var leave = Ui<Button>("Leave", lobbyCanvas.transform);
+            leave.gameObject.SetActive(false);
+            LoginScene.Set(lobby, "leaveBtn", leave);
+            var connected = Ui<Image>("Connected", lobbyCanvas.transform);
+            LoginScene.Set(lobbyCanvas.AddComponent<Uno.Connection>(), "isConnected", connected);
+
+            var canvas = new GameObject("Canvas", typeof(RectTransform), typeof(Canvas));
+            canvas.SetActive(false);
+            var deck = Ui("Deck", canvas.transform);
+            var colors = new[] { Uno.Card.Color.blue, Uno.Card.Color.purple, Uno.Card.Color.red, Uno.Card.Color.yellow };
+            int n = 0;
+            for (int copy = 0; copy < 2; copy++)
+            {
+                foreach (var color in colors)
+                {
+                    for (int number = 0; number < 10; number++)
+                    {
+                        UnoCard<Uno.NumericCard>(deck, "u" + n++, color, 0).number = (Uno.NumericCard.Number)number;
+                    }
+
+                    foreach (var special in new[] { Uno.SpecialCard.Special.plussTwo, Uno.SpecialCard.Special.changeSense, Uno.SpecialCard.Special.LostTurn })
+                    {
+                        UnoCard<Uno.SpecialCard>(deck, "u" + n++, color, 0).special = special;
+                    }
+                }
+
+                for (int i = 0; i < 4; i++)
+                {
+                    UnoCard<Uno.SpecialCard>(deck, "u" + n++, Uno.Card.Color.black, 4).special = i % 2 == 0 ? Uno.SpecialCard.Special.changeColor : Uno.SpecialCard.Special.plussFour;
+                }
+            }
+
+            var seats = new Uno.Player[4];
+            var names = new[] { "bottom", "right", "top", "left" };
+            for (int i = 0; i < 4; i++)
+            {
+                var hand = Ui(names[i] + " hand", canvas.transform);
+                hand.sizeDelta = new Vector2(700f, 200f);
+                var h = hand.gameObject.AddComponent<Uno.Hand>();
+                var count = Ui<TextMeshProUGUI>(names[i] + " count", canvas.transform);
+                count.text = "0";
+                LoginScene.Set(h, "countTxt", count);
+                LoginScene.Set(h, "getCardTime", 0.05f);
+                LoginScene.Set(h, "distributionCurve", AnimationCurve.EaseInOut(0f, 0f, 200f, 100f));
+                seats[i] = new Uno.Player();
+                LoginScene.Set(seats[i], "nickName", Ui<TextMeshProUGUI>(names[i] + " nickname", canvas.transform));
+                LoginScene.Set(seats[i], "turnImg", Ui<Image>(names[i] + " turn", canvas.transform));
+                LoginScene.Set(seats[i], "uno", Ui(names[i] + " uno", canvas.transform).gameObject);
+                seats[i]._uno.SetActive(false);
+                LoginScene.Set(seats[i], "hand", h);
+            }
+
+            var panel = Ui<Uno.ChooseColorPanel>("Choose Color", canvas.transform);
+            var buttons = Ui("Buttons", panel.transform);
+            for (int c = 0; c < 4; c++)
+            {
+                Ui<Button>("Colour " + c, buttons);
+            }
+
+            LoginScene.Set(panel, "colorBtns", buttons);
+            LoginScene.Set(panel, "selector", Ui("Selector", panel.transform));
+            panel.gameObject.SetActive(false);
+
+            var root = Ui("Manager", canvas.transform).gameObject;
+            var manager = root.AddComponent<Uno.Manager>();
+            LoginScene.Set(manager, "view", root.AddComponent<Uno.View>());
+            LoginScene.Set(manager, "chooseColorPanel", panel);
+            LoginScene.Set(manager, "deck", deck);
+            LoginScene.Set(manager, "field", Ui("Field", canvas.transform));
+            for (int i = 0; i < 4; i++)
+            {
+                LoginScene.Set(manager, names[i] + "Player", seats[i]);
+            }
+
+            LoginScene.Set(manager, "right", Ui("Right arrow", canvas.transform).gameObject);
+            LoginScene.Set(manager, "left", Ui("Left arrow", canvas.transform).gameObject);
+            var uno = Ui<Image>("Uno", canvas.transform).rectTransform;
+            uno.gameObject.SetActive(false);
+            LoginScene.Set(manager, "unoImg", uno);
+            LoginScene.Set(manager, "unoCurve", AnimationCurve.EaseInOut(0f, 0f, 1f, 1f));
+            var over = Ui("Game Over", canvas.transform);
+            over.gameObject.SetActive(false);
+            LoginScene.Set(manager, "gameOverImg", over);
+            foreach (var robot in new[] { "winRobot", "loseRobot" })
+            {
+                var r = Ui(robot, over).gameObject;
+                r.SetActive(false);
+                LoginScene.Set(manager, robot, r);
+            }
+
+            LoginScene.Set(manager, "gameOverTxt", Ui<TextMeshProUGUI>("Text", over));
+            canvas.SetActive(true);
+            lobbyCanvas.SetActive(true);
+            return (lobby, manager, seats, connected, rooms, join);
+        }
+
+        static string Describe(Uno.Card c) => c.id + " " + c.color + " " + ((c as Uno.NumericCard)?.number.ToString() ?? (c as Uno.SpecialCard)?.special.ToString());
+
+        static bool UnoFollows(Uno.Card card, Uno.Card top) =>
+            (card.color == Uno.Card.Color.black || card.color == top.color
+                || (card is Uno.NumericCard a && top is Uno.NumericCard b && a.number == b.number)
+                || (card is Uno.SpecialCard c && top is Uno.SpecialCard d && c.special == d.special));
+
+        [Fact]
+        public void UnoRoomSetsUpByReadyCountsPlaysByTheRulesBotsFillInAndEndsWithThePanel()
+        {
+            var (lobby, m, seats, connected, rooms, join) = BuildUno();
+            Assert.True(Until(() => connected.color == Color.green, 5f), "the lobby was not reached");
+            var remote = Photon.Pun.StandInCloud.CreateRemoteRoom("Sala", 4, "Beto", "Caro", "Dani");
+            Assert.True(Until(() => rooms.options.Count == 2, 5f));
+            Assert.Equal("Sala [3/4 Jugadores]", rooms.options[1].text);
+            rooms.value = 1;
+            join.StandInClick();
+            Assert.True(Until(() => !lobby.gameObject.activeSelf, 5f), "joining the full room did not start the game");
+            var sent = Photon.Pun.StandInCloud.SentEvents;
+
+            // Each setup step waits for the ready events of all four players.
+            void Step(byte code, byte ready, byte next)
+            {
+                Assert.True(Until(() => sent.Any(e => e.Code == code), 20f), "step " + code + " was not sent");
+                Assert.True(Until(() => sent.Any(e => e.Code == ready), 20f), "no own ready for " + code);
+                StandIn.Run(0.5f);
+                Assert.DoesNotContain(sent, e => e.Code == next);
+                foreach (var p in remote)
+                {
+                    Photon.Pun.StandInCloud.SendEventFrom(p, ready, null);
+                }
+
+                Assert.True(Until(() => sent.Any(e => e.Code == next), 5f), "step " + next + " did not follow the ready count");
+            }
+
+            Step(0, 1, 2);
+            Assert.Equal(new object[] { "Beto", "Caro", "Dani", Photon.Pun.PhotonNetwork.NickName }, (object[])sent.First(e => e.Code == 0).Content);
+            Assert.Equal(Uno.Player.Position.left, seats[0].position);
+            Assert.Equal("Beto", seats[1]._nickName.text);
+            Step(2, 3, 4);
+            Assert.Equal((object[])sent.First(e => e.Code == 2).Content, Enumerable.Range(0, m._deck.childCount).Select(i => (object)m._deck.GetChild(i).name));
+            Step(4, 5, 6);
+            Assert.All(seats, s => Assert.Equal(7, s._hand.Count));
+            Step(6, 7, 8);
+            Assert.True(Until(() => m._isRunning, 5f));
+            Assert.IsType<Uno.NumericCard>(Top());
+            Assert.Equal((int)((object[])sent.First(e => e.Code == 8).Content)[0], (int)m._turn);
+
+            Uno.Card Top() => m._field.GetChild(m._field.childCount - 1).GetComponent<Uno.Card>();
+            Uno.Player Seat(Uno.Player.Position p) => seats.Single(s => s.position == p);
+            int Next(Uno.Player.Position from, Uno.Manager.Sense sense, int steps) => (((int)from + (sense == Uno.Manager.Sense.right ? 1 : -1) * steps) % 4 + 4) % 4;
+
+            var over = m.transform.parent.Find("Game Over").gameObject;
+            var top = Top();
+            var turn = m._turn;
+            bool acted = false, botsOnly = false;
+            int plays = 0, botPlays = 0, answered = 0;
+            var kinds = new System.Collections.Generic.HashSet<string>();
+            (Uno.Card Card, Uno.Player.Position Turn, Uno.Manager.Sense Sense, Uno.Player Victim, int Before)? pending = null;
+
+            int stable = 0, lastCount = -1;
+            void Record(Uno.Card card)
+            {
+                                Assert.True(UnoFollows(card, top), $"{Describe(card)} does not follow {Describe(top)}");
+                var victim = Seat((Uno.Player.Position)Next(m._turn, m._sense, 1));
+                pending = (card, m._turn, m._sense, victim, victim._hand.Count);
+                top = card;
+                plays++;
+            }
+
+            for (int frame = 0; frame < 20 * 3000 && !over.activeSelf; frame++)
+            {
+                StandIn.Frame(0.05f);
+                foreach (var e in sent.Where(e => e.Code == 10).Skip(answered).ToList())
+                {
+                    answered++;
+                    foreach (var p in remote.Where(p => Photon.Pun.PhotonNetwork.CurrentRoom.Players.ContainsValue(p)))
+                    {
+                        Photon.Pun.StandInCloud.SendEventFrom(p, 11, null);
+                    }
+                }
+
+                if (Top() != top && Top().transform.parent == m._field && !(pending?.Card == Top()))
+                {
+                    if (botsOnly && m._turn != seats[0].position)
+                    {
+                        botPlays++;
+                    }
+
+                    Record(Top());
+                }
+
+                if (m._turn != turn)
+                {
+                    Assert.NotNull(pending);
+                    var (played, from, sense, victim, before) = pending.Value;
+                    var special = (played as Uno.SpecialCard)?.special;
+                    kinds.Add(special?.ToString() ?? "number");
+                    if (special == Uno.SpecialCard.Special.changeSense)
+                    {
+                        Assert.NotEqual(sense, m._sense);
+                        sense = m._sense;
+                    }
+
+                    bool skips = special == Uno.SpecialCard.Special.LostTurn || special == Uno.SpecialCard.Special.plussTwo || special == Uno.SpecialCard.Special.plussFour;
+                    Assert.Equal(Next(from, sense, skips ? 2 : 1), (int)m._turn);
+                    if (special == Uno.SpecialCard.Special.plussTwo || special == Uno.SpecialCard.Special.plussFour)
+                    {
+                        Assert.Equal(before + (special == Uno.SpecialCard.Special.plussTwo ? 2 : 4), victim._hand.Count);
+                    }
+
+                    Assert.NotEqual(Uno.Card.Color.black, played.color);
+                    turn = m._turn;
+                    pending = null;
+                    acted = false;
+                }
+
+                if (m._chooseColorPanel.gameObject.activeSelf)
+                {
+                    var button = m._chooseColorPanel.GetComponentsInChildren<Button>()[plays % 4];
+                    m._chooseColorPanel.ChooseColor(button);
+                    m._chooseColorPanel.Confirm();
+                    Assert.Equal(new[] { Uno.Card.Color.red, Uno.Card.Color.blue, Uno.Card.Color.purple, Uno.Card.Color.yellow }[plays % 4], Top().color);
+                    Assert.Contains(sent, e => e.Code == 9 && ((object[])e.Content)[0].Equals(Top().id) && ((object[])e.Content).Length == 2);
+                    continue;
+                }
+
+                if (acted || pending != null || !m._isRunning)
+                {
+                    continue;
+                }
+
+                // A player moves once their hand has settled (a card drawn for want of a play is in).
+                var seat = Seat(m._turn);
+                stable = seat._hand.Count == lastCount ? stable + 1 : 0;
+                lastCount = seat._hand.Count;
+                if (stable < 3)
+                {
+                    continue;
+                }
+
+                var playable = Enumerable.Range(0, seat._hand.Count).Select(i => seat._hand._rect.GetChild(i).GetComponent<Uno.Card>()).Where(c => c.CanBePlayed()).ToList();
+                if (playable.Count == 0)
+                {
+                    continue;
+                }
+
+                var card = playable.FirstOrDefault(c => c is Uno.SpecialCard) ?? playable[0];
+                if (seat == seats[0])
+                {
+                    if (plays >= 8 && !botsOnly)
+                    {
+                        // The other players leave: this client becomes the master and plays their seats.
+                        foreach (var p in remote)
+                        {
+                            Photon.Pun.StandInCloud.RemovePlayer(p);
+                        }
+
+                        Assert.True(Until(() => Photon.Pun.PhotonNetwork.IsMasterClient, 5f));
+                        botsOnly = true;
+                    }
+
+                    Record(card);
+                    seat._hand.RemoveCard(card, true, 0.1f);
+                    card.Play(null);
+                    if (card.color != Uno.Card.Color.black)
+                    {
+                        Assert.Contains(sent, e => e.Code == 9 && ((object[])e.Content)[0].Equals(card.id));
+                    }
+                }
+                else if (!botsOnly)
+                {
+                    var sender = remote.Single(p => p.NickName == seat._nickName.text);
+                    Photon.Pun.StandInCloud.SendEventFrom(sender, 9, card.color == Uno.Card.Color.black ? new object[] { card.id, plays % 4 } : new object[] { card.id });
+                }
+
+                acted = true;
+            }
+
+            Assert.True(over.activeSelf, "no hand was emptied");
+            var winner = seats.Single(s => s._hand.Count == 0);
+            Assert.Equal(winner == seats[0] ? "Felicitaciones, has ganado." : "Ya que!", over.GetComponentInChildren<TMP_Text>().text);
+            Assert.True(over.transform.Find(winner == seats[0] ? "winRobot" : "loseRobot").gameObject.activeSelf);
+            Assert.True(plays > 10 && botPlays > 0, $"plays {plays}, bot plays {botPlays}");
+            Assert.Equal(6, kinds.Count);
+        }
     }
 }

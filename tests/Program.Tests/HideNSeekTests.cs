@@ -14,7 +14,7 @@ using Xunit;
 namespace Program.Tests
 {
     /// <summary>
-    /// Jobs M1–M4: the offline hide-and-seek round, the render overlay and the exit button.
+    /// Jobs M1–M4: the offline and online hide-and-seek rounds, the render overlay and the exit button.
     /// </summary>
     public class HideNSeekTests : GameTest
     {
@@ -32,7 +32,9 @@ namespace Program.Tests
         {
             public HSGameData Data;
             public HSUIManager UI;
-            public Button OfflineButton, ExitButton;
+            public Button OfflineButton, OnlineButton, ExitButton, CreateButton, JoinButton;
+            public TMP_Dropdown Rooms;
+            public TMP_InputField RoomName;
             public GameObject EndPanel;
             public TMP_Text Time, Title;
             public Camera Camera;
@@ -53,7 +55,7 @@ namespace Program.Tests
             return obj;
         }
 
-        static Scene Build(Vector3 spot, int gameTime)
+        static Scene Build(Vector3 spot, int gameTime, bool online = false)
         {
             LayerMask.StandInNames["Hiding"] = 8;
             var s = new Scene();
@@ -93,6 +95,7 @@ namespace Program.Tests
             {
                 var selector = new PrefabSelector();
                 LoginScene.Set(selector, "offline", prefab);
+                LoginScene.Set(selector, "online", field == "playerMockPrefab" ? Resources.Load<GameObject>("PlayerMock") : prefab);
                 LoginScene.Set(s.Data, field, selector);
             }
 
@@ -105,12 +108,28 @@ namespace Program.Tests
             s.Data.maps = new[] { map };
             s.Data.maxSeekerCountdown = 1;
             s.Data.maxGameTime = gameTime;
-            s.Data.maxPlayers = 3;
+            s.Data.maxPlayers = online ? 4 : 3;
 
             var lobby = new GameObject("Lobby", typeof(RectTransform)).AddComponent<TalleRa.Net.UIManager>();
             lobby.transform.SetParent(root.transform);
-            LoginScene.Set(lobby, "createBtn", Ui<Button>("Create", lobby.transform));
-            LoginScene.Set(lobby, "roomName", Ui<TMP_InputField>("Room", lobby.transform));
+            s.CreateButton = Ui<Button>("Create", lobby.transform);
+            s.CreateButton.onClick.AddListener(lobby.CreateRoom);
+            s.RoomName = Ui<TMP_InputField>("Room", lobby.transform);
+            LoginScene.Set(lobby, "createBtn", s.CreateButton);
+            LoginScene.Set(lobby, "roomName", s.RoomName);
+            LoginScene.Set(lobby, "canvas", Ui<Canvas>("Lobby Canvas", lobby.transform));
+            s.Rooms = Ui<TMP_Dropdown>("Rooms", lobby.transform);
+            s.Rooms.gameObject.AddComponent<TalleRa.Net.Rooms>();
+            s.JoinButton = Ui<Button>("Join", lobby.transform);
+            s.JoinButton.onClick.AddListener(lobby.JoinedRoom);
+            LoginScene.Set(lobby, "roomsDd", s.Rooms);
+            LoginScene.Set(lobby, "joinBtn", s.JoinButton);
+            LoginScene.Set(lobby, "backBtn", Ui<Button>("Back", lobby.transform));
+            if (online)
+            {
+                var connector = Ui<TalleRa.Net.Connector>("Connector", lobby.transform);
+                connector.isConnected = Ui<Image>("Connected", lobby.transform);
+            }
 
             var canvas = Ui("Canvas", root.transform);
             s.UI = canvas.gameObject.AddComponent<HSUIManager>();
@@ -124,7 +143,8 @@ namespace Program.Tests
             s.OfflineButton = Ui<Button>("Offline", canvas);
             s.ExitButton = Ui<Button>("Exit", canvas);
             LoginScene.Set(s.UI, "offlineBtn", s.OfflineButton);
-            LoginScene.Set(s.UI, "onlineBtn", Ui<Button>("Online", canvas));
+            s.OnlineButton = Ui<Button>("Online", canvas);
+            LoginScene.Set(s.UI, "onlineBtn", s.OnlineButton);
             LoginScene.Set(s.UI, "exitBtn", s.ExitButton);
             s.Time = Ui<TextMeshProUGUI>("Time", canvas);
             s.Title = Ui<TextMeshProUGUI>("Title", canvas);
@@ -138,7 +158,7 @@ namespace Program.Tests
             var observer = root.AddComponent<HSGameStateObserver>();
             LoginScene.Set(observer, "gameData", s.Data);
             var mode = typeof(HSGameStateObserver).GetField("overrideMode", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic);
-            mode.SetValue(observer, System.Enum.ToObject(mode.FieldType, 2));
+            mode.SetValue(observer, System.Enum.ToObject(mode.FieldType, online ? 1 : 2));
             root.SetActive(true);
             return s;
         }
@@ -162,7 +182,7 @@ namespace Program.Tests
             StandIn.Frame();
         }
 
-        /// <summary>A seeking player walks at the nearest free hider with the movement axes, as a player would.</summary>
+        /// <summary>A seeking player walks up to the nearest free hider with the movement axes, as a player would.</summary>
         class Chase : MonoBehaviour
         {
             public HSGameData Data;
@@ -171,7 +191,9 @@ namespace Program.Tests
             {
                 var me = Data._Player.transform.position;
                 var prey = Hiders(Data).Where(h => h.GetComponent<Collider>().enabled).OrderBy(h => (h.transform.position - me).magnitude).FirstOrDefault();
-                var way = prey == null ? Vector3.zero : (prey.transform.position - me).normalized;
+                // Keeps about a step away: the seeker's rays do not see a hider it stands inside.
+                var gap = prey == null ? 1f : (prey.transform.position - me).magnitude;
+                var way = gap > 0.8f && gap < 1.3f ? Vector3.zero : (prey.transform.position - me).normalized * (gap < 1f ? -1f : 1f);
                 StandIn.SetAxis("Horizontal", way.x);
                 StandIn.SetAxis("Vertical", way.z);
             }
@@ -233,6 +255,130 @@ namespace Program.Tests
             Assert.True(Until(() => s.EndPanel.activeSelf, 10f));
             Assert.Equal(s.Data._Player == s.Data._SeekerObj ? "Perdiste" : "Ganaste", s.Title.text);
             Assert.All(s.Data._Bots, b => Assert.False(b.enabled));
+        }
+
+        /// <summary>
+        /// Opens the online lobby, creates a room and lets three remote players join and report it, as their
+        /// clients do; returns them once the master has dealt the roles and the local player is spawned.
+        /// </summary>
+        static Photon.Realtime.Player[] FillRoom(Scene s)
+        {
+            Click(s.OnlineButton);
+            Assert.True(Until(() => s.CreateButton.interactable, 2f), "not connected to the lobby");
+            s.RoomName.text = "Sala";
+            Click(s.CreateButton);
+            Assert.True(Until(() => Photon.Pun.PhotonNetwork.CurrentRoom != null, 2f));
+            Assert.True(Photon.Pun.PhotonNetwork.IsMasterClient);
+            var players = new[] { "Ana", "Beto", "Caro" }.Select(name =>
+            {
+                var player = Photon.Pun.StandInCloud.AddRemotePlayer(name);
+                Photon.Pun.StandInCloud.SendEventFrom(player, (byte)NetFunctions.OnPlayerConnected, new[] { player.UserId });
+                return player;
+            }).ToArray();
+            Assert.True(Until(() => s.Data._Player != null, 3f), "the round did not start");
+            return players;
+        }
+
+        static bool Locked(HSGameData data) =>
+            (bool)typeof(HSPlayer).GetField("isLocked", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(data._Player.GetComponent<HSPlayer>());
+
+        static Photon.Realtime.Player Seeker(HSGameData data, Photon.Realtime.Player[] remote) => remote.SingleOrDefault(p => p.UserId == data._Seeker);
+
+        [Fact]
+        public void OnlineRoomStartsWhenFullAndCapturesRescuesAndSeekerLeavingGoThroughEvents()
+        {
+            var s = Build(new Vector3(300f, 0f, 0f), 120, online: true);
+            var remote = FillRoom(s);
+            var data = s.Data;
+            string me = Photon.Pun.PhotonNetwork.LocalPlayer.UserId;
+            Assert.True(HSGameStateObserver._IsOnline && data._Online);
+            Assert.True(data.maps[0].activeSelf);
+            var sent = Photon.Pun.StandInCloud.SentEvents;
+            Assert.Contains(sent, e => e.Code == (byte)NetFunctions.PullMap && ((int[])e.Content)[0] == 0);
+            Assert.Contains(sent, e => e.Code == (byte)NetFunctions.Start && ((string[])e.Content)[0] == data._Seeker);
+            var seeker = Seeker(data, remote);
+            Assert.True(seeker != null || data._Seeker == me);
+            Assert.NotNull(data._Player.GetComponent(seeker == null ? typeof(HSSeeker) : typeof(HSHider)));
+            Assert.NotNull(GameObject.Find(me).GetComponent<HSPlayerMock>());
+
+            if (seeker == null)
+            {
+                // Our seeker sees the three hiders' players where their clients put them; the master jails each one.
+                Assert.True(Until(() => !Locked(data), 3f));
+                var at = data._Player.transform.position;
+                foreach (var (player, way) in remote.Zip(new[] { Vector3.right, Vector3.left, Vector3.forward }))
+                {
+                    Photon.Pun.StandInCloud.InstantiateFrom(player, "PlayerMock", at + way * 1.5f, Quaternion.identity, new[] { player.UserId });
+                }
+
+                Assert.True(Until(() => s.EndPanel.activeSelf, 10f), "the seeker did not win");
+                Assert.All(remote, p => Assert.Contains(sent, e => e.Code == (byte)NetFunctions.Capture && ((string[])e.Content)[0] == p.UserId));
+                Assert.Contains(sent, e => e.Code == (byte)NetFunctions.ReportSeekerVictory);
+                Assert.Equal("Ganaste", s.Title.text);
+                return;
+            }
+
+            // The seeker's client reports us caught: the master jails us and we leave a respawn point behind.
+            var hiding = data._Player.transform.position;
+            Photon.Pun.StandInCloud.SendEventFrom(seeker, (byte)NetFunctions.ReportOnCaught, new[] { me });
+            HSRespawnPointOnline point = null;
+            Assert.True(Until(() => (point = Object.FindObjectOfType<HSRespawnPointOnline>()) != null, 2f), "not captured");
+            Assert.Equal(hiding, point.transform.position);
+            Assert.Equal(data.jail.transform.position, data._Player.transform.position);
+            Assert.True(Locked(data));
+
+            // Another hider touches our respawn point on its client: the master releases us back to where we were caught.
+            var friend = remote.First(p => p != seeker);
+            Photon.Pun.StandInCloud.SendEventFrom(friend, (byte)NetFunctions.Release, new[] { me });
+            Assert.True(Until(() => data._Player.transform.position == hiding, 2f), "not rescued");
+            Assert.False(Locked(data));
+            Assert.Contains(sent, e => e.Code == (byte)NetFunctions.ReportRelease);
+
+            Photon.Pun.StandInCloud.RemovePlayer(seeker);
+            Assert.True(Until(() => s.EndPanel.activeSelf, 10f), "the seeker leaving did not end the round");
+            Assert.Equal("Ganaste", s.Title.text);
+        }
+
+        [Fact]
+        public void OnlineJoinedRoomFollowsTheRemoteMastersEvents()
+        {
+            var s = Build(new Vector3(300f, 0f, 0f), 120, online: true);
+            Click(s.OnlineButton);
+            var host = Photon.Pun.StandInCloud.CreateRemoteRoom("Sala", 4, "Ana", "Beto");
+            Assert.True(Until(() => s.Rooms.options.Count == 2, 2f), "the room is not listed");
+            s.Rooms.value = 1;
+            Click(s.JoinButton);
+            Assert.True(Until(() => Photon.Pun.PhotonNetwork.CurrentRoom != null, 2f));
+            Assert.False(Photon.Pun.PhotonNetwork.IsMasterClient);
+            string me = Photon.Pun.PhotonNetwork.LocalPlayer.UserId;
+            var sent = Photon.Pun.StandInCloud.SentEvents;
+            Assert.True(Until(() => sent.Any(e => e.Code == (byte)NetFunctions.OnPlayerConnected && ((string[])e.Content)[0] == me), 2f), "our join was not reported");
+
+            // The last player fills the room; the remote master deals the map and makes itself the seeker.
+            Photon.Pun.StandInCloud.AddRemotePlayer("Caro");
+            Photon.Pun.StandInCloud.SendEventFrom(host[0], (byte)NetFunctions.PullMap, new[] { 0 });
+            Photon.Pun.StandInCloud.SendEventFrom(host[0], (byte)NetFunctions.Start, new[] { host[0].UserId });
+            Assert.True(Until(() => s.Data._Player != null, 2f), "the round did not start");
+            Assert.True(s.Data.maps[0].activeSelf);
+            Assert.NotNull(s.Data._Player.GetComponent<HSHider>());
+            Photon.Pun.StandInCloud.SendEventFrom(host[0], (byte)NetFunctions.ReportTime, new[] { 1, 30 });
+            Assert.True(Until(() => s.Time.text == "01 : 30", 2f));
+
+            Photon.Pun.StandInCloud.RemovePlayer(host[0]);
+            Assert.True(Until(() => s.EndPanel.activeSelf, 10f), "the seeker leaving did not end the round");
+            Assert.Equal("Ganaste", s.Title.text);
+        }
+
+        [Fact]
+        public void OnlineMastersClockEndsTheRoundAsTheSeekersDefeat()
+        {
+            var s = Build(new Vector3(300f, 0f, 0f), 2, online: true);
+            var remote = FillRoom(s);
+            Assert.True(Until(() => s.Time.text == "00 : 01", 3f));
+            Assert.True(Until(() => s.EndPanel.activeSelf, 10f));
+            Assert.Equal("00 : 00", s.Time.text);
+            Assert.Contains(Photon.Pun.StandInCloud.SentEvents, e => e.Code == (byte)NetFunctions.ReportSeekerDefeat);
+            Assert.Equal(Seeker(s.Data, remote) == null ? "Perdiste" : "Ganaste", s.Title.text);
         }
 
         [Fact]

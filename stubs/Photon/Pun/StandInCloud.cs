@@ -163,7 +163,7 @@ namespace Photon.Pun
 
         /// <summary>
         /// Empties the cloud and disconnects the local client (new LocalPlayer, default prefab
-        /// pool, empty SentEvents); completions still queued are dropped. StandIn.Reset runs it too.
+        /// pool, empty SentEvents, no event listeners); completions still queued are dropped. StandIn.Reset runs it too.
         /// </summary>
         public static void Reset()
         {
@@ -175,6 +175,7 @@ namespace Photon.Pun
             PhotonNetwork.LocalPlayer = new Player(null, null);
             PhotonNetwork.PrefabPool = new DefaultPool();
             SentEvents.Clear();
+            PhotonNetwork.NetworkingClient.Clear();
         }
     }
 }

@@ -11,6 +11,12 @@ namespace Photon.Realtime
     {
         public event Action<EventData> EventReceived;
 
+        /// <summary>Drops every listener, as a new run of the game starts with none (StandInCloud.Reset).</summary>
+        internal void Clear()
+        {
+            EventReceived = null;
+        }
+
         internal void Receive(EventData data)
         {
             EventReceived?.Invoke(data);

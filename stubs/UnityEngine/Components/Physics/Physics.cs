@@ -59,7 +59,8 @@ namespace UnityEngine
 
         private static float Axis(Vector3 v, int i) => i == 0 ? v.x : i == 1 ? v.y : v.z;
 
-        /// <summary>Slab test of a ray against a box; t is the entry distance (0 when starting inside).</summary>
+        /// <summary>Slab test of a ray against a box; t is the entry distance. As in the engine, a ray
+        /// starting inside the box does not hit it.</summary>
         private static bool IntersectRay(Bounds b, Vector3 origin, Vector3 dir, out float t)
         {
             float tMin = 0f;
@@ -88,7 +89,7 @@ namespace UnityEngine
                 }
             }
             t = tMin;
-            return true;
+            return tMin > 0f || Vector3.Max(min, Vector3.Min(max, origin)) != origin;
         }
     }
 }
