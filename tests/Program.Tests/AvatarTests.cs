@@ -382,7 +382,7 @@ namespace Program.Tests
             send.StandInClick();
             Assert.True(Until(() => s.Questions[1].activeSelf));
             Assert.False(s.Questions[0].activeSelf);
-            var lantern = (GameObject)typeof(PersonalizationManager).GetField("boyLantern", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(s.Manager);
+            var lantern = Field<GameObject>(s.Manager, "boyLantern");
             Assert.Equal(Color.green, lantern.GetComponent<MeshRenderer>().sharedMaterial.GetColor("_Color"));
             Assert.Contains(Server.FindAccount("player@example.com").Answers, a => a.Key == "14" && a.Value.Contains("[3,4,2,1]"));
             Assert.Equal(1, GameData.Current.initialQuestions);
@@ -410,7 +410,7 @@ namespace Program.Tests
             s.UI.OnClick(0);
             OptionAt(s, 2).GetComponent<Button>().onClick.Invoke();
             Assert.Equal(2, m.Pboy.hat);
-            var hat = (MeshFilter)typeof(PersonalizationManager).GetField("boyHat", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(m);
+            var hat = Field<MeshFilter>(m, "boyHat");
             Assert.Equal("Top Hat", hat.sharedMesh.name);
 
             s.UI.OnClick(1);

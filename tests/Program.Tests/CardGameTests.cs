@@ -172,7 +172,7 @@ namespace Program.Tests
             Assert.All(t.Hands, h => Assert.Equal(7, h.Count));
             Assert.Equal(1, t.Field.childCount);
             Assert.IsType<TalleRa.NumericCard>(Top(t.Field));
-            Assert.Equal("7", ((TMP_Text)typeof(TalleRa.UIManager).GetField("leftPlayerCardsTxt", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(t.UI)).text);
+            Assert.Equal("7", Field<TMP_Text>(t.UI, "leftPlayerCardsTxt").text);
 
             bool rejectionSeen = false, passSeen = false;
             int plays = 0;

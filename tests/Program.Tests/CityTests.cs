@@ -16,33 +16,10 @@ namespace Program.Tests
         void Play()
         {
             SignIn();
-            bool loaded = false;
-            GameData.Load(() => loaded = true);
-            Assert.True(Until(() => loaded));
+            LoadGameData();
         }
 
         GameServer.Account Me => Server.FindAccount("player@example.com");
-
-        /// <summary>Builds an inactive object with the component, sets its fields, then activates it.</summary>
-        static T Make<T>(string name, Transform parent = null, params (string, object)[] fields) where T : Component
-        {
-            var go = new GameObject(name, typeof(RectTransform));
-            go.SetActive(false);
-            if (parent != null)
-            {
-                go.transform.SetParent(parent);
-            }
-
-            var component = go.AddComponent<T>();
-            foreach (var (field, value) in fields)
-            {
-                LoginScene.Set(component, field, value);
-            }
-
-            go.SetActive(true);
-            return component;
-        }
-
 
         internal static GameObject Go(string name, Transform parent = null, string tag = null)
         {
@@ -276,7 +253,7 @@ namespace Program.Tests
                 panel = Go("Goals Panel", canvas.transform).GetComponent<RectTransform>();
                 panel.localScale = Vector3.zero;
                 open = Go("Open Goals", canvas.transform).AddComponent<Button>();
-                var reward = ((City.GoalUIModule)typeof(City.UIManager).GetField("goalUIModule", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(ui))._GoalReward;
+                var reward = Field<City.GoalUIModule>(ui, "goalUIModule")._GoalReward;
                 LoginScene.Set(manager, "goalReward", reward);
                 LoginScene.Set(ui, "goalUIModule", Module<City.GoalUIModule>(("useGoals", true), ("goalPanel", panel), ("openPanelBtn", open),
                     ("closePanelBtn", Go("Close Goals", canvas.transform).AddComponent<Button>()), ("goalManagerUI", manager), ("goalReward", reward)));
@@ -397,7 +374,7 @@ namespace Program.Tests
             zone.SetActive(true);
             var player = GameObject.FindGameObjectWithTag("Player");
             player.transform.position = new Vector3(3f, 0f, 4f);
-            var action = (Button)typeof(City.PopUpUI).GetField("actionBtn", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(ui.GetComponent<City.PopUpUI>());
+            var action = Field<Button>(ui.GetComponent<City.PopUpUI>(), "actionBtn");
 
             StandIn.Send(zone, "OnTriggerEnter", player.AddComponent<BoxCollider>());
             Assert.True(action.interactable);

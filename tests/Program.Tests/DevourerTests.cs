@@ -33,14 +33,11 @@ namespace Program.Tests
             return result;
         }
 
-
         /// <summary>Signs in and loads the saved game, as the city scene finds it.</summary>
         void Play()
         {
             SignIn();
-            bool loaded = false;
-            GameData.Load(() => loaded = true);
-            Assert.True(Until(() => loaded));
+            LoadGameData();
         }
 
         GameServer.Account Me => Server.FindAccount("player@example.com");

@@ -57,12 +57,79 @@ namespace Program.Tests
             return scene;
         }
 
+        /// <summary>
+        /// Logs in a player with a saved name and loads the game data, as the city would have.
+        /// </summary>
+        protected void SignInWithGameData()
+        {
+            Server.FindAccount("player@example.com").Personalization = "{\"name\":\"Player#1001\",\"sex\":0}";
+            SignIn();
+            LogConfiguration.instance.Ppersonalization = JsonUtility.FromJson<Personalization.Personalization>(Server.FindAccount("player@example.com").Personalization);
+            LoadGameData();
+        }
+
+        /// <summary>Builds an inactive object with the component, sets its fields, then activates it.</summary>
+        protected static T Make<T>(string name, Transform parent = null, params (string, object)[] fields) where T : Component
+        {
+            var go = new GameObject(name, typeof(RectTransform));
+            go.SetActive(false);
+            if (parent != null)
+            {
+                go.transform.SetParent(parent);
+            }
+
+            var component = go.AddComponent<T>();
+            foreach (var (field, value) in fields)
+            {
+                LoginScene.Set(component, field, value);
+            }
+
+            go.SetActive(true);
+            return component;
+        }
+
+        /// <summary>
+        /// Loads the game data and waits for it, as the scenes after log-in do.
+        /// </summary>
+        protected static void LoadGameData()
+        {
+            bool loaded = false;
+            GameData.Load(() => loaded = true);
+            Assert.True(Until(() => loaded));
+        }
+
+        /// <summary>
+        /// Presses and releases a key over two frames.
+        /// </summary>
+        protected static void Press(KeyCode key)
+        {
+            StandIn.SetKey(key, true);
+            StandIn.Frame();
+            StandIn.SetKey(key, false);
+            StandIn.Frame();
+        }
+
+        /// <summary>
+        /// Reads a private serialized field, declared in the object's class or a base class.
+        /// </summary>
+        protected static T Field<T>(object target, string name)
+        {
+            for (var type = target.GetType(); ; type = type.BaseType)
+            {
+                var field = type.GetField(name, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic);
+                if (field != null)
+                {
+                    return (T)field.GetValue(target);
+                }
+            }
+        }
+
         protected static string BannerText()
         {
             var banner = Banner._Instance;
             foreach (var field in new[] { "messageTxtLittle", "messageTxtBig", "messageTxtPC" })
             {
-                var text = (TMPro.TMP_Text)typeof(Banner).GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(banner);
+                var text = Field<TMPro.TMP_Text>(banner, field);
                 if (!string.IsNullOrEmpty(text.text) && text.transform.parent.localScale.x > 0f)
                 {
                     return text.text;

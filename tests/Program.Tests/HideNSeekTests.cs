@@ -280,7 +280,7 @@ namespace Program.Tests
         }
 
         static bool Locked(HSGameData data) =>
-            (bool)typeof(HSPlayer).GetField("isLocked", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(data._Player.GetComponent<HSPlayer>());
+            Field<bool>(data._Player.GetComponent<HSPlayer>(), "isLocked");
 
         static Photon.Realtime.Player Seeker(HSGameData data, Photon.Realtime.Player[] remote) => remote.SingleOrDefault(p => p.UserId == data._Seeker);
 

@@ -171,17 +171,6 @@ namespace Program.Tests
             return (f, ui, manager, player);
         }
 
-        /// <summary>Logs in a player with a saved name and loads the game data, as the city would have.</summary>
-        void SignInWithGameData()
-        {
-            Server.FindAccount("player@example.com").Personalization = "{\"name\":\"Player#1001\",\"sex\":0}";
-            SignIn();
-            LogConfiguration.instance.Ppersonalization = JsonUtility.FromJson<Personalization.Personalization>(Server.FindAccount("player@example.com").Personalization);
-            bool loaded = false;
-            GameData.Load(() => loaded = true);
-            Assert.True(Until(() => loaded));
-        }
-
         static void Tap()
         {
             StandIn.SetMouseButton(0, true);
@@ -280,14 +269,6 @@ namespace Program.Tests
             block.SetActive(false);
             block.AddComponent<TowerBlox.BlockFall>();
             return block;
-        }
-
-        static void Press(KeyCode key)
-        {
-            StandIn.SetKey(key, true);
-            StandIn.Frame();
-            StandIn.SetKey(key, false);
-            StandIn.Frame();
         }
 
         [Fact]
@@ -393,7 +374,7 @@ namespace Program.Tests
                 var slots = panel.GetComponentsInChildren<RankingSlot>(true);
                 string Text(RankingSlot slot, string field) => ((TextMeshProUGUI)typeof(RankingSlot).GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(slot)).text;
                 Assert.True(Until(() => Text(slots[0], "nicknameTxt") == "alpha"));
-                var mine = slots.Single(slot => ((Image)typeof(RankingSlot).GetField("backgroundImage", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(slot)).color == Color.white);
+                var mine = slots.Single(slot => Field<Image>(slot, "backgroundImage").color == Color.white);
                 Assert.Equal(("Player", "700"), (Text(mine, "nicknameTxt"), Text(mine, "scoreTxt")));
                 Assert.Equal(others, slots.Select(slot => Text(slot, "nicknameTxt")).Where(n => n == "Rival" || n == "Friend").ToArray());
             }

@@ -296,9 +296,7 @@ namespace Program.Tests
         public void PetTutorialWalksItsBannersOnceThenIsSkipped()
         {
             SignIn();
-            bool loaded = false;
-            GameData.Load(() => loaded = true);
-            Assert.True(Until(() => loaded));
+            LoadGameData();
             var names = new[] { "feedBtn", "foodPanel", "washBtn", "spongePanel", "scrollBtn", "saveBtn" };
             var parts = new Dictionary<string, GameObject>();
             PersonalizationTutorial Build()

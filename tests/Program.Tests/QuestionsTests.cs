@@ -22,29 +22,7 @@ namespace Program.Tests
             SignIn();
             SceneManager.LoadScene("Ulumina 1");
             StandIn.Frame();
-            bool loaded = false;
-            GameData.Load(() => loaded = true);
-            Assert.True(Until(() => loaded));
-        }
-
-        /// <summary>Builds an inactive object with the component, sets its fields, then activates it.</summary>
-        static T Make<T>(string name, Transform parent = null, params (string, object)[] fields) where T : Component
-        {
-            var go = new GameObject(name, typeof(RectTransform));
-            go.SetActive(false);
-            if (parent != null)
-            {
-                go.transform.SetParent(parent);
-            }
-
-            var component = go.AddComponent<T>();
-            foreach (var (field, value) in fields)
-            {
-                LoginScene.Set(component, field, value);
-            }
-
-            go.SetActive(true);
-            return component;
+            LoadGameData();
         }
 
         static T Ui<T>(string name, Transform parent) where T : Component => Make<T>(name, parent);
@@ -191,9 +169,7 @@ namespace Program.Tests
         public void GenderQuestionPicksTextFromGenderAndSendsMaleThenFemaleAnswers()
         {
             SignIn();
-            bool loaded = false;
-            GameData.Load(() => loaded = true);
-            Assert.True(Until(() => loaded));
+            LoadGameData();
             var counter = Hud();
             var question = Make<Question51>("Question 51");
             question.gameObject.AddComponent<GameObjectIndexer>().id = "q51";
@@ -481,7 +457,7 @@ namespace Program.Tests
             StandIn.Send(t.Off.gameObject, "OnTriggerEnter", player);
             Assert.True(Until(() => BannerText() == Message("Not Enough Light")));
 
-            var won = (System.Action)typeof(DevourerFight.DFGameManager).GetField("onGameWon", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(DevourerFight.DFGameManager.Instance);
+            var won = Field<System.Action>(DevourerFight.DFGameManager.Instance, "onGameWon");
             won();
             StandIn.Run(3f);
             Assert.Equal(0.875f, bars[0].fillAmount);

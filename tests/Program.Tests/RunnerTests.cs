@@ -22,23 +22,10 @@ namespace Program.Tests
             return go;
         }
 
-        static void Press(KeyCode key)
-        {
-            StandIn.SetKey(key, true);
-            StandIn.Frame();
-            StandIn.SetKey(key, false);
-            StandIn.Frame();
-        }
-
         [Fact]
         public void TaxiStartsOnFirstLaneInputCountsDistanceAndEndsOnTheSecondHit()
         {
-            Server.FindAccount("player@example.com").Personalization = "{\"name\":\"Player#1001\",\"sex\":0}";
-            SignIn();
-            LogConfiguration.instance.Ppersonalization = JsonUtility.FromJson<Personalization.Personalization>(Server.FindAccount("player@example.com").Personalization);
-            bool loaded = false;
-            GameData.Load(() => loaded = true);
-            Assert.True(Until(() => loaded));
+            SignInWithGameData();
             UnityEngine.SceneManagement.SceneManager.LoadScene("Conduction");
             StandIn.Frame();
 
@@ -225,12 +212,7 @@ namespace Program.Tests
         [Fact]
         public void UrbanKeeperStartsOnFirstMovePaysCatchesByStageAndEndsAtZeroLives()
         {
-            Server.FindAccount("player@example.com").Personalization = "{\"name\":\"Player#1001\",\"sex\":0}";
-            SignIn();
-            LogConfiguration.instance.Ppersonalization = JsonUtility.FromJson<Personalization.Personalization>(Server.FindAccount("player@example.com").Personalization);
-            bool loaded = false;
-            GameData.Load(() => loaded = true);
-            Assert.True(Until(() => loaded));
+            SignInWithGameData();
             var (f, ui) = MinigameTests.BuildFrame<UrbanKeeper.UrbanKeeperUIManager>(MiniGameType.UrbanKeeper);
             LoginScene.Set(ui, "money", MinigameTests.Counter("money", f.Money));
             LoginScene.Set(ui, "level", MinigameTests.Counter("level", f.Tally));

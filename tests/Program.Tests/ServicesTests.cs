@@ -24,9 +24,7 @@ namespace Program.Tests
         public void GameDataSavesToTheServerAndLoadsBack()
         {
             SignIn();
-            bool loaded = false;
-            GameData.Load(() => loaded = true);
-            Assert.True(Until(() => loaded));
+            LoadGameData();
             GameData.Current._Position = new Vector3(1f, 2f, 3f);
             GameData.Current._MaxConductionKilometers = 12;
             GameData.Current._MaxConductionKilometers = 8;
@@ -441,8 +439,5 @@ namespace Program.Tests
             StandIn.Run(0.5f);
             BannerContainer._Instance.CloseBanner();
         }
-
-        static T Field<T>(object target, string name) =>
-            (T)target.GetType().GetField(name, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(target);
     }
 }

@@ -87,9 +87,6 @@ namespace Program.Tests
             return shop;
         }
 
-        static T Field<T>(object target, string name) =>
-            (T)target.GetType().GetField(name, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(target);
-
         /// <summary>A shop item button: image, label, price, owned mark, as the shop's lists hold them.</summary>
         static GameObject Item(string name, Transform parent, string price)
         {
@@ -251,8 +248,8 @@ namespace Program.Tests
             var (friends, finder) = FriendsPanel(chat);
             StandIn.Run(0.5f);
 
-            var search = (TMP_InputField)typeof(FriendFinder).GetField("field", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(finder);
-            var results = (RectTransform)typeof(FriendFinder).GetField("friends", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(finder);
+            var search = Field<TMP_InputField>(finder, "field");
+            var results = Field<RectTransform>(finder, "friends");
             search.text = "Friend";
             finder.OnValueChanged();
             Assert.True(Until(() => results.childCount == 1 && results.GetChild(0).name == "1002"));
@@ -269,7 +266,7 @@ namespace Program.Tests
             friends.GetFriends(() => listed = true);
             Assert.True(Until(() => listed));
             Assert.Equal(new[] { "Friend#1002", "Rival#1003" }, Enumerable.Range(0, friends.Count).Select(i => friends[i]._Name));
-            var filter = (TMP_InputField)typeof(Friends).GetField("field", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(friends);
+            var filter = Field<TMP_InputField>(friends, "field");
             filter.text = "Ri";
             friends.OnValueChanged();
             Assert.False(friends[0].gameObject.activeSelf);

@@ -21,7 +21,7 @@ namespace Program.Tests
             Assert.Equal("secret123", scene.Password.text);
             Assert.True(scene.Remember.isOn);
 
-            var background = (RectTransform)typeof(Login.UIManager).GetField("parentBackground", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(scene.UIManager);
+            var background = Field<RectTransform>(scene.UIManager, "parentBackground");
             scene.UIManager.CloseInitialImage();
             Assert.True(Until(() => !background.gameObject.activeSelf, 5f));
         }

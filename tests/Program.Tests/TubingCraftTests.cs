@@ -35,9 +35,7 @@ namespace Program.Tests
         private CraftScene BuildCraft()
         {
             SignIn();
-            bool loaded = false;
-            GameData.Load(() => loaded = true);
-            Assert.True(Until(() => loaded));
+            LoadGameData();
             LogConfiguration.instance.Ppersonalization = new Personalization.Personalization { sex = 0 };
             Personalization.Inventory.GetInventory(false, false).CreateFlatInventory();
 
@@ -167,9 +165,7 @@ namespace Program.Tests
         private TubingScene BuildTubing()
         {
             SignIn();
-            bool loaded = false;
-            GameData.Load(() => loaded = true);
-            Assert.True(Until(() => loaded));
+            LoadGameData();
             LogConfiguration.instance.Ppersonalization = new Personalization.Personalization { name = "Player#1001" };
             UnityEngine.Random.InitState(7);
 
@@ -375,9 +371,7 @@ namespace Program.Tests
         public void CraftingTutorialRunsItsBannerSequenceOnce()
         {
             SignIn();
-            bool loaded = false;
-            GameData.Load(() => loaded = true);
-            Assert.True(Until(() => loaded));
+            LoadGameData();
             var tutorial = new GameObject("Crafting Tutorial").AddComponent<Craft.CraftingTutorial>();
             tutorial.Begin();
             Assert.True(Until(() => BannerText() == Message("Tutorial Crafting")));

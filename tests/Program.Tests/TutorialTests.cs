@@ -141,9 +141,7 @@ namespace Program.Tests
         {
             Server.FindAccount("player@example.com").Coins = 0;
             SignIn();
-            bool loaded = false;
-            GameData.Load(() => loaded = true);
-            Assert.True(Until(() => loaded));
+            LoadGameData();
             UnityEngine.SceneManagement.SceneManager.LoadScene("Tutorial");
             StandIn.Frame();
             Player().gameObject.SetActive(true);
@@ -187,16 +185,12 @@ namespace Program.Tests
         public void GuidedStepsRestoreStepFillPopUpsWalkGuideAndShowInstructions()
         {
             SignIn();
-            bool loaded = false;
-            GameData.Load(() => loaded = true);
-            Assert.True(Until(() => loaded));
+            LoadGameData();
             GameData.Current._TutorialIndex = 1;
             GameData.Current._TutorialPosition = new Vector3(4f, 0f, 2f);
             GameData.Save();
             GameData.Unload();
-            loaded = false;
-            GameData.Load(() => loaded = true);
-            Assert.True(Until(() => loaded));
+            LoadGameData();
             UnityEngine.SceneManagement.SceneManager.LoadScene("Tutorial");
             StandIn.Frame();
 

@@ -26,7 +26,6 @@ namespace FMOD.Studio
                 return;
             }
             state.Playing = true;
-            FMODUnity.RuntimeManager.StandInPlayed.Add(state.Path);
         }
 
         public void stop(STOP_MODE mode)

@@ -6,8 +6,8 @@ using UnityEngine;
 namespace FMODUnity
 {
     /// <summary>
-    /// Entry point to the sound system. Keeps every instance created, every one-shot and every
-    /// started event, for the host to read; buses are kept per path.
+    /// Entry point to the sound system. Keeps every instance created and a state per bus path; one-shots
+    /// are not heard.
     /// </summary>
     public static class RuntimeManager
     {
@@ -20,27 +20,15 @@ namespace FMODUnity
             StandIn.OnReset += StandInReset;
         }
 
-        /// <summary>Stand-in only: every instance created, in order.</summary>
-        public static readonly List<EventInstance> StandInInstances = new List<EventInstance>();
-
-        /// <summary>Stand-in only: every one-shot played, with its position.</summary>
-        public static readonly List<KeyValuePair<string, Vector3>> StandInOneShots = new List<KeyValuePair<string, Vector3>>();
-
-        /// <summary>Stand-in only: the path of every event started (one-shots and instance starts), in order.</summary>
-        public static readonly List<string> StandInPlayed = new List<string>();
-
         public static EventInstance CreateInstance(string path)
         {
             EventInstance instance = new EventInstance(path);
-            StandInInstances.Add(instance);
             allInstances.Add(instance);
             return instance;
         }
 
         public static void PlayOneShot(string path, Vector3 position = default)
         {
-            StandInOneShots.Add(new KeyValuePair<string, Vector3>(path, position));
-            StandInPlayed.Add(path);
         }
 
         public static Bus GetBus(string path)
@@ -64,8 +52,8 @@ namespace FMODUnity
         }
 
         /// <summary>
-        /// Stand-in only (also run by StandIn.Reset): stops every instance and forgets the lists,
-        /// buses and routes. Handles kept by the game stay usable.
+        /// Stand-in only (also run by StandIn.Reset): stops every instance and forgets the buses
+        /// and routes. Handles kept by the game stay usable.
         /// </summary>
         public static void StandInReset()
         {
@@ -75,9 +63,6 @@ namespace FMODUnity
             }
             buses.Clear();
             routes.Clear();
-            StandInInstances.Clear();
-            StandInOneShots.Clear();
-            StandInPlayed.Clear();
         }
 
         internal static void StopRouted(string busPath)

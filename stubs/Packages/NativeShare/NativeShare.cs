@@ -19,9 +19,6 @@ public class NativeShare
     /// <summary>Stand-in only: the files added.</summary>
     public List<string> StandInFiles { get; } = new List<string>();
 
-    /// <summary>Stand-in only: the subject set.</summary>
-    public string StandInSubject { get; private set; }
-
     /// <summary>Stand-in only: the text set.</summary>
     public string StandInText { get; private set; }
 
@@ -33,7 +30,6 @@ public class NativeShare
 
     public NativeShare SetSubject(string subject)
     {
-        StandInSubject = subject;
         return this;
     }
 

@@ -39,15 +39,6 @@ namespace Photon.Chat
             }
         }
 
-        /// <summary>The server drops every client of the user; each gets OnDisconnected on its next Service.</summary>
-        public static void DisconnectUser(string userId)
-        {
-            foreach (ChatClient client in Clients.Where(c => c.UserIdValue == userId).ToArray())
-            {
-                client.Drop(true);
-            }
-        }
-
         /// <summary>Drops every client without callbacks (also run by StandIn.Reset).</summary>
         public static void Reset()
         {

@@ -103,19 +103,6 @@ namespace Photon.Pun
             });
         }
 
-        /// <summary>Makes the player (local or remote) the master client of its room, next frame.</summary>
-        public static void SetMaster(Player player)
-        {
-            PhotonNetwork.Later(() =>
-            {
-                Room room = PhotonNetwork.Cloud.FirstOrDefault(r => r.Players.ContainsValue(player));
-                if (room != null)
-                {
-                    room.MasterClientId = player.ActorNumber;
-                }
-            });
-        }
-
         /// <summary>
         /// A remote player raises an event that reaches the local client next frame, as EventData
         /// with Sender = the player's actor number (dropped if they are not in the same room then).
@@ -141,24 +128,6 @@ namespace Photon.Pun
         public static GameObject InstantiateFrom(Player owner, string prefabName, Vector3 position, Quaternion rotation, object[] data = null)
         {
             return PhotonNetwork.Spawn(owner, prefabName, position, rotation, data);
-        }
-
-        /// <summary>The connection drops next frame: the room is left and OnDisconnected(cause) is called.</summary>
-        public static void DropConnection(DisconnectCause cause = DisconnectCause.ClientTimeout)
-        {
-            PhotonNetwork.Later(() =>
-            {
-                if (PhotonNetwork.State == PhotonNetwork.ClientState.Disconnected)
-                {
-                    return;
-                }
-                if (PhotonNetwork.CurrentRoom != null)
-                {
-                    PhotonNetwork.LeaveCurrentRoom();
-                }
-                PhotonNetwork.State = PhotonNetwork.ClientState.Disconnected;
-                PhotonNetwork.Callback(t => t.OnDisconnected(cause));
-            });
         }
 
         /// <summary>

@@ -2,8 +2,7 @@
 namespace Photon.Realtime
 {
     /// <summary>
-    /// Reason handed to OnDisconnected. The stand-in only disconnects when the host calls
-    /// Photon.Pun.StandInCloud.DropConnection.
+    /// Reason handed to OnDisconnected.
     /// </summary>
     public enum DisconnectCause
     {

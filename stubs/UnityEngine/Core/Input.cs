@@ -11,7 +11,6 @@ namespace UnityEngine
     {
         private static readonly HashSet<KeyCode> keys = new HashSet<KeyCode>();
         private static readonly HashSet<KeyCode> keysDown = new HashSet<KeyCode>();
-        private static readonly HashSet<KeyCode> keysUp = new HashSet<KeyCode>();
         private static readonly bool[] buttons = new bool[3];
         private static readonly bool[] buttonsDown = new bool[3];
         private static readonly bool[] buttonsUp = new bool[3];
@@ -27,11 +26,7 @@ namespace UnityEngine
 
         public static Touch GetTouch(int index) => touchList[index];
 
-        public static bool GetKey(KeyCode key) => keys.Contains(key);
-
         public static bool GetKeyDown(KeyCode key) => keysDown.Contains(key);
-
-        public static bool GetKeyUp(KeyCode key) => keysUp.Contains(key);
 
         public static float GetAxis(string axisName) => axes.TryGetValue(axisName, out float v) ? v : 0f;
 
@@ -49,9 +44,9 @@ namespace UnityEngine
             {
                 keysDown.Add(key);
             }
-            else if (!down && keys.Remove(key))
+            else if (!down)
             {
-                keysUp.Add(key);
+                keys.Remove(key);
             }
         }
 
@@ -71,7 +66,6 @@ namespace UnityEngine
         internal static void EndFrame()
         {
             keysDown.Clear();
-            keysUp.Clear();
             for (int i = 0; i < 3; i++)
             {
                 buttonsDown[i] = buttonsUp[i] = false;
@@ -111,7 +105,6 @@ namespace UnityEngine
     /// <summary>One finger on the screen, as the host describes it.</summary>
     public struct Touch
     {
-        public int fingerId { get; set; }
 
         public Vector2 position { get; set; }
 

@@ -48,8 +48,6 @@ namespace UnityEngine
         /// <summary>Calls the named method after <paramref name="time"/> seconds of scaled time.</summary>
         public void Invoke(string methodName, float time) => Engine.AddInvoke(this, methodName, time, -1f);
 
-        public void InvokeRepeating(string methodName, float time, float repeatRate) => Engine.AddInvoke(this, methodName, time, repeatRate);
-
         public void CancelInvoke() => Engine.CancelInvokes(this, null);
 
         public void CancelInvoke(string methodName) => Engine.CancelInvokes(this, methodName);

@@ -20,8 +20,6 @@ namespace UnityEngine.SceneManagement
 
         public int buildIndex { get; internal set; }
 
-        public bool isLoaded => SceneManager.IsLoaded(handle);
-
         public override string ToString() => name;
     }
 
@@ -80,8 +78,6 @@ namespace UnityEngine.SceneManagement
             LoadSceneAsync(NameOf(sceneBuildIndex), mode);
 
         private static string NameOf(int index) => StandIn.BuildScenes[index];
-
-        internal static bool IsLoaded(int handle) => handle != 0 && loaded.ContainsKey(handle);
 
         /// <summary>Start of a frame: loads asked for in earlier frames are loaded up to 0.9.</summary>
         internal static void BeginFrame()

@@ -32,25 +32,6 @@ namespace UnityEngine
             return -1;
         }
 
-        public static string LayerToName(int layer)
-        {
-            foreach (KeyValuePair<string, int> pair in BuiltIn)
-            {
-                if (pair.Value == layer)
-                {
-                    return pair.Key;
-                }
-            }
-            foreach (KeyValuePair<string, int> pair in StandInNames)
-            {
-                if (pair.Value == layer)
-                {
-                    return pair.Key;
-                }
-            }
-            return "";
-        }
-
         public static int GetMask(params string[] layerNames)
         {
             int mask = 0;

@@ -32,8 +32,6 @@ namespace UnityEngine
 
         public void SetTrigger(string name) => bools[StringToHash(name)] = true;
 
-        public void ResetTrigger(string name) => bools[StringToHash(name)] = false;
-
         public void SetBool(string name, bool value) => bools[StringToHash(name)] = value;
 
         public bool GetBool(string name) => bools.TryGetValue(StringToHash(name), out bool v) ? v : false;

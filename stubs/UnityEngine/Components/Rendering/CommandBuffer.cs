@@ -10,9 +10,6 @@ namespace UnityEngine.Rendering
 
         public string name { get; set; } = "";
 
-        /// <summary>Stand-in only: the recorded commands, e.g. "DrawRenderer Wall".</summary>
-        public IReadOnlyList<string> StandInCommands => commands;
-
         public void DrawRenderer(Renderer renderer, Material material) => commands.Add($"DrawRenderer {renderer.name} {material?.name}");
 
         public void GetTemporaryRT(int nameID, int width, int height, int depthBuffer, FilterMode filter) => commands.Add($"GetTemporaryRT {nameID} {width}x{height} {depthBuffer} {filter}");

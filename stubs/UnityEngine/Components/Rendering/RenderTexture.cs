@@ -25,18 +25,9 @@ namespace UnityEngine
         public int depth { get; set; }
         public RenderTextureFormat format { get; set; }
 
-        /// <summary>True after Create, false after Release.</summary>
-        public bool IsCreated() => created;
-
-        private bool created;
-
-        public bool Create()
+        public void Release()
         {
-            created = true;
-            return true;
         }
-
-        public void Release() => created = false;
 
         public static RenderTexture GetTemporary(int width, int height, int depthBuffer = 0, RenderTextureFormat format = RenderTextureFormat.Default)
         {

@@ -48,13 +48,6 @@ namespace UnityEngine
             }
         }
 
-        public Color[] GetPixels() => (Color[])pixels.Clone();
-
-        public void SetPixels(Color[] colors)
-        {
-            Array.Copy(colors, pixels, Math.Min(colors.Length, pixels.Length));
-        }
-
         public void Apply()
         {
         }

@@ -61,7 +61,7 @@ namespace UnityEngine.Networking
 
         public UnityWebRequestAsyncOperation SendWebRequest()
         {
-            var operation = new UnityWebRequestAsyncOperation(this);
+            var operation = new UnityWebRequestAsyncOperation();
             var message = new HttpRequestMessage(new HttpMethod(method), url);
             if (uploadHandler?.data != null)
             {

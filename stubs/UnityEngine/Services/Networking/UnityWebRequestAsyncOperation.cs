@@ -6,13 +6,6 @@ namespace UnityEngine.Networking
     /// </summary>
     public class UnityWebRequestAsyncOperation : AsyncOperation
     {
-        public UnityWebRequest webRequest { get; }
-
-        internal UnityWebRequestAsyncOperation(UnityWebRequest request)
-        {
-            webRequest = request;
-        }
-
         internal void Finish()
         {
             StandInComplete();
