@@ -90,17 +90,24 @@ namespace Program.Tests
             container.StartSequence("One Banner");
             Assert.True(Until(() => BannerText() == "Hola"));
             Assert.Equal("Happy", Field<UnityEngine.UI.Image>(Banner._Instance, "imageRobot").sprite.name);
-            CloseBanner();
+            TapBanner();
+            Assert.True(Until(() => !Banner.IsOpen));
+
+            container.StartSequence("Map Tutorial");
+            Assert.True(Until(() => BannerText() == Message("Map Tutorial", 0)));
+            TapBanner();
+            Assert.True(Until(() => BannerText() == Message("Map Tutorial", 1)));
+            TapBanner();
             Assert.True(Until(() => !Banner.IsOpen));
 
             bool called = false;
             container.SetCallback("Time Out", 1, () => called = true);
             container.StartSequence("Time Out");
             Assert.True(Until(() => BannerText() == Message("Time Out", 0)));
-            CloseBanner();
+            TapBanner();
             Assert.True(Until(() => BannerText() == Message("Time Out", 1)));
             Assert.False(called);
-            CloseBanner();
+            TapBanner();
             Assert.True(Until(() => called));
             Assert.False(Banner.IsOpen);
             Assert.False(Field<GameObject>(Banner._Instance, "blocker").activeSelf);
@@ -115,11 +122,13 @@ namespace Program.Tests
             ErrorReceiver.ViewError("HTTP/1.1 404 Not Found");
             Assert.True(Until(() => BannerText() == Message("Time Out")));
 
+            SignIn();
             SceneManager.LoadScene("City");
             StandIn.Frame();
-            ErrorReceiver.ViewError("HTTP/1.1 401 Unauthorized");
+            LogConfiguration.instance.Ptoken = "expired";
+            Money.Pinstance.Pmoney += 1;
             Assert.True(Until(() => BannerText() == Message("Session Expired")));
-            CloseBanner();
+            TapBanner();
             Assert.True(Until(() => SceneManager.GetActiveScene().name == "0 Log In" && !Loading.isPlaying, 15f));
         }
 
@@ -161,7 +170,7 @@ namespace Program.Tests
             Assert.Equal("Question?", Field<GameObject>(popup, "msgText").GetComponent<TMPro.TextMeshProUGUI>().text);
             Assert.True(Field<GameObject>(popup, "yes").activeSelf);
             Assert.Equal(Vector3.one, popup._panel.localScale);
-            popup.Yes();
+            Field<GameObject>(popup, "yes").GetComponent<Button>().StandInClick();
             Assert.True(yes);
             Assert.False(YesNoPopUp.IsOpen);
             StandIn.Run(0.3f);
@@ -175,6 +184,12 @@ namespace Program.Tests
             Assert.True(no);
             Assert.True(yes);
             Assert.False(YesNoPopUp.IsOpen);
+
+            no = false;
+            popup.Open("Title", "Once more?", null, () => no = true);
+            StandIn.Run(0.3f);
+            Field<GameObject>(popup, "no").GetComponent<Button>().StandInClick();
+            Assert.True(no);
         }
 
         [Fact]
@@ -434,10 +449,12 @@ namespace Program.Tests
             return mute;
         }
 
-        static void CloseBanner()
+        /// <summary>Taps the one button that the shown panel offers (close, next), as a player would.</summary>
+        static void TapBanner()
         {
             StandIn.Run(0.5f);
-            BannerContainer._Instance.CloseBanner();
+            var shown = Banner._Instance.GetComponentsInChildren<Button>().Where(b => b.transform.parent.localScale.x > 0f);
+            Assert.True(Assert.Single(shown).StandInClick());
         }
     }
 }
