@@ -150,6 +150,7 @@ public class RankingModule : MinigameUIModule
             new string[] { nameIDs[8], "700", "9" },
             new string[] { nameIDs[9], "500", "10" }
         });
+        minigamesScores.Add(MiniGameType.FlappyBird, minigamesScores[MiniGameType.UrbanKeeper]);
         
         //---------------------------------------------------------------------------------------
     }

@@ -1095,15 +1095,6 @@ public class ShopPopUp : MonoBehaviour
         {
             if (Money.Pinstance.Pmoney - int.Parse(friendValuetTxt.text) > 0)
             {
-                Money.Pinstance.Pmoney -= int.Parse(friendValuetTxt.text);
-                UIManager UI = FindObjectOfType<UIManager>();
-
-                if (UI != null)
-                {
-                    UI.UpdateMoneyWithoutAnimation();
-                    moneyTxt.text = Money.Pinstance.Pmoney.ToString();
-                }
-
                 RectTransform friend = null;
                 for (int i = 0; i < friends.childCount; i++)
                 {
@@ -1116,6 +1107,15 @@ public class ShopPopUp : MonoBehaviour
 
                 if (friend)
                 {
+                    Money.Pinstance.Pmoney -= int.Parse(friendValuetTxt.text);
+                    UIManager UI = FindObjectOfType<UIManager>();
+
+                    if (UI != null)
+                    {
+                        UI.UpdateMoneyWithoutAnimation();
+                        moneyTxt.text = Money.Pinstance.Pmoney.ToString();
+                    }
+
                     friendPurchaseBtn.interactable = false;
                     friendcloseBtn.interactable = false;
 

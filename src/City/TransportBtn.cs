@@ -113,7 +113,7 @@ namespace City
                                 managerCinematics.SetVideoAndPlay(Resources.Load<VideoClip>("Videos/2-TransportBoy"), Resources.Load<RenderTexture>("Render Texture/Cinematic RenderTexture"), false, false, false, false, 1f, "event:/MUSICAS/MusicaCinematicaTransporte", null);
                                 break;
                             case Character.Type.girl:
-                                managerCinematics.SetVideoAndPlay(Resources.Load<VideoClip>("Videos/2-TransporGirl"), Resources.Load<RenderTexture>("Render Texture/Cinematic RenderTexture"), false, false, false, false, 1f, "event:/MUSICAS/MusicaCinematicaTransporte", null);
+                                managerCinematics.SetVideoAndPlay(Resources.Load<VideoClip>("Videos/2-TransportGirl"), Resources.Load<RenderTexture>("Render Texture/Cinematic RenderTexture"), false, false, false, false, 1f, "event:/MUSICAS/MusicaCinematicaTransporte", null);
                                 break;
                             case Character.Type.robot:
                             // Unknown character types use the robot video.

@@ -203,7 +203,7 @@ namespace Program.Tests
             data._Bots.OfType<HidingBot>().Select(b => b.gameObject).Concat(data._Player.GetComponent<HSHider>() ? new[] { data._Player } : new GameObject[0]).ToArray();
 
         [Fact]
-        public void OfflineRoundDealsRolesJailsAndRescuesUntilTheSeekerWins()
+        public void OfflineRoundDealsRolesJailsUnderADrawnMarkerAndRescuesUntilTheSeekerWins()
         {
             var s = Build(new Vector3(0.3f, 0f, 0.3f), 120);
             Click(s.OfflineButton);
@@ -228,6 +228,8 @@ namespace Program.Tests
 
             HSRespawnPointOffline respawn = null;
             Assert.True(Until(() => (respawn = Object.FindObjectOfType<HSRespawnPointOffline>()) != null, 20f), "nobody was caught");
+            var overlay = s.Camera.GetCommandBuffers(CameraEvent.AfterReflections).Single();
+            Assert.Contains("DrawRenderer Marker Respawn Marker", Field<System.Collections.Generic.List<string>>(overlay, "commands"));
             if (!playerSeeks)
             {
                 Assert.NotEqual(seekerStart, data._SeekerObj.transform.position);

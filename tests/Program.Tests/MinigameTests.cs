@@ -214,7 +214,7 @@ namespace Program.Tests
         }
 
         [Fact]
-        public void FlappyTapsJumpWallsScoreCoinsPayAndHitsCostLivesUntilTheGameEnds()
+        public void FlappyTapsJumpWallsScoreCoinsPayAndHitsCostLivesUntilTheEndScreenRanksTheScore()
         {
             SignInWithGameData();
             Obstacle.OnTouched = null;
@@ -261,6 +261,9 @@ namespace Program.Tests
             Assert.True(f.End.gameObject.activeSelf);
             Assert.Equal(2, GameData.Current._MaxBoxesPassed);
             Assert.True(Until(() => Server.FindAccount("player@example.com").Scores.GetValueOrDefault("FlappyBird") == 2));
+            f.WorldTab.StandInClick();
+            var slots = f.World.GetComponentsInChildren<RankingSlot>(true);
+            Assert.True(Until(() => slots.Any(slot => Field<TextMeshProUGUI>(slot, "nicknameTxt").text == "Player" && Field<TextMeshProUGUI>(slot, "scoreTxt").text == "2")));
         }
 
         static GameObject Block(string name)

@@ -370,7 +370,7 @@ namespace Program.Tests
         }
 
         [Fact]
-        public void GiftToAFriendTakesCoinsPostsTheGiftAndNotifiesTheFriend()
+        public void GiftToAFriendTakesCoinsOnlyOnceAFriendIsPickedPostsTheGiftAndNotifiesTheFriend()
         {
             Play();
             Call(LogConfiguration.instance.Ptoken, "POST", "friends", "{\"id\":\"1002\"}");
@@ -390,6 +390,9 @@ namespace Program.Tests
             var friends = Field<RectTransform>(shop, "friends");
             Assert.True(Until(() => friends.childCount == 1));
             Assert.Equal("Friend#1002", friends.GetChild(0).GetChild(1).GetComponent<TMP_Text>().text);
+            shop.FriendPurchase();
+            Assert.True(Until(() => BannerText() == "¿Para quién es el regalo?"));
+            Assert.Equal(500, Money.Pinstance.Pmoney);
             friends.GetChild(0).GetComponent<FriendOption>().OnPointerDown(null);
             shop.FriendPurchase();
             Assert.True(Until(() => BannerText() == "¡Muy bien! Tu regalo se ha enviado exitosamente."));
