@@ -69,7 +69,6 @@ namespace Program.Tests
             LoginScene.Set(m, "instructions", Add<TextMeshProUGUI>("Instructions", t));
             foreach (var kind in new[] { "boy", "girl", "robot" })
             {
-                LoginScene.Set(m, kind, new Personalization.Personalization());
                 LoginScene.Set(m, kind + "Skin", new Material(Shader.Find("Standard")));
                 var body = new GameObject(kind, typeof(Animator)).transform;
                 body.SetParent(t);
@@ -191,7 +190,6 @@ namespace Program.Tests
             bool loaded = false;
             GameData.Load(() => loaded = true);
             Assert.True(Until(() => loaded), string.Join("\n", Debug.StandInLog));
-            LogConfiguration.instance.Ppersonalization = new Personalization.Personalization();
             return BuildScreen();
         }
 
@@ -212,7 +210,6 @@ namespace Program.Tests
         {
             LocalSave();
             new GameObject("Log", typeof(LogConfiguration));
-            LogConfiguration.instance.Ppersonalization = new Personalization.Personalization();
             string file = Application.persistentDataPath + "/Ulumina Personalization.json";
             File.WriteAllText(file, "{}");
             GameData.Load();

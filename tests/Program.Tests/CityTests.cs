@@ -291,7 +291,6 @@ namespace Program.Tests
         public void ChestGivesOutfitCraftOrCoinsAndOpenedChestsStayHidden()
         {
             Play();
-            LogConfiguration.instance.Ppersonalization ??= new Personalization.Personalization();
             Personalization.Inventory.GetInventory().CreateFlatInventory();
             var ui = City();
             var prefabs = Go("Prefabs");

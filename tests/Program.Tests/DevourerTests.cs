@@ -162,14 +162,21 @@ namespace Program.Tests
             s.Manager.thickness = 25f;
             game.SetActive(true);
 
-            var overworld = new GameObject("Overworld Devourer");
-            overworld.SetActive(false);
-            overworld.AddComponent<GameObjectIndexer>().id = "devourer-1";
-            s.Overworld = Add<OverworldDevourer>(overworld, ("center", Vector3.zero), ("detectionRadius", 5f), ("motionSpeed", 4f), ("questionPath", questionPath));
-            s.Overworld.loseCoins = false;
-            overworld.SetActive(true);
+            s.Overworld = Overworld("devourer-1", questionPath);
             StandIn.Frame();
             return s;
+        }
+
+        /// <summary>An overworld devourer of the city that holds the question path.</summary>
+        static OverworldDevourer Overworld(string id, string questionPath)
+        {
+            var overworld = new GameObject("Overworld Devourer");
+            overworld.SetActive(false);
+            overworld.AddComponent<GameObjectIndexer>().id = id;
+            var devourer = Add<OverworldDevourer>(overworld, ("center", Vector3.zero), ("detectionRadius", 5f), ("motionSpeed", 4f), ("questionPath", questionPath));
+            devourer.loseCoins = false;
+            overworld.SetActive(true);
+            return devourer;
         }
 
         /// <summary>Chases the character into the devourer and touches it, as the overworld does.</summary>
@@ -306,7 +313,7 @@ namespace Program.Tests
         }
 
         [Fact]
-        public void ClearingTheLastWaveWinsStoresTheDevourerAndShowsItsQuestion()
+        public void ClearingTheLastWaveWinsStoresTheDevourerAndShowsItsQuestionThenTheNextFightIsWonToo()
         {
             Play();
             var s = Build("1");
@@ -317,6 +324,15 @@ namespace Program.Tests
             Assert.Equal(1, GameData.Current._DefeatedDevourers);
             Assert.Equal("Ordena lo que más te gusta hacer en tu tiempo libre", s.Question.transform.parent.Q<TMPro.TextMeshProUGUI>("Question").text);
             Assert.False(s.Send.activeSelf);
+
+            s.Manager.EndGameSequence();
+            Assert.True(Until(() => s.Character.activeSelf && !s.Player.gameObject.activeSelf));
+            s.Overworld = Overworld("devourer-2", null);
+            Touch(s);
+            Win(s);
+            Assert.True(Until(() => s.PositiveTally.activeSelf && !s.Overworld.gameObject.activeSelf, 5f));
+            Assert.False(GameData.Current._AliveDevourers["devourer-2"]);
+            Assert.Equal(2, GameData.Current._DefeatedDevourers);
         }
 
         [Fact]

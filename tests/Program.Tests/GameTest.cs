@@ -29,6 +29,10 @@ namespace Program.Tests
             SetStatic(typeof(City.QuestionRewardPopup), "_IsOpen", false);
             SetStatic(typeof(City.PauseUIModule), "IsOpen", false);
             ((System.Collections.IList)typeof(City.ExitController).GetField("pauseActions", Flags).GetValue(null)).Clear();
+            typeof(TurnOffPanelsModule).GetField("OnExecuted", Flags).SetValue(null, null);
+            DevourerFight.LighthouseTutorial.OnUnfillBar = null;
+            Dragger.OnCheckDrop = null;
+            Tubing.TubingGameManager.OnStartingGame = null;
             Application.StandInPersistentDataPath = Path.Combine(Path.GetTempPath(), "program-tests", Guid.NewGuid().ToString("N"));
         }
 
@@ -58,14 +62,15 @@ namespace Program.Tests
         }
 
         /// <summary>
-        /// Logs in a player with a saved name and loads the game data, as the city would have.
+        /// Logs in a player with a saved name and loads the game data and the personalization, as Play does.
         /// </summary>
         protected void SignInWithGameData()
         {
             Server.FindAccount("player@example.com").Personalization = "{\"name\":\"Player#1001\",\"sex\":0}";
-            SignIn();
-            LogConfiguration.instance.Ppersonalization = JsonUtility.FromJson<Personalization.Personalization>(Server.FindAccount("player@example.com").Personalization);
-            LoadGameData();
+            var scene = SignIn();
+            bool personalized = false;
+            scene.LogIn.CheckPersonalization(scene.PlayButton, value => personalized = value);
+            Assert.True(Until(() => personalized));
         }
 
         /// <summary>Builds an inactive object with the component, sets its fields, then activates it.</summary>

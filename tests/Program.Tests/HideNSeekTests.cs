@@ -403,7 +403,7 @@ namespace Program.Tests
             bare.Initialize();
             StandIn.Frame();
             Assert.False(bare.Initialized);
-            Assert.Null(bare.GetComponent<HideNSeekRenderPipeline>());
+            Assert.Null(GameObject.Find("Bare").GetComponent<HideNSeekRenderPipeline>());
         }
 
         [Fact]

@@ -69,7 +69,7 @@ namespace Program.Tests
             public Inventory Inventory;
             public Dictionary<string, GameObject> Hats = new Dictionary<string, GameObject>();
             public ItemOption[] Options = new ItemOption[3];
-            public GameObject PetBlock, Food, Blocker, HungerImg, WashImg, SpongePanel, None;
+            public GameObject PetBlock, Food, Blocker, HungerImg, WashImg, SpongePanel, None, PetsPanel;
             public RectTransform PetsPanelBtn, WashButton;
             public Canvas Canvas;
 
@@ -108,6 +108,7 @@ namespace Program.Tests
                 s.Food.SetActive(false);
                 s.SpongePanel = Ui("Sponge Panel", s.Canvas.transform).gameObject;
                 s.SpongePanel.SetActive(false);
+                s.PetsPanel = Ui("Pets Panel", s.Canvas.transform).gameObject;
                 s.Blocker = Ui("Blocker", s.Canvas.transform).gameObject;
                 s.Blocker.SetActive(false);
                 s.HungerImg = Ui("Hunger", bubble).gameObject;
@@ -128,7 +129,7 @@ namespace Program.Tests
                     ["appleAnimation"] = frames, ["iceCreamAnimation"] = frames, ["washBtn"] = s.WashButton.gameObject,
                     ["washImg"] = s.WashImg, ["spongePanel"] = s.SpongePanel, ["anorherImg"] = other.GetComponent<Image>(),
                     ["camera"] = camera.GetComponent<Camera>(), ["petsPanelBtn"] = s.PetsPanelBtn.GetComponent<Button>(),
-                    ["petsPanel"] = Ui("Pets Panel", s.Canvas.transform).gameObject, ["items"] = items, ["petBlock"] = s.PetBlock,
+                    ["petsPanel"] = s.PetsPanel, ["items"] = items, ["petBlock"] = s.PetBlock,
                     ["blocker"] = s.Blocker, ["continueBtn"] = Ui("Continue", s.Canvas.transform).gameObject,
                     ["petsBtn"] = s.PetsPanelBtn.GetComponent<Image>(), ["openColor"] = Color.white, ["closeColor"] = Color.black,
                     ["exitBtn"] = Ui("Exit", s.Canvas.transform).gameObject,
@@ -138,6 +139,7 @@ namespace Program.Tests
                     LoginScene.Set(m, field.Key, field.Value);
                 }
 
+                s.PetsPanelBtn.GetComponent<Button>().onClick.AddListener(m.PetPanel);
                 holder.SetActive(true);
                 return s;
             }
@@ -297,6 +299,8 @@ namespace Program.Tests
         {
             SignIn();
             LoadGameData();
+            LogConfiguration.instance._Pet = Profile("cat", "cat");
+            var screen = PetScreen.Build();
             var names = new[] { "feedBtn", "foodPanel", "washBtn", "spongePanel", "scrollBtn", "saveBtn" };
             var parts = new Dictionary<string, GameObject>();
             PersonalizationTutorial Build()
@@ -341,8 +345,13 @@ namespace Program.Tests
             Assert.Equal(Message("Tutorial Pets", 3), BannerText());
             Close();
             Assert.Equal("scrollBtn", Shown());
-            PetManager.OnClosePets();
+            screen.PetsPanelBtn.GetComponent<Button>().StandInClick();
             StandIn.Run(1f);
+            Assert.True(screen.PetsPanel.activeSelf);
+            Assert.Null(BannerText());
+            screen.PetsPanelBtn.GetComponent<Button>().StandInClick();
+            StandIn.Run(1f);
+            Assert.False(screen.PetsPanel.activeSelf);
             Assert.Equal(Message("Tutorial Pets", 4), BannerText());
             Close();
             Assert.Equal("feedBtn,washBtn,scrollBtn,saveBtn", Shown());

@@ -382,7 +382,6 @@ namespace Program.Tests
         public void LighthouseVisitSendsTheRankedDoorsThenBothQuestionsAndStoresTheLighthouseCompleted()
         {
             Play();
-            LogConfiguration.instance.Ppersonalization ??= new Personalization.Personalization();
             Craft.Inventory.GetInventory();
             var ui = CityTests.City();
             var counter = Hud();

@@ -269,6 +269,36 @@ namespace UnityEngine
             return value;
         }
 
+        /// <summary>
+        /// Gives each serialized field of a [Serializable] plain class type (not an engine object, string, array or
+        /// list) that is still null a new instance, and fills those instances the same way up to the serializer's depth
+        /// limit: the engine's serializer has no null for such fields. Field initializers' values are kept.
+        /// </summary>
+        internal static void Fill(object target, int depth = 0)
+        {
+            if (depth > 10)
+            {
+                return;
+            }
+            foreach (FieldInfo f in Fields(target.GetType()))
+            {
+                Type t = f.FieldType;
+                if (f.DeclaringType.Assembly == stubs || !t.IsClass || t.IsArray || t == typeof(string) || typeof(Object).IsAssignableFrom(t) ||
+                    (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>)) || !IsSerializable(t) ||
+                    !t.IsDefined(typeof(SerializableAttribute), false))
+                {
+                    continue;
+                }
+                object value = f.GetValue(target);
+                if (value == null)
+                {
+                    value = New(t);
+                    f.SetValue(target, value);
+                }
+                Fill(value, depth + 1);
+            }
+        }
+
         internal static object New(Type t)
         {
             try

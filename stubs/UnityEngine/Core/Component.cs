@@ -10,45 +10,52 @@ namespace UnityEngine
     {
         internal GameObject owner;
 
-        public GameObject gameObject => owner;
+        public GameObject gameObject
+        {
+            get
+            {
+                Alive();
+                return owner;
+            }
+        }
 
-        public Transform transform => owner?.transform;
+        public Transform transform => gameObject?.transform;
 
         public string tag
         {
-            get => owner.tag;
-            set => owner.tag = value;
+            get => gameObject.tag;
+            set => gameObject.tag = value;
         }
 
-        public bool CompareTag(string tag) => owner.CompareTag(tag);
+        public bool CompareTag(string tag) => gameObject.CompareTag(tag);
 
-        public Component GetComponent(Type type) => owner.GetComponent(type);
+        public Component GetComponent(Type type) => gameObject.GetComponent(type);
 
-        public T GetComponent<T>() => owner.GetComponent<T>();
+        public T GetComponent<T>() => gameObject.GetComponent<T>();
 
-        public bool TryGetComponent<T>(out T component) => owner.TryGetComponent(out component);
+        public bool TryGetComponent<T>(out T component) => gameObject.TryGetComponent(out component);
 
-        public T[] GetComponents<T>() => owner.GetComponents<T>();
+        public T[] GetComponents<T>() => gameObject.GetComponents<T>();
 
-        public T GetComponentInChildren<T>(bool includeInactive = false) => owner.GetComponentInChildren<T>(includeInactive);
+        public T GetComponentInChildren<T>(bool includeInactive = false) => gameObject.GetComponentInChildren<T>(includeInactive);
 
-        public T[] GetComponentsInChildren<T>(bool includeInactive = false) => owner.GetComponentsInChildren<T>(includeInactive);
+        public T[] GetComponentsInChildren<T>(bool includeInactive = false) => gameObject.GetComponentsInChildren<T>(includeInactive);
 
-        public T GetComponentInParent<T>(bool includeInactive = false) => owner.GetComponentInParent<T>(includeInactive);
+        public T GetComponentInParent<T>(bool includeInactive = false) => gameObject.GetComponentInParent<T>(includeInactive);
 
-        public T[] GetComponentsInParent<T>(bool includeInactive = false) => owner.GetComponentsInParent<T>(includeInactive);
+        public T[] GetComponentsInParent<T>(bool includeInactive = false) => gameObject.GetComponentsInParent<T>(includeInactive);
 
-        public void SendMessage(string methodName) => owner.SendMessage(methodName);
+        public void SendMessage(string methodName) => gameObject.SendMessage(methodName);
 
-        public void SendMessage(string methodName, SendMessageOptions options) => owner.SendMessage(methodName, options);
+        public void SendMessage(string methodName, SendMessageOptions options) => gameObject.SendMessage(methodName, options);
 
         public void SendMessage(string methodName, object value, SendMessageOptions options = SendMessageOptions.RequireReceiver) =>
-            owner.SendMessage(methodName, value, options);
+            gameObject.SendMessage(methodName, value, options);
 
-        public void BroadcastMessage(string methodName, SendMessageOptions options) => owner.BroadcastMessage(methodName, options);
+        public void BroadcastMessage(string methodName, SendMessageOptions options) => gameObject.BroadcastMessage(methodName, options);
 
         public void BroadcastMessage(string methodName, object parameter = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) =>
-            owner.BroadcastMessage(methodName, parameter, options);
+            gameObject.BroadcastMessage(methodName, parameter, options);
     }
 
     /// <summary>
@@ -60,9 +67,14 @@ namespace UnityEngine
 
         public bool enabled
         {
-            get => enabledValue;
+            get
+            {
+                Alive();
+                return enabledValue;
+            }
             set
             {
+                Alive();
                 if (enabledValue != value)
                 {
                     enabledValue = value;

@@ -180,6 +180,7 @@ namespace UnityEngine
                 AddRequired(go, type);
             }
             var c = (Component)Activator.CreateInstance(type, true);
+            Cloner.Fill(c);
             AttachRaw(go, c);
             if (!go.limbo && c is MonoBehaviour mb)
             {
@@ -364,11 +365,15 @@ namespace UnityEngine
                     Wake(mb);
                 }
             }
+            if (go.destroyed)
+            {
+                return;
+            }
             foreach (Transform child in go.transform.children.ToArray())
             {
-                if (child.gameObject.activeSelfValue)
+                if (child.owner.activeSelfValue)
                 {
-                    Activate(child.gameObject);
+                    Activate(child.owner);
                 }
             }
         }
@@ -382,11 +387,15 @@ namespace UnityEngine
                     Sleep(mb);
                 }
             }
+            if (go.destroyed)
+            {
+                return;
+            }
             foreach (Transform child in go.transform.children.ToArray())
             {
-                if (child.gameObject.activeSelfValue)
+                if (child.owner.activeSelfValue)
                 {
-                    Deactivate(child.gameObject);
+                    Deactivate(child.owner);
                 }
             }
         }
@@ -783,6 +792,10 @@ namespace UnityEngine
             if (!go.limbo && go.activeInHierarchy)
             {
                 Deactivate(go);
+            }
+            if (go.destroyed)
+            {
+                return;
             }
             go.transform.parentTransform?.children.Remove(go.transform);
             go.transform.parentTransform = null;

@@ -42,22 +42,58 @@ namespace UnityEngine
             }
         }
 
-        public Transform transform => (Transform)components[0];
+        private string tagValue = "Untagged";
+
+        public Transform transform
+        {
+            get
+            {
+                Alive();
+                return (Transform)components[0];
+            }
+        }
 
         public GameObject gameObject => this;
 
-        public string tag { get; set; } = "Untagged";
+        public string tag
+        {
+            get
+            {
+                Alive();
+                return tagValue;
+            }
+            set
+            {
+                Alive();
+                tagValue = value;
+            }
+        }
 
         public int layer { get; set; }
 
-        public bool activeSelf => activeSelfValue;
+        public bool activeSelf
+        {
+            get
+            {
+                Alive();
+                return activeSelfValue;
+            }
+        }
 
-        public bool activeInHierarchy => !destroyed && activeSelfValue && (transform.parent == null || transform.parent.gameObject.activeInHierarchy);
+        public bool activeInHierarchy
+        {
+            get
+            {
+                Alive();
+                return activeSelfValue && (transform.parent == null || transform.parent.gameObject.activeInHierarchy);
+            }
+        }
 
         public bool CompareTag(string tag) => this.tag == tag;
 
         public void SetActive(bool value)
         {
+            Alive();
             if (value == activeSelfValue)
             {
                 return;
@@ -67,12 +103,17 @@ namespace UnityEngine
             Engine.HierarchyActiveChanged(this, was);
         }
 
-        public Component AddComponent(Type componentType) => Engine.AddComponent(this, componentType, true);
+        public Component AddComponent(Type componentType)
+        {
+            Alive();
+            return Engine.AddComponent(this, componentType, true);
+        }
 
         public T AddComponent<T>() where T : Component => (T)AddComponent(typeof(T));
 
         public Component GetComponent(Type type)
         {
+            Alive();
             foreach (Component c in components)
             {
                 if (type.IsInstanceOfType(c))
@@ -93,6 +134,7 @@ namespace UnityEngine
 
         public T[] GetComponents<T>()
         {
+            Alive();
             var list = new List<T>();
             foreach (Component c in components)
             {
@@ -130,6 +172,7 @@ namespace UnityEngine
 
         public T[] GetComponentsInChildren<T>(bool includeInactive = false)
         {
+            Alive();
             var list = new List<T>();
             CollectInChildren(this, list, includeInactive);
             return list.ToArray();
@@ -174,6 +217,7 @@ namespace UnityEngine
 
         public T[] GetComponentsInParent<T>(bool includeInactive = false)
         {
+            Alive();
             var list = new List<T>();
             for (Transform t = transform; t != null; t = t.parent)
             {
@@ -191,6 +235,7 @@ namespace UnityEngine
 
         public void SendMessage(string methodName, object value, SendMessageOptions options = SendMessageOptions.RequireReceiver)
         {
+            Alive();
             if (!Engine.Deliver(this, methodName, value) && options == SendMessageOptions.RequireReceiver)
             {
                 Debug.LogError("SendMessage " + methodName + " has no receiver!");
@@ -201,6 +246,7 @@ namespace UnityEngine
 
         public void BroadcastMessage(string methodName, object parameter = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
         {
+            Alive();
             if (!Broadcast(this, methodName, parameter) && options == SendMessageOptions.RequireReceiver)
             {
                 Debug.LogError("BroadcastMessage " + methodName + " has no receiver!");

@@ -18,7 +18,7 @@ namespace UnityEngine
         {
             if (owner == null || destroyed || !owner.activeInHierarchy || owner.limbo)
             {
-                Debug.LogError("Coroutine couldn't be started because the game object '" + name + "' is inactive!");
+                Debug.LogError("Coroutine couldn't be started because the game object '" + (owner == null || destroyed ? "" : name) + "' is inactive!");
                 return null;
             }
             return Engine.StartCoroutine(this, routine);

@@ -5,7 +5,8 @@ using System.Collections.Generic;
 namespace UnityEngine
 {
     /// <summary>
-    /// Base of every engine object. A destroyed object compares equal to null, as in the engine.
+    /// Base of every engine object. A destroyed object compares equal to null, as in the engine, and the members that
+    /// scripts use throw MissingReferenceException.
     /// </summary>
     public class Object
     {
@@ -16,17 +17,32 @@ namespace UnityEngine
 
         public string name
         {
-            get => this is Component c ? (c.gameObject == null ? "" : c.gameObject.name) : objectName;
+            get
+            {
+                Alive();
+                return this is Component c ? (c.owner == null ? "" : c.owner.name) : objectName;
+            }
             set
             {
-                if (this is Component c && c.gameObject != null)
+                Alive();
+                if (this is Component c && c.owner != null)
                 {
-                    c.gameObject.name = value;
+                    c.owner.name = value;
                 }
                 else
                 {
                     objectName = value;
                 }
+            }
+        }
+
+        /// <summary>Throws, as the engine does, when a destroyed object's members are used.</summary>
+        internal void Alive()
+        {
+            if (destroyed)
+            {
+                throw new MissingReferenceException("The object of type '" + GetType().Name + "' has been destroyed but you are still trying to access it.\n" +
+                    "Your script should either check if it is null or you should not destroy the object.");
             }
         }
 

@@ -38,10 +38,12 @@ namespace UnityEngine
         {
             get
             {
-                // Rotation matrix entries of R = Ry * Rx * Rz, in double precision.
+                // Rotation matrix entries of R = Ry * Rx * Rz, in double precision; x by atan2, which stays exact near 90.
                 double qx = x, qy = y, qz = z, qw = w;
-                double sinX = Math.Clamp(-2.0 * (qy * qz - qw * qx), -1.0, 1.0);
-                double ex = Math.Asin(sinX);
+                double sinX = 2.0 * (qw * qx - qy * qz);
+                double m10 = 2.0 * (qx * qy + qw * qz);
+                double m11 = 1.0 - 2.0 * (qx * qx + qz * qz);
+                double ex = Math.Atan2(sinX, Math.Sqrt(m10 * m10 + m11 * m11));
                 double ey;
                 double ez;
                 if (Math.Abs(sinX) > 0.999999)
@@ -53,21 +55,28 @@ namespace UnityEngine
                 else
                 {
                     ey = Math.Atan2(2.0 * (qx * qz + qw * qy), 1.0 - 2.0 * (qx * qx + qy * qy));
-                    ez = Math.Atan2(2.0 * (qx * qy + qw * qz), 1.0 - 2.0 * (qx * qx + qz * qz));
+                    ez = Math.Atan2(m10, m11);
                 }
-                return new Vector3(Wrap((float)(ex * 180.0 / Math.PI)), Wrap((float)(ey * 180.0 / Math.PI)), Wrap((float)(ez * 180.0 / Math.PI)));
+                return new Vector3(Degrees(ex), Degrees(ey), Degrees(ez));
             }
             set => this = Euler(value);
         }
 
-        private static float Wrap(float degrees)
+        // Degrees in [0, 360). The float components carry an error of about 1e-5 degrees, so a result that close to a
+        // whole degree is that degree: right angles set by code read back exactly, as in the engine.
+        private static float Degrees(double radians)
         {
-            degrees %= 360f;
-            if (degrees < 0f)
+            double degrees = radians * 180.0 / Math.PI;
+            if (Math.Abs(degrees - Math.Round(degrees)) < 1e-4)
             {
-                degrees += 360f;
+                degrees = Math.Round(degrees);
             }
-            return degrees >= 360f ? 0f : degrees;
+            degrees %= 360.0;
+            if (degrees <= 0.0)
+            {
+                degrees += 360.0;
+            }
+            return (float)degrees >= 360f ? 0f : (float)degrees;
         }
 
         public static Quaternion Euler(float x, float y, float z)
