@@ -274,19 +274,26 @@ namespace Program.Tests
             return block;
         }
 
-        [Fact]
-        public void TowerBloxDropsStackPerfectsBuildCombosAndABlockPastTheBarrierEndsTheGame()
+        /// <summary>The TowerBlox scene after log-in: the active frame and an inactive game manager on its UI.</summary>
+        (Frame, TowerBlox.TBGameManager) BuildTowerBlox()
         {
             SignInWithGameData();
             var (f, ui) = BuildFrame<TowerBlox.TowerBloxUIManager>(MiniGameType.TowerBlox);
             LoginScene.Set(ui, "money", Counter("money", f.Money));
             LoginScene.Set(ui, "boxes", Counter("boxes", f.Tally));
             f.Root.SetActive(true);
-
             var game = new GameObject("TB Game Manager");
             game.SetActive(false);
             var manager = game.AddComponent<TowerBlox.TBGameManager>();
             LoginScene.Set(manager, "genericUI", f.Portrait);
+            return (f, manager);
+        }
+
+        [Fact]
+        public void TowerBloxDropsStackPerfectsBuildCombosAndABlockPastTheBarrierEndsTheGame()
+        {
+            var (f, manager) = BuildTowerBlox();
+            var game = manager.gameObject;
             LoginScene.Set(manager, "baseGain", 10);
             LoginScene.Set(manager, "comboResetRate", 3);
             LoginScene.Set(manager, "perfectThreshold", 10f);
@@ -353,16 +360,8 @@ namespace Program.Tests
         [Fact]
         public void EndScreenSavesTheScoreAndFillsFriendsAndWorldRankingsWithThePlayerMarked()
         {
-            SignInWithGameData();
-            var (f, ui) = BuildFrame<TowerBlox.TowerBloxUIManager>(MiniGameType.TowerBlox);
-            LoginScene.Set(ui, "money", Counter("money", f.Money));
-            LoginScene.Set(ui, "boxes", Counter("boxes", f.Tally));
-            f.Root.SetActive(true);
-            var game = new GameObject("TB Game Manager");
-            game.SetActive(false);
-            var manager = game.AddComponent<TowerBlox.TBGameManager>();
-            LoginScene.Set(manager, "genericUI", f.Portrait);
-            game.SetActive(true);
+            var (f, manager) = BuildTowerBlox();
+            manager.gameObject.SetActive(true);
             StandIn.Frame();
 
             manager.ScorePoints(700);
