@@ -29,6 +29,7 @@ namespace Flappy
 
         public static System.Action OnTouched;
         public static System.Action<GameObject> OnDestroyed;
+        private System.Action onTouched;
 
 
         void Awake()
@@ -43,7 +44,7 @@ namespace Flappy
 
             // OnTouched is static, so this handler runs on every obstacle whenever any obstacle is
             // hit, clearing the whole field at once.
-            OnTouched += () =>
+            onTouched = () =>
             {
                 OnDestroyed?.Invoke(gameObject);
 
@@ -62,6 +63,12 @@ namespace Flappy
                     SetSpeed(0);
                 }
             };
+            OnTouched += onTouched;
+        }
+
+        private void OnDestroy()
+        {
+            OnTouched -= onTouched;
         }
 
         private void OnEnable()

@@ -64,18 +64,20 @@ namespace Tubing
             water = GetComponent<WaterManager>();
             currentLevel = 1;
             levelHasEnded = false;
+            // Start tubes subscribe as the level is built; those of an earlier game are destroyed.
+            OnStartingGame = null;
             // Drop checks stay off while the first level is built and the callbacks are wired up.
             dragger.useCheckDrop = false;
             FModAudioManager.TubingIn();
             SetUpLevel();
             // These callbacks are assigned rather than added, so each replaces any earlier
-            // handler. OnLosing and OnCheckDrop are added with +=.
+            // handler, such as an earlier game's. OnLosing is added with +=.
             water.OnStartFlowing = new System.Action(() => {
                 (uiManager as TubingUIManager)?.UpdateTally(true, 0);
             });
             water.OnWinning = new System.Action(()=> { Invoke(nameof(ActivateWinning), 1f); });
             water.OnLosing += ActivateLosing;
-            Dragger.OnCheckDrop += TubesOverlap;
+            Dragger.OnCheckDrop = TubesOverlap;
             Tube.OnTubeDragged = new System.Action<Tube>((Tube tube) => { _GrabbedTube = tube; });
             dragger.useCheckDrop = true;
         }

@@ -33,6 +33,7 @@ namespace Program.Tests
             DevourerFight.LighthouseTutorial.OnUnfillBar = null;
             Dragger.OnCheckDrop = null;
             Tubing.TubingGameManager.OnStartingGame = null;
+            Flappy.Obstacle.OnTouched = null;
             Application.StandInPersistentDataPath = Path.Combine(Path.GetTempPath(), "program-tests", Guid.NewGuid().ToString("N"));
         }
 

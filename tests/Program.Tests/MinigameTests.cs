@@ -171,6 +171,15 @@ namespace Program.Tests
             return (f, ui, manager, player);
         }
 
+        static GameObject SpawnObstacle()
+        {
+            var obstacle = new GameObject("Obstacle", typeof(BoxCollider2D));
+            obstacle.SetActive(false);
+            LoginScene.Set(obstacle.AddComponent<Obstacle>(), "progressionFactor", 1f);
+            obstacle.SetActive(true);
+            return obstacle;
+        }
+
         static void Tap()
         {
             StandIn.SetMouseButton(0, true);
@@ -214,10 +223,26 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void ASecondFlappyGameInTheSameSessionLosesALifeOnItsFirstHit()
+        {
+            SignInWithGameData();
+            var (f, ui, manager, player) = BuildFlappy();
+            Tap();
+            SpawnObstacle();
+            f.PauseBtn.StandInClick();
+            f.ExitBtn.StandInClick();
+            Assert.True(Until(() => SceneManager.GetActiveScene().name == "Ulumina 1" && !Loading.isPlaying, 15f));
+
+            (f, ui, manager, player) = BuildFlappy();
+            Tap();
+            StandIn.Send(SpawnObstacle(), "OnCollisionEnter2D", new Collision2D(player.GetComponent<Collider2D>()));
+            Assert.Equal("2 ", f.Lives.text);
+        }
+
+        [Fact]
         public void FlappyTapsJumpWallsScoreCoinsPayAndHitsCostLivesUntilTheEndScreenRanksTheScore()
         {
             SignInWithGameData();
-            Obstacle.OnTouched = null;
             var (f, ui, manager, player) = BuildFlappy();
             Tap();
             StandIn.Run(0.7f);
@@ -244,10 +269,7 @@ namespace Program.Tests
             for (int lives = 2; lives >= 0; lives--)
             {
                 var bird = UnityEngine.Object.FindObjectsOfType<FBPlayer>().Last(p => p.gameObject.activeSelf && p.GetComponent<Collider2D>().enabled);
-                var obstacle = new GameObject("Obstacle", typeof(BoxCollider2D));
-                obstacle.SetActive(false);
-                LoginScene.Set(obstacle.AddComponent<Obstacle>(), "progressionFactor", 1f);
-                obstacle.SetActive(true);
+                var obstacle = SpawnObstacle();
                 StandIn.Send(obstacle, "OnCollisionEnter2D", new Collision2D(bird.GetComponent<Collider2D>()));
                 Assert.Equal(lives + " ", f.Lives.text);
                 Assert.Equal(lives, f.Hearts.GetComponentsInChildren<Image>().Length);

@@ -2,6 +2,7 @@ using System.Linq;
 using Example;
 using UnityEngine;
 using UnityEngine.EventSystems;
+using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
 
@@ -105,6 +106,7 @@ namespace Program.Tests
         /// <summary>The tubing scene's objects: the frame with TubingUIManager, the game manager, the builder and its grids.</summary>
         private class TubingScene
         {
+            public MinigameTests.Frame Frame;
             public Tubing.TubingGameManager Manager;
             public Tubing.TubingUIManager UI;
             public Tubing.SpacesMatrixController Grid;
@@ -162,11 +164,15 @@ namespace Program.Tests
             return grid;
         }
 
-        private TubingScene BuildTubing()
+        /// <summary>Builds the tubing scene; a later game in the same session passes false to skip the log-in.</summary>
+        private TubingScene BuildTubing(bool signIn = true)
         {
-            SignIn();
-            LoadGameData();
-            LogConfiguration.instance.Ppersonalization = new Personalization.Personalization { name = "Player#1001" };
+            if (signIn)
+            {
+                SignIn();
+                LoadGameData();
+                LogConfiguration.instance.Ppersonalization = new Personalization.Personalization { name = "Player#1001" };
+            }
             UnityEngine.Random.InitState(7);
 
             var (frame, ui) = MinigameTests.BuildFrame<Tubing.TubingUIManager>(MiniGameType.Tubing);
@@ -177,7 +183,7 @@ namespace Program.Tests
             LoginScene.Set(ui, "timer", MinigameTests.Module<TimerModule>("timer", ("panel", timerPanel), ("secondsBetweenTicks", 1f), ("ticksCount", 4), ("unitOfMesurement", "")));
             MinigameTests.Ui("Pressed Indicator", frame.Money.transform.parent, typeof(Image)).tag = "Finish";
 
-            var s = new TubingScene { UI = ui };
+            var s = new TubingScene { Frame = frame, UI = ui };
             var root = new GameObject("Tubing");
             root.transform.SetParent(frame.Root.transform);
             var factory = new GameObject("Factory", typeof(Tubing.TubingElementsFactory)).transform;
@@ -322,6 +328,25 @@ namespace Program.Tests
             Assert.True(Until(() => account.Scores.ContainsKey("Tubing"), 10f));
             Assert.Equal(1, account.Scores["Tubing"]);
             Assert.Equal(1, GameData.Current._MaxTubingLevelsPassed);
+        }
+
+        [Fact]
+        public void ASecondGameInTheSameSessionSwapsItsPiecesAndItsWaterReachesTheExit()
+        {
+            var s = BuildTubing();
+            Tap();
+            s.Frame.PauseBtn.StandInClick();
+            s.Frame.ExitBtn.StandInClick();
+            Assert.True(Until(() => SceneManager.GetActiveScene().name == "Ulumina 1" && !Loading.isPlaying, 15f));
+
+            s = BuildTubing(false);
+            var moved = TubeAt(s, 0, 0);
+            Swap(s, moved, 2, 2);
+            Assert.Same(moved, TubeAt(s, 2, 2));
+            Place(s, true, 1, 1);
+            Place(s, true, 1, 2);
+            Tap();
+            Assert.True(Until(() => s.Transition.activeSelf, 20f));
         }
 
         [Fact]
