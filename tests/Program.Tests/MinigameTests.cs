@@ -180,6 +180,14 @@ namespace Program.Tests
             return obstacle;
         }
 
+        /// <summary>Leaves a minigame by its pause and exit buttons and waits for the city.</summary>
+        internal static void ExitToCity(Frame f)
+        {
+            f.PauseBtn.StandInClick();
+            f.ExitBtn.StandInClick();
+            Assert.True(Until(() => SceneManager.GetActiveScene().name == "Ulumina 1" && !Loading.isPlaying, 15f));
+        }
+
         static void Tap()
         {
             StandIn.SetMouseButton(0, true);
@@ -216,9 +224,7 @@ namespace Program.Tests
 
             manager.GainCoins(7);
             Assert.Equal("7 ", f.Money.text);
-            f.PauseBtn.StandInClick();
-            f.ExitBtn.StandInClick();
-            Assert.True(Until(() => SceneManager.GetActiveScene().name == "Ulumina 1" && !Loading.isPlaying, 15f));
+            ExitToCity(f);
             Assert.Equal(coins + 7, Server.FindAccount("player@example.com").Coins);
         }
 
@@ -229,9 +235,7 @@ namespace Program.Tests
             var (f, ui, manager, player) = BuildFlappy();
             Tap();
             SpawnObstacle();
-            f.PauseBtn.StandInClick();
-            f.ExitBtn.StandInClick();
-            Assert.True(Until(() => SceneManager.GetActiveScene().name == "Ulumina 1" && !Loading.isPlaying, 15f));
+            ExitToCity(f);
 
             (f, ui, manager, player) = BuildFlappy();
             Tap();

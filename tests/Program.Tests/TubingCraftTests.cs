@@ -2,7 +2,6 @@ using System.Linq;
 using Example;
 using UnityEngine;
 using UnityEngine.EventSystems;
-using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
 
@@ -335,9 +334,7 @@ namespace Program.Tests
         {
             var s = BuildTubing();
             Tap();
-            s.Frame.PauseBtn.StandInClick();
-            s.Frame.ExitBtn.StandInClick();
-            Assert.True(Until(() => SceneManager.GetActiveScene().name == "Ulumina 1" && !Loading.isPlaying, 15f));
+            MinigameTests.ExitToCity(s.Frame);
 
             s = BuildTubing(false);
             var moved = TubeAt(s, 0, 0);
