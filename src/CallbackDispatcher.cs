@@ -34,17 +34,18 @@ public class CallbackDispatcher : MonoBehaviour
         // Callbacks queued while this loop is running are also run in the same frame.
         while (callbacks.Count > 0)
         {
-            Action callback = callbacks.Dequeue();
+            Action callback;
+            lock (callbacks) callback = callbacks.Dequeue();
             callback?.Invoke();
         }
     }
 
     /// <summary>
-    /// Callers must not enqueue at the same moment Update is draining the queue, because Queue
+    /// May be called from any thread; the queue is locked while it is changed, because Queue
     /// itself has no locking.
     /// </summary>
     public void DispatchCall(Action call)
     {
-        callbacks.Enqueue(call);
+        lock (callbacks) callbacks.Enqueue(call);
     }
 }
