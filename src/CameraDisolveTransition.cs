@@ -62,6 +62,7 @@ public class CameraDisolveTransition : MonoBehaviour
     }
 
     Camera cam;
+    RenderTexture capturedTarget;
 
     /// <summary>
     /// Captures one frame of the camera, then feeds it back through the shader each frame. Phase
@@ -76,7 +77,9 @@ public class CameraDisolveTransition : MonoBehaviour
         RenderTexture cacheTexture = new RenderTexture(Screen.width, Screen.height, 16, RenderTextureFormat.ARGB32);
         Material m = Mat;
 
+        if (capturedTarget != null) Destroy(capturedTarget);
         RenderTexture currentTexture = new RenderTexture(Screen.width, Screen.height, 16, RenderTextureFormat.ARGB32);
+        capturedTarget = currentTexture;
         // The camera keeps rendering into this texture after the transition; it is never restored
         // here.
         cam.targetTexture = currentTexture;
@@ -125,6 +128,10 @@ public class CameraDisolveTransition : MonoBehaviour
             timer += delta;
         }
         img.gameObject.SetActive(false);
+        img.texture = null;
+        Destroy(rt);
+        Destroy(cacheTexture);
+        if (onFinish != null) onFinish();
         // Disabling ends the transition and fires OnDisable, which destroys the material;
         // re-enabling builds a fresh one.
         gameObject.SetActive(false);
@@ -133,5 +140,10 @@ public class CameraDisolveTransition : MonoBehaviour
     private void OnDisable()
     {
         Destroy(Mat);
+    }
+
+    private void OnDestroy()
+    {
+        if (capturedTarget != null) Destroy(capturedTarget);
     }
 }
