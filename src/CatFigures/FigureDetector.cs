@@ -183,6 +183,9 @@ namespace CatFigures
                 #endregion
             }
 
+            figure = Figures.none;
+            lineRenderer.startColor = Color.white;
+            lineRenderer.endColor = Color.white;
             #region Horizontal or Vertical = 2 Points
             if (points.Count == 2)
             {
