@@ -112,13 +112,15 @@ public class Character : MonoBehaviour
             }
         }
         // The record can still be null here, for example when the JSON file holds only "null", or
-        // when LogConfiguration holds no record. A fresh default is then stored on
-        // LogConfiguration.instance, so later readers share the same object. This step needs that
-        // instance to exist.
+        // when LogConfiguration holds no record. A fresh default is then used and, when
+        // LogConfiguration.instance exists, stored on it, so later readers share the same object.
         if (personalization == null)
         {
-            LogConfiguration.instance.Ppersonalization = new Personalization.Personalization();
-            personalization = LogConfiguration.instance.Ppersonalization;
+            personalization = new Personalization.Personalization();
+            if (LogConfiguration.instance != null)
+            {
+                LogConfiguration.instance.Ppersonalization = personalization;
+            }
         }
         // An out-of-range sex value casts to an undefined Type. Such a value matches no case
         // below, so no avatar is hidden or skinned.
@@ -680,7 +682,7 @@ public class Character : MonoBehaviour
     }
     /// <summary>
     /// Re-dresses the avatar from the given record at any time, for example while the player edits
-    /// the look. Unlike Awake, it sets no skin tint, fills no extra material slots, applies no
+    /// the look. Unlike Awake, it fills no extra material slots, applies no
     /// scene material set and ignores loadOnAwake. The same index rules apply: hat and accessory 0
     /// mean none, and robot trousers 0 mean none.
     /// </summary>
@@ -722,8 +724,8 @@ public class Character : MonoBehaviour
         }
         if ((int)type == 0 || (int)type == 1)
         {
-            // With hat 0, the hat mesh from the previous dressing stays in place. Going back to no
-            // hat does not clear it.
+            // With hat 0, the hat mesh and material are cleared, so going back to no hat removes
+            // the previous hat.
             if (personalization.hat != 0)
             {
                 if ((int)type == 0)
@@ -736,6 +738,12 @@ public class Character : MonoBehaviour
                     girlHat.GetComponent<MeshFilter>().sharedMesh = (Mesh)inventory[Type.girl, Personalization.Inventory.Type.hat, personalization.hat].Pitem;
                     girlHat.GetComponent<MeshRenderer>().sharedMaterial = inventory[Type.girl, Personalization.Inventory.Type.hat, personalization.hat].material;
                 }
+            }
+            else
+            {
+                GameObject hat = (int)type == 0 ? boyHat : girlHat;
+                hat.GetComponent<MeshFilter>().sharedMesh = null;
+                hat.GetComponent<MeshRenderer>().sharedMaterial = null;
             }
             if ((int)type == 0)
             {
@@ -787,11 +795,13 @@ public class Character : MonoBehaviour
         switch (type)
         {
             case Type.boy:
-                // Only the texture changes here. The tint set in Awake stays as it was.
+                // The texture and tint both change here, as in Awake.
                 boySkin.GetComponent<SkinnedMeshRenderer>().sharedMaterial.mainTexture = inventory.boySkins[personalization.skin].texture;
+                boySkin.GetComponent<SkinnedMeshRenderer>().sharedMaterial.SetColor("_ColorTint", inventory.boySkins[personalization.skin].color);
                 break;
             case Type.girl:
                 girlSkin.GetComponent<SkinnedMeshRenderer>().sharedMaterial.mainTexture = inventory.girlSkins[personalization.skin].texture;
+                girlSkin.GetComponent<SkinnedMeshRenderer>().sharedMaterial.SetColor("_ColorTint", inventory.girlSkins[personalization.skin].color);
                 break;
             case Type.robot:
                 robotSkin.GetComponent<SkinnedMeshRenderer>().sharedMaterial.mainTexture = inventory.robotSkins[personalization.skin].texture;
