@@ -72,12 +72,13 @@ namespace City
             StartSetUp();
         }
         /// <summary>
-        /// Rebuilds button data from current layout; initPosY is captured here, so buttons must be
-        /// at their resting height when this runs.
+        /// Rebuilds button data from current layout; initPosY is captured on the first run and kept
+        /// afterwards, so buttons must be at their resting height when this first runs.
         /// </summary>
         private void AwakeSetUp()
         {
             cButtonData = new LighthouseBtnData(craftButton.GetComponent<Image>(), craftButton.GetComponentInChildren<ParticleSystem>());
+            System.Collections.Generic.Dictionary<Button, LighthouseBtnData> previousData = qButtonsData;
             qButtonsData = new System.Collections.Generic.Dictionary<Button, LighthouseBtnData>();
             qContainer = questionDragAndDrop.GetComponentInChildren<QuestionContainer>(true);
             for (int i = 0; i < questionButtons.Length; i++)
@@ -85,7 +86,8 @@ namespace City
                 Button btn = questionButtons[i];
                 // Buttons start not completed; QuestionButtonsSetActive later sets the real state
                 // per lighthouse.
-                qButtonsData.Add(btn, new LighthouseBtnData(((RectTransform)btn.transform).localPosition.y, btn.GetComponent<Image>(), btn.GetComponentInChildren<ParticleSystem>(), false));
+                float initPosY = previousData != null && previousData.ContainsKey(btn) ? previousData[btn].initPosY : ((RectTransform)btn.transform).localPosition.y;
+                qButtonsData.Add(btn, new LighthouseBtnData(initPosY, btn.GetComponent<Image>(), btn.GetComponentInChildren<ParticleSystem>(), false));
             }
         }
         private void StartSetUp()
@@ -116,6 +118,7 @@ namespace City
             // Removing before adding keeps a single subscription across repeated enables.
             DragDropContainer.OnAnsweringLighthouse -= CloseQuestionPanel;
             DragDropContainer.OnAnsweringLighthouse += CloseQuestionPanel;
+            quitLighthouseBtn.GetComponent<Button>().onClick.RemoveListener(QuitLightHouse);
             quitLighthouseBtn.GetComponent<Button>().onClick.AddListener(QuitLightHouse);
         }
 
