@@ -38,9 +38,9 @@ namespace City
         {
             get
             {
-                // Returns the loaded save record if one exists, otherwise a fresh snapshot; the
-                // stored record is not updated by SetCompleted.
-                if (data != null)
+                // Returns the loaded save record if one exists and matches the current completion,
+                // otherwise a fresh snapshot.
+                if (data != null && data.isCompleted == isCompleted)
                     return data;
                 return new LighthouseData(index, isCompleted);
             }
