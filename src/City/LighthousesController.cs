@@ -100,14 +100,14 @@ namespace City
             }
             else
             {
+                dataCompletedLighthouses = new LighthouseData[0];
                 foreach (LighthousePopUpHandler lighthouse in _HousesOn)
                 {
-                    // Every lighthouse gets SetData called once per lighthouse; the last call
-                    // wins, so each ends with index Count-1 and its serialized index is
-                    // overwritten.
+                    // Every lighthouse gets incomplete data matching its own serialized index.
                     for (int i = 0; i < _HousesOn.Count; i++)
                     {
-                        lighthouse.SetData(new LighthouseData(i, false));
+                        if (lighthouse._Index == i)
+                            lighthouse.SetData(new LighthouseData(i, false));
                     }
                 }
             }
