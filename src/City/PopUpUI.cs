@@ -104,6 +104,7 @@ namespace City
             ClearAction();
             print("HidePopUp");
             // Closing takes half the opening time.
+            Tuple<bool, GameObject> popUpContents = this.popUpContents;
             PPopUpContainer.LeanScale(Vector2.zero, popUpAnimationTime / 2f).setEase(popUpEase).setOnComplete(() => {
                 //Si no se destruye cuando se cierra el panel se destruye
                 if (PPopUpContainer != null)
