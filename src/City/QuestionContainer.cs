@@ -285,7 +285,7 @@ namespace City
         }
         public void ResetAnswers()
         {
-            OnAnswersReseted.Invoke();
+            OnAnswersReseted?.Invoke();
             for (int i = 0; i < answerOptionsContainer.childCount; i++)
             {
                 var d = answerOptionsContainer.GetChild(i).GetComponentInChildren<SimpleDraggable>(true);
