@@ -208,6 +208,7 @@ namespace City
                     barIndex++;
                 }
                 this._CurrentLightAmount = lightAmount;
+                LeanTween.cancel(lightBars[barIndex].gameObject);
                 // Indexes lightBars[barIndex]; once every bar has been filled by the loop,
                 // barIndex equals the length.
                 if (!LeanTween.isTweening(lightBars[barIndex].gameObject))
