@@ -173,6 +173,7 @@ namespace Conduction
             // Resets state on disable so re-enabling starts a fresh run; this also subscribes
             // InmunityForDamage again, which the next line removes so the handler is not attached
             // twice.
+            boxCollider.size = new Vector3(boxCollider.size.x, boxCollider.size.y, colliderOriginalSizeZ);
             SetUpCharacter();
 
             characterLife.OnDamageRecibe -= InmunityForDamage;
@@ -187,6 +188,7 @@ namespace Conduction
 
             speed = 20.0f;
             newXPos = 0;
+            side = Side.Midle;
 
             isDead = false;
             takingDamage = false;
