@@ -347,7 +347,8 @@ namespace Conduction
                 else if (touch.phase == TouchPhase.Ended)
                 {
                     PendTouchPosition = touch.position;
-                    mouseSlide = PendTouchPosition.x - PstartTouchPosition.x;
+                    if (Mathf.Abs(PendTouchPosition.x - PstartTouchPosition.x) >= SWIPE_THRESHOLD)
+                        mouseSlide = PendTouchPosition.x - PstartTouchPosition.x;
                 }
             }
 
