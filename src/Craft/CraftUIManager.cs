@@ -300,18 +300,18 @@ namespace Craft
                         {
                             add.Add(i);
                         }
-                        // This throws if add is empty, which happens when a is greater than or
-                        // equal to Hats(). Example: with 3 hats, an empty slot 0 and tinctureTube,
-                        // a is 3 and no index is added.
-                        int rand = add[UnityEngine.Random.Range(0, add.Count)];
+                        // When add is empty, which happens when a is greater than or equal to
+                        // Hats(), rand is -1 and no item is read. Example: with 3 hats, an empty
+                        // slot 0 and tinctureTube, a is 3 and no index is added.
+                        int rand = add.Count > 0 ? add[UnityEngine.Random.Range(0, add.Count)] : -1;
                         add.Remove(rand);
 
 
-                        item = flatInventory[Personalization.Inventory.Type.hat, rand];
+                        item = rand < 0 ? null : flatInventory[Personalization.Inventory.Type.hat, rand];
                         // Candidates are drawn without replacement until an unowned one turns up.
                         // Each index is tried at most once, so the loop ends after add.Count
                         // draws.
-                        while (item.obtained && add.Count > 0)
+                        while (add.Count > 0 && item.obtained)
                         {
                             rand = add[UnityEngine.Random.Range(0, add.Count)];
                             add.Remove(rand);
@@ -347,7 +347,7 @@ namespace Craft
                         }
                         // This is reached when the only candidate was owned and the loop never
                         // ran, so add was empty after the first draw.
-                        if (item == null)
+                        if (item == null || item.obtained)
                         {
                             combineBtn.interactable = true;
                             if (Banner._Instance != null)
@@ -415,11 +415,11 @@ namespace Craft
                         {
                             add.Add(i);
                         }
-                        int rand = add[UnityEngine.Random.Range(0, add.Count)];
+                        int rand = add.Count > 0 ? add[UnityEngine.Random.Range(0, add.Count)] : -1;
                         add.Remove(rand);
 
-                        item = flatInventory[Personalization.Inventory.Type.hair, rand];
-                        while (item.obtained && add.Count > 0)
+                        item = rand < 0 ? null : flatInventory[Personalization.Inventory.Type.hair, rand];
+                        while (add.Count > 0 && item.obtained)
                         {
                             rand = add[UnityEngine.Random.Range(0, add.Count)];
                             add.Remove(rand);
@@ -448,7 +448,7 @@ namespace Craft
                                 return;
                             }
                         }
-                        if (item == null)
+                        if (item == null || item.obtained)
                         {
                             combineBtn.interactable = true;
                             if (Banner._Instance != null)
@@ -518,11 +518,11 @@ namespace Craft
                         {
                             add.Add(i);
                         }
-                        int rand = add[UnityEngine.Random.Range(0, add.Count)];
+                        int rand = add.Count > 0 ? add[UnityEngine.Random.Range(0, add.Count)] : -1;
                         add.Remove(rand);
 
-                        item = flatInventory[Personalization.Inventory.Type.shirt, rand];
-                        while (item.obtained && add.Count > 0)
+                        item = rand < 0 ? null : flatInventory[Personalization.Inventory.Type.shirt, rand];
+                        while (add.Count > 0 && item.obtained)
                         {
                             rand = add[UnityEngine.Random.Range(0, add.Count)];
                             add.Remove(rand);
@@ -572,7 +572,7 @@ namespace Craft
                                 return;
                             }
                         }
-                        if (item == null)
+                        if (item == null || item.obtained)
                         {
                             combineBtn.interactable = true;
                             if (character.Ptype == Character.Type.boy || character.Ptype == Character.Type.girl)
@@ -659,11 +659,11 @@ namespace Craft
                         {
                             add.Add(i);
                         }
-                        int rand = add[UnityEngine.Random.Range(0, add.Count)];
+                        int rand = add.Count > 0 ? add[UnityEngine.Random.Range(0, add.Count)] : -1;
                         add.Remove(rand);
 
-                        item = flatInventory[Personalization.Inventory.Type.pant, rand];
-                        while (item.obtained && add.Count > 0)
+                        item = rand < 0 ? null : flatInventory[Personalization.Inventory.Type.pant, rand];
+                        while (add.Count > 0 && item.obtained)
                         {
                             rand = add[UnityEngine.Random.Range(0, add.Count)];
                             add.Remove(rand);
@@ -712,7 +712,7 @@ namespace Craft
                                 return;
                             }
                         }
-                        if (item == null)
+                        if (item == null || item.obtained)
                         {
                             combineBtn.interactable = true;
                             if (character.Ptype == Character.Type.boy || character.Ptype == Character.Type.girl)
@@ -797,12 +797,12 @@ namespace Craft
                         {
                             add.Add(i);
                         }
-                        int rand = add[UnityEngine.Random.Range(0, add.Count)];
+                        int rand = add.Count > 0 ? add[UnityEngine.Random.Range(0, add.Count)] : -1;
                         add.Remove(rand);
 
 
-                        item = flatInventory[Personalization.Inventory.Type.shoes, rand];
-                        while (item.obtained && add.Count > 0)
+                        item = rand < 0 ? null : flatInventory[Personalization.Inventory.Type.shoes, rand];
+                        while (add.Count > 0 && item.obtained)
                         {
                             rand = add[UnityEngine.Random.Range(0, add.Count)];
                             add.Remove(rand);
@@ -831,7 +831,7 @@ namespace Craft
                                 return;
                             }
                         }
-                        if (item == null)
+                        if (item == null || item.obtained)
                         {
                             combineBtn.interactable = true;
                             if (Banner._Instance != null)
@@ -899,12 +899,12 @@ namespace Craft
                         {
                             add.Add(i);
                         }
-                        int rand = add[UnityEngine.Random.Range(0, add.Count)];
+                        int rand = add.Count > 0 ? add[UnityEngine.Random.Range(0, add.Count)] : -1;
                         add.Remove(rand);
 
 
-                        item = flatInventory[Personalization.Inventory.Type.accessorie, rand];
-                        while (item.obtained && add.Count > 0)
+                        item = rand < 0 ? null : flatInventory[Personalization.Inventory.Type.accessorie, rand];
+                        while (add.Count > 0 && item.obtained)
                         {
                             rand = add[UnityEngine.Random.Range(0, add.Count)];
                             add.Remove(rand);
@@ -933,7 +933,7 @@ namespace Craft
                                 return;
                             }
                         }
-                        if (item == null)
+                        if (item == null || item.obtained)
                         {
                             combineBtn.interactable = true;
                             if (Banner._Instance != null)
