@@ -249,11 +249,10 @@ namespace Craft
 
             if(Resources.Load<Configuration>("Configuration").Psave == Configuration.Save.local)
             {
-                // A local save calls Set on the same data, so the list is rebuilt from the string
-                // that was written.
+                // A local save writes the current list and keeps the same item objects in memory.
                 File.WriteAllText(Application.persistentDataPath + "/" + "Ulumina Craft Inventory" + ".json", jsonData);
 
-                Set(jsonData, output);
+                output?.Invoke();
             }
             else
             {
@@ -269,9 +268,9 @@ namespace Craft
                     obj =>
                     {
                         Debug.Log("Save CraftInventory: 200");
-                        // The list is rebuilt only after the server confirms; on error it stays as
-                        // it is and only the callback runs.
-                        Set(jsonData, output);
+                        // The list in memory is kept as it is after the server confirms or on
+                        // error; only the callback runs.
+                        output?.Invoke();
 
                     },
 
