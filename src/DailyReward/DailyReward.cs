@@ -22,6 +22,7 @@ namespace DailyReward
         [SerializeField, Foldout("Information/Rewards/Chest")] RectTransform QuitBtn = default;
         [SerializeField, Foldout("Information/Rewards")] TextMeshProUGUI winTxt = default;
         CharacterMovement ch;
+        bool coinsCredited;
         // Start is called before the first frame update
         void Start()
         {
@@ -79,7 +80,11 @@ namespace DailyReward
         {
             // int.Parse throws if coinsTxt does not hold a plain integer, and then no coins are
             // added and Quit is never reached.
-            Money.Pinstance.Pmoney += int.Parse(coinsTxt.text);
+            if (!coinsCredited)
+            {
+                Money.Pinstance.Pmoney += int.Parse(coinsTxt.text);
+                coinsCredited = true;
+            }
             UIManager uIManager = FindObjectOfType<UIManager>();
             if (uIManager != null)
             {
