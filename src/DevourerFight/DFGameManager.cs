@@ -618,9 +618,9 @@ namespace DevourerFight
             }
             else
 			{
-				if (onGameLost != null)
+				if (OnGameLost != null)
 				{
-					onGameLost();
+					OnGameLost();
 				}
 			}
 
@@ -767,7 +767,7 @@ namespace DevourerFight
 				// radius 20 and thickness 25 the scale is 7.5 to 12.5.
 				var pivotSpawn = Player.transform.position + ladoSpawn * (UnityEngine.Random.Range(radius, thickness) - 12.5f);
 
-                System.Random seed = new System.Random((int)DateTime.Now.Ticks);
+                System.Random seed = new System.Random(UnityEngine.Random.Range(int.MinValue, int.MaxValue));
 
                 Devourer devourer = spawner.SpawnRandom<Devourer>(seed, pivotSpawn);
 
