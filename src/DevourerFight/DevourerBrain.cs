@@ -77,6 +77,7 @@ namespace DevourerFight {
                     {
                         // Spawning cancels any running hurt or attack coroutine before restarting.
                         StopAllCoroutines();
+                        isAttacking = false;
                         StartCoroutine(Spawn());
                         break;
                     }
