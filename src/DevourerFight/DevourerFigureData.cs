@@ -55,20 +55,20 @@ namespace DevourerFight {
 
 			var checkRot = false;
 
-			// The rotation is compared through a dot product of the Euler angles with the target
-			// axis, using a tolerance of 0.05. Both the sprite and this check must pass.
+			// The rotation is compared through the z Euler angle against the target angle,
+			// using a tolerance of 0.05 degrees. Both the sprite and this check must pass.
 			switch (f) {
 				case Figures.up:
-					checkRot = Mathf.Abs(Vector3.Dot(r.transform.localEulerAngles, Vector3.forward * 90) - 1) <= 0.05f;
+					checkRot = Mathf.Abs(Mathf.DeltaAngle(r.transform.localEulerAngles.z, 90)) <= 0.05f;
 					break;
 				case Figures.down:
-					checkRot = Mathf.Abs(Vector3.Dot(r.transform.localEulerAngles, Vector3.forward * -90) - 1) <= 0.05f;
+					checkRot = Mathf.Abs(Mathf.DeltaAngle(r.transform.localEulerAngles.z, -90)) <= 0.05f;
 					break;
 				case Figures.right:
-					checkRot = Mathf.Abs(Vector3.Dot(r.transform.localEulerAngles, Vector3.forward * 180) - 1) <= 0.05f;
+					checkRot = Mathf.Abs(Mathf.DeltaAngle(r.transform.localEulerAngles.z, 180)) <= 0.05f;
 					break;
 				default:
-					checkRot = Mathf.Abs(Vector3.Dot(r.transform.localEulerAngles, Vector3.zero) - 1) <= 0.05f;
+					checkRot = Mathf.Abs(Mathf.DeltaAngle(r.transform.localEulerAngles.z, 0)) <= 0.05f;
 					break;
 			}
 			return figureCheck && checkRot;
