@@ -64,6 +64,7 @@ namespace DevourerFight
 
         Spawner spw;
         public Action onClosedTally;
+        bool noneAdded = false;
 
         private void OnEnable()
         {
@@ -75,6 +76,7 @@ namespace DevourerFight
             // AddNone here is balanced by RemoveNone in OnDisable, so each enable must be paired
             // with one disable.
             ExitController.AddNone();
+            noneAdded = true;
         }
         
         private void OnDisable()
@@ -82,7 +84,11 @@ namespace DevourerFight
             DFGameManager.Instance.OnGameFinised -= OnDisable;
             DFGameManager.Instance.OnFightEnded -= RemoveAction;
 
-            ExitController.RemoveNone();
+            if (noneAdded)
+            {
+                ExitController.RemoveNone();
+                noneAdded = false;
+            }
         }
 
         /// <summary>
