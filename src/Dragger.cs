@@ -31,7 +31,7 @@ public class Dragger : MonoBehaviour
 	bool ScreenSpace => TouchUtils.currentCanvas.renderMode == RenderMode.ScreenSpaceOverlay;
 
 	Canvas lastCanvas { get; set; }
-	void Awake()
+	void OnEnable()
 	{
 		// The previous canvas is saved so OnDisable can restore it when this dragger stops.
 		lastCanvas = TouchUtils.currentCanvas;
@@ -231,8 +231,8 @@ public class Dragger : MonoBehaviour
 			if (Physics.Raycast(ray, out RaycastHit hit, Camera.main.farClipPlane + 5, dragMask))
 			{
 				// A hit on a child of a "Start"-tagged object starts press tracking instead of a
-				// grab; this needs the hit collider to have a parent.
-				if(hit.collider.transform.parent.CompareTag("Start")) {
+				// grab; a hit collider without a parent goes on to the grab check.
+				if(hit.collider.transform.parent != null && hit.collider.transform.parent.CompareTag("Start")) {
 					startTube = true;
 					comp = null;
 					t = null;
