@@ -146,6 +146,7 @@ public class EyeRandomSolver : EyeExpressionSolver
 
     private void OnDisable()
     {
+        isBlinking = false;
         eyeSetter.ResetEyes();
     }
 }
