@@ -509,16 +509,16 @@ public static class FModPathInfo {
     private const string HS_ENDPOINT = "event:/MiniGameHideNSeek/";
 
     [EventRef]
-    public const string HS_SEEK = HS_ENDPOINT + "Seek/";
+    public const string HS_SEEK = HS_ENDPOINT + "Seek";
     
     [EventRef]
-    public const string HS_FREE = HS_ENDPOINT + "Free/";
+    public const string HS_FREE = HS_ENDPOINT + "Free";
     
     [EventRef]
-    public const string HS_COINS = HS_ENDPOINT + "Coins/";
+    public const string HS_COINS = HS_ENDPOINT + "Coins";
     
     [EventRef]
-    public const string HS_AMB = HS_ENDPOINT + "AmbHidenSeek/";
+    public const string HS_AMB = HS_ENDPOINT + "AmbHidenSeek";
 
 #endregion
 
