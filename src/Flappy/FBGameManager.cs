@@ -210,7 +210,7 @@ namespace Flappy
         #endregion
         #region Game State
         /// <summary>
-        /// The score overwrites the saved maximum without comparison, and the save only happens
+        /// The score replaces the saved maximum only when higher, and the save only happens
         /// when web saving is configured.
         /// </summary>
         public void Lose()
@@ -252,9 +252,8 @@ namespace Flappy
             float progressionLast = progressionFactor;
             for (float t = 0f; t < difficultyStepDuration; t += Time.deltaTime)
             {
-                // The factor is clamped to the same caps used as lerp bounds, so a caps minimum
-                // above 1 keeps it out of the 0 to 1 range used elsewhere.
-                progressionFactor = Mathf.Clamp(Mathf.Lerp(progressionLast, targetFactor, ADSR.Evaluate(t / difficultyStepDuration)), progressionCaps.x, progressionCaps.y);
+                // The factor is kept in the 0 to 1 range used elsewhere.
+                progressionFactor = Mathf.Clamp01(Mathf.Lerp(progressionLast, targetFactor, ADSR.Evaluate(t / difficultyStepDuration)));
                 yield return null;
             }
             float heightProgress = (Mathf.Lerp(progressionCaps.x, progressionCaps.y, progressionCurve.Evaluate(progressionFactor)));
