@@ -19,6 +19,7 @@ public class FriendFinder : MonoBehaviour
     [Attributes.Foldout("Components"), SerializeField] Button inviteBtn;
     [Attributes.Foldout("Components"), SerializeField] FriendsPanel friendsPanel;
     [Attributes.Foldout("Components/Sender"), SerializeField] Chat chat;
+    int searchRequest;
 
     void Start()
     {
@@ -32,6 +33,7 @@ public class FriendFinder : MonoBehaviour
     {
         if (Resources.Load<Configuration>("Configuration").Psave == Configuration.Save.web)
         {
+            int request = ++searchRequest;
             if (field.text.Length > 0)
             {
                 loader.gameObject.SetActive(true);
@@ -42,6 +44,7 @@ public class FriendFinder : MonoBehaviour
                 Rest._Instance.GET("friends?name=" + field.text,
                 output =>
                 {
+                    if (request != searchRequest) return;
                     loader.gameObject.SetActive(false);
                     // Drops the player's own name and names already in the friends list from the
                     // results.
@@ -127,6 +130,7 @@ public class FriendFinder : MonoBehaviour
                 },
                 output =>
                 {
+                    if (request != searchRequest) return;
                     loader.gameObject.SetActive(false);
                     ErrorReceiver.ViewError((string)output);
                     Debug.Log("Get Friends Error: " + (string)output);
@@ -134,6 +138,7 @@ public class FriendFinder : MonoBehaviour
             }
             else
             {
+                loader.gameObject.SetActive(false);
                 for (int j = 0; j < friends.childCount; j++)
                 {
                     GameObject obj = friends.GetChild(j).gameObject;
