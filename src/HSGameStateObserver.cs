@@ -19,6 +19,7 @@ public class HSGameStateObserver : MonoBehaviour
     IHideNSeekGameManager offlineManager;
 
     bool gameAlreadyStarted;
+    bool networkChecked;
 
     public static bool _IsOnline { get; private set; }
     public static IHideNSeekGameManager _GameManager { get; private set; }
@@ -96,7 +97,7 @@ public class HSGameStateObserver : MonoBehaviour
             _GameManager = offlineManager;
         }
 
-        // The UI is re-initialised on every call, including each LateUpdate check.
+        // The UI is re-initialised on every call.
         gameData._UiManager.Init(_GameManager);
 
         if(_GameManager == (IHideNSeekGameManager)offlineManager) 
@@ -108,8 +109,9 @@ public class HSGameStateObserver : MonoBehaviour
     }
 
     void LateUpdate() {
-        // Any override skips the per-frame network check.
-        if(overrideMode != HSGameStateObserverOverride.NotOverride) return;
+        // Any override, a started game or an earlier check skips the network check.
+        if(overrideMode != HSGameStateObserverOverride.NotOverride || gameAlreadyStarted || networkChecked) return;
+        networkChecked = true;
         CheckPhotonNetwork();
     }
 }
