@@ -130,7 +130,7 @@ namespace HideNSeek
                 {
                     (byte)NetFunctions.PostRelease, (sender, args) =>
                     {
-                        HSEventManager.RaiseEvent((byte)NetFunctions.PostReleaseAnounce, args, new RaiseEventOptions { Receivers = ReceiverGroup.All }, SendOptions.SendUnreliable);
+                        HSEventManager.RaiseEvent((byte)NetFunctions.PostReleaseAnounce, args[0], new RaiseEventOptions { Receivers = ReceiverGroup.All }, SendOptions.SendUnreliable);
                     }
                 },
                 {
