@@ -666,7 +666,7 @@ namespace HideNSeek.Managers
 
                 // Snaps the spot onto the NavMesh with no distance limit; when sampling fails the
                 // raw spot is kept.
-                if (NavMesh.SamplePosition(myPos, out NavMeshHit hit, Mathf.Infinity, 0))
+                if (NavMesh.SamplePosition(myPos, out NavMeshHit hit, Mathf.Infinity, NavMesh.AllAreas))
                 {
                     myPos = hit.position;
                 }

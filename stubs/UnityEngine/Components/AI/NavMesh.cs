@@ -4,6 +4,8 @@ namespace UnityEngine.AI
     /// <summary>Navigation queries: every point counts as on the mesh.</summary>
     public static class NavMesh
     {
+        public const int AllAreas = -1;
+
         /// <summary>Always finds the same point.</summary>
         public static bool SamplePosition(Vector3 sourcePosition, out NavMeshHit hit, float maxDistance, int areaMask)
         {
