@@ -65,6 +65,11 @@ namespace HideNSeek.Net
 
             
         }
+
+        private void OnDestroy()
+        {
+            PhotonNetwork.NetworkingClient.EventReceived -= OnEventReceived;
+        }
         
         
 
@@ -200,7 +205,7 @@ namespace HideNSeek.Net
                 }},
                 {9, (sender, args) => {
                     
-                    string[] releasePlayer = ((string[])args[0]);
+                    string[] releasePlayer = (string[])((object[])args[0])[0];
                     _Manager.ReleasePlayer(releasePlayer[0]);
                 }},
                 {10, (sender, args) => {//seeker victory
