@@ -55,7 +55,7 @@ namespace HideNSeek.Net
                         (byte)16,
                         new int[] { _Manager.SelectMap() },
                         new RaiseEventOptions() { Receivers = ReceiverGroup.All },
-                        SendOptions.SendUnreliable);
+                        SendOptions.SendReliable);
 
                         do
                         {
@@ -79,7 +79,7 @@ namespace HideNSeek.Net
                         (byte)1,
                         new string[] { newSeeker },
                         new RaiseEventOptions() { Receivers = ReceiverGroup.All },
-                        SendOptions.SendUnreliable);
+                        SendOptions.SendReliable);
 
                     }
 
@@ -135,7 +135,7 @@ namespace HideNSeek.Net
                         (byte)5,
                         new string[] { capturedPlayer },
                         new RaiseEventOptions() { Receivers = ReceiverGroup.All },
-                        SendOptions.SendUnreliable);
+                        SendOptions.SendReliable);
 
 
                         if (!manager._HasFinished)
@@ -148,7 +148,7 @@ namespace HideNSeek.Net
                                     (byte)10,
                                     null,
                                     new RaiseEventOptions() { Receivers = ReceiverGroup.All },
-                                    SendOptions.SendUnreliable);
+                                    SendOptions.SendReliable);
 
                             }
 
@@ -289,7 +289,7 @@ namespace HideNSeek.Net
                         (byte)11,
                         null,
                         new RaiseEventOptions() { Receivers = ReceiverGroup.All },
-                        SendOptions.SendUnreliable);
+                        SendOptions.SendReliable);
 
                 }
 
