@@ -37,8 +37,8 @@ public class HidingBot : BotBase, IHidingPlayer
 
             case HidingBotStates.Waiting:
                 DetectSeeker();
-                // Multiplying the projected point by 0.5 scales the world position toward the
-                // origin, not toward the bot.
+                // A weight of 0.5 halves the wander offset, keeping the new point close to the
+                // bot.
                 target = GenerateRandomDestination(0.5f);
                 break;
 
@@ -103,14 +103,13 @@ public class HidingBot : BotBase, IHidingPlayer
         try {  
             List<Vector3> availableHideSpots = HSGameStateObserver._GameManager._Data.hidingSpots;
 
-            if(Vector3.Distance(agent.destination, transform.position) <= agent.stoppingDistance + 0.2f) 
-                target = availableHideSpots[Random.Range(0, availableHideSpots.Count)];
+            target = availableHideSpots[Random.Range(0, availableHideSpots.Count)];
 
         } catch {
-            if(Vector3.Distance(agent.destination, transform.position) <= agent.stoppingDistance + 0.2f)
-                target = GenerateRandomDestination();
+            target = GenerateRandomDestination();
         }
-        // Set even when the agent had not arrived and no target was chosen.
+        agent.destination = target;
+        // Set once a target has been chosen and the agent sent toward it.
         hasHidingSpot = true;
     }
 
@@ -127,7 +126,7 @@ public class HidingBot : BotBase, IHidingPlayer
 
         // Each axis offset has magnitude between stoppingDistance + 0.2 and wanderRadius with a
         // random sign.
-        return Vector3.ProjectOnPlane(transform.position + new Vector3(x, y, z), transform.up) * weightFactor;
+        return transform.position + Vector3.ProjectOnPlane(new Vector3(x, y, z), transform.up) * weightFactor;
     }
 
     /// <summary>
@@ -138,7 +137,7 @@ public class HidingBot : BotBase, IHidingPlayer
         agent.enabled = false;
         CaptureSpot = transform.position;
         collider.enabled = false;
-        transform.position = Vector3.ProjectOnPlane(jail.position + Random.insideUnitSphere * 5f, jail.forward);
+        transform.position = jail.position + Vector3.ProjectOnPlane(Random.insideUnitSphere * 5f, jail.forward);
     }
 
     /// <summary>
