@@ -121,8 +121,9 @@ public class IATutorial : MonoBehaviour
             if (index < goals.Length)
                 lumusAgent.transform.position = goals[index].position;
             lumusAgent.enabled = true;
-            // goals[index] is read here even when index is out of range, which then throws.
-            print("Index to fast move tutorial : "+ goals[index]); 
+            // goals[index] is read here only when index is in range.
+            if (index < goals.Length)
+                print("Index to fast move tutorial : "+ goals[index]); 
         }
         else
         {
