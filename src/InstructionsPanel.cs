@@ -91,7 +91,9 @@ public class InstructionsPanel : MonoBehaviour
     {
         string animationAlternative = null;
         // Moves through Up, Right, Down, Left to the first enabled direction. If all four are
-        // disabled, this recurses without end.
+        // disabled, nothing plays.
+        if(!up && !down && !left && !right)
+            return;
         switch (animationName) 
         {
             case "Up":
