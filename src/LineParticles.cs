@@ -19,6 +19,7 @@ public class LineParticles : MonoBehaviour
 
     private void Update()
     {
+        if (m == null) return;
         line.BakeMesh(m);
     }
 }
