@@ -247,6 +247,8 @@ public class LogIn : MonoBehaviour
                         Resources.Load<SceneRedirector>("Scene Redirector").ToPersonalization();
                     }, delegate(object obj2)
                     {
+                        button.interactable = true;
+                        blocker.SetActive(false);
                         ErrorReceiver.ViewError((string)obj2);
                     }, saveHeaders, 5, true);
             }
