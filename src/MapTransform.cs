@@ -152,9 +152,9 @@ public class MapTransform : MonoBehaviour
     /// </summary>
     private void TransformCoordinates()
     {
-        // Every axis is divided by the width, so z uses the same scale as x, e.g. a 200-wide world
+        // x is divided by the width and z by the depth, e.g. a 200-wide world
         // puts x=50 at 0.25.
-        Vector3 relativePos = (player.position - worldOrigin) / worldSize.x;
+        Vector3 relativePos = new Vector3((player.position.x - worldOrigin.x) / worldSize.x, 0, (player.position.z - worldOrigin.z) / worldSize.z);
         // World z becomes map y, flattening the ground plane onto the sprite.
         playerIcon.position = mapOrigin + Vector3.Scale(mapSize, new Vector3(relativePos.x, relativePos.z, 0));
         // The yaw is negated because map z rotation turns the other way from world y rotation.
@@ -169,7 +169,7 @@ public class MapTransform : MonoBehaviour
     /// <param name="iconToMove">Position of the point in the simulated map</param>
     public void TransformCoordinatesPointInterest(Transform referencePoint, Transform iconToMove)
     {
-        Vector3 relativePos = (referencePoint.position - worldOrigin) / worldSize.x;
+        Vector3 relativePos = new Vector3((referencePoint.position.x - worldOrigin.x) / worldSize.x, 0, (referencePoint.position.z - worldOrigin.z) / worldSize.z);
         iconToMove.position = mapOrigin + Vector3.Scale(mapSize, new Vector3(relativePos.x, relativePos.z, 0));
     }
 
