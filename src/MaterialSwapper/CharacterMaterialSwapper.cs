@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using UnityEngine;
 using Attributes;
 using UnityEngine.UI;
@@ -35,6 +36,18 @@ namespace MaterialSwapper
 
         protected override bool Persistent => false;
 
+        private readonly HashSet<Material> ownMaterials = new HashSet<Material>();
+
+        private Material GetOwnMaterial(RawImage r)
+        {
+            if (!ownMaterials.Contains(r.material))
+            {
+                r.material = new Material(r.material);
+                ownMaterials.Add(r.material);
+            }
+            return r.material;
+        }
+
         /// <summary>
         /// inout is true on enter and false on exit. The shader checks make repeated calls do
         /// nothing, which matters because triggers call this on every stay frame.
@@ -42,8 +55,8 @@ namespace MaterialSwapper
         public void SetShader(RawImage r, bool inout, EOcclusionType type)
         {
             // Reading RawImage.material gives back the shared material unless an instance was
-            // assigned, so changing its shader can change every image that shares it.
-            Material mat = r.material;
+            // assigned, so each image is given its own copy before its shader is changed.
+            Material mat = GetOwnMaterial(r);
             if (type == EOcclusionType.Occluded)
             {
                 if (inout && mat.shader == normal)
