@@ -116,8 +116,10 @@ public abstract class MemoryParser : MonoBehaviour
                     indexer.gameObject.SetActive(true);
                 }
             }
+            onLoadSuccess?.Invoke(activationInfo);
             return true;
         }
+        onLoadFail?.Invoke(activationInfo);
         return false;
     }
 }
