@@ -51,7 +51,10 @@ public class MeshRendererSorter : MonoBehaviour
 
     private void OnTriggerExit(Collider other)
     {
-        // Exit ignores the tag, so any collider leaving restores the original order.
+        // Only the player leaving restores the original order.
+        if (!other.gameObject.CompareTag(PLAYER_TAG))
+            return;
+
         if (targetRenderer != null)
             targetRenderer.sortingOrder = starting;
     }
@@ -61,7 +64,7 @@ public class MeshRendererSorter : MonoBehaviour
         int result = 0;
         var renderers = GetRenderers(root);
 
-        // Both lists must be non-empty; when either is empty the base order is 0, giving -2 or +2.
+        // Both lists must be non-empty; when either is empty the base order is 0, giving -2.
         if (renderers.Item1.Count > 0 && renderers.Item2.Count > 0)
         {
             result = Math.Min(renderers.Item1.Select(rend => rend.sortingOrder).Min(),
@@ -76,10 +79,10 @@ public class MeshRendererSorter : MonoBehaviour
         int result = 0;
         var renderers = GetRenderers(root);
 
-        if (renderers.Item1.Count > 0 && renderers.Item2.Count > 0)
+        if (renderers.Item1.Count > 0 || renderers.Item2.Count > 0)
         {
-            result = Math.Max(renderers.Item1.Select(rend => rend.sortingOrder).Max(),
-                              renderers.Item2.Select(canv => canv.sortingOrder).Max());
+            result = renderers.Item1.Select(rend => rend.sortingOrder)
+                .Concat(renderers.Item2.Select(canv => canv.sortingOrder)).Max();
         }
 
         return result;
