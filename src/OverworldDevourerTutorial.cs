@@ -116,9 +116,9 @@ public class OverworldDevourerTutorial : MonoBehaviour
 
         Vector3 dir = (center - transform.position).normalized;
 
-        // Translate moves in local space by default, so once the object is rotated this step does
-        // not head straight for the home point in world space.
-        transform.Translate(dir * Time.deltaTime * motionSpeed);
+        // Translate moves in local space by default, so this step is given in world space
+        // to head straight for the home point.
+        transform.Translate(dir * Time.deltaTime * motionSpeed, Space.World);
 
         Debug.DrawLine(transform.position, transform.position + dir);
     }
