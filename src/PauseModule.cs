@@ -27,13 +27,16 @@ public class PauseModule : MinigameUIModule
     public bool _IsPaused => paused;
 
     /// <summary>
-    /// Only the panel is copied from the serialized data, so pauseBtn, objectiveTextField and
-    /// objectiveText stay unset on the instance this builds.
+    /// The panel, pauseBtn, objectiveTextField and objectiveText are copied from the serialized
+    /// data.
     /// </summary>
     public PauseModule(string moduleName, PauseModule serializedData) : base(moduleName)
     {
         this.paused = false;
         this._panel = serializedData._panel;
+        this.pauseBtn = serializedData.pauseBtn;
+        this.objectiveTextField = serializedData.objectiveTextField;
+        this.objectiveText = serializedData.objectiveText;
     }
     
     public override void SetUp(MinigameUIManager uiManager)
