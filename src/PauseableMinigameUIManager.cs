@@ -60,6 +60,7 @@ public abstract class PauseableMinigameUIManager : MinigameUIManager
 
     private void OnDestroy()
     {
+        RemoveAction();
         City.ExitController.RemoveNone();
     }
 
