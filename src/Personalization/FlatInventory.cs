@@ -96,8 +96,8 @@ public class FlatInventory : MonoBehaviour
         switch (item) {
             case Inventory.Type.hat: {
                 if (this.hats.Count > 0) {
-                    // This check is what stops the retry loop below from spinning forever. Because
-                    // of it, at least one unobtained entry exists somewhere in the list.
+                    // This check and the one on the drawn range below stop the retry loop from
+                    // spinning forever. Because of it, at least one unobtained entry exists somewhere in the list.
                     if (this.hats.All(hat => hat.obtained) == true) {
                         return null;
                     }
@@ -110,10 +110,13 @@ public class FlatInventory : MonoBehaviour
                         index = 1;
                     }
 
+                    if (this.hats.Skip(index).All(hat => hat.obtained) == true) {
+                        return null;
+                    }
+
                     int random = UnityEngine.Random.Range(index, this.hats.Count);
-                    // Rejection sampling. If the only unobtained entry is slot 0 and slot 0 is
-                    // excluded, this loop never ends, because the All() check above also counts
-                    // slot 0.
+                    // Rejection sampling. The check above guarantees an unobtained entry within
+                    // the drawn range, so this loop ends.
                     while (this.hats[random].obtained == true) {
                         random = UnityEngine.Random.Range(index, this.hats.Count);
                     }
@@ -140,6 +143,10 @@ public class FlatInventory : MonoBehaviour
                     int index = 0;
                     if (this.hairs[0].Pitem == null) {
                         index = 1;
+                    }
+
+                    if (this.hairs.Skip(index).All(hair => hair.obtained) == true) {
+                        return null;
                     }
 
                     int random = UnityEngine.Random.Range(index, this.hairs.Count);
@@ -169,6 +176,10 @@ public class FlatInventory : MonoBehaviour
                         index = 1;
                     }
 
+                    if (this.shirts.Skip(index).All(shirt => shirt.obtained) == true) {
+                        return null;
+                    }
+
                     int random = UnityEngine.Random.Range(index, this.shirts.Count);
                     while (this.shirts[random].obtained == true) {
                         random = UnityEngine.Random.Range(index, this.shirts.Count);
@@ -194,6 +205,10 @@ public class FlatInventory : MonoBehaviour
                     int index = 0;
                     if (this.pants[0].Pitem == null) {
                         index = 1;
+                    }
+
+                    if (this.pants.Skip(index).All(pant => pant.obtained) == true) {
+                        return null;
                     }
 
                     int random = UnityEngine.Random.Range(index, this.pants.Count);
@@ -223,6 +238,10 @@ public class FlatInventory : MonoBehaviour
                         index = 1;
                     }
 
+                    if (this.shoes.Skip(index).All(shoes => shoes.obtained) == true) {
+                        return null;
+                    }
+
                     int random = UnityEngine.Random.Range(index, this.shoes.Count);
                     while (this.shoes[random].obtained == true) {
                         random = UnityEngine.Random.Range(index, this.shoes.Count);
@@ -249,6 +268,10 @@ public class FlatInventory : MonoBehaviour
                     int index = 0;
                     if (this.accessories[0].Pitem == null) {
                         index = 1;
+                    }
+
+                    if (this.accessories.Skip(index).All(accessory => accessory.obtained) == true) {
+                        return null;
                     }
 
                     int random = UnityEngine.Random.Range(index, this.accessories.Count);
