@@ -529,7 +529,7 @@ namespace Personalization
                             {
                                 // This check must come before the retry loop below. If every item
                                 // were obtained, that loop would never end.
-                                if (boyHats.All(hat => hat.obtained) == true) { return null; }
+                                if (boyHats.Skip(boyHats[0].Pitem == null ? 1 : 0).All(hat => hat.obtained) == true) { return null; }
 
                                 // When the first entry has no Pitem it is never chosen. This
                                 // matches the "Empty" entry that CreateFlatInventory maps to a
@@ -570,7 +570,7 @@ namespace Personalization
                         case Type.hair:
                             if (boyHairs.Count > 0)
                             {
-                                if (boyHairs.All(hair => hair.obtained) == true) { return null; }
+                                if (boyHairs.Skip(boyHairs[0].Pitem == null ? 1 : 0).All(hair => hair.obtained) == true) { return null; }
 
                                 int from = 0;
                                 if (boyHairs[0].Pitem == null)
@@ -601,7 +601,7 @@ namespace Personalization
                         case Type.shirt:
                             if (boyShirts.Count > 0)
                             {
-                                if (boyShirts.All(shirt => shirt.obtained) == true) { return null; }
+                                if (boyShirts.Skip(boyShirts[0].Pitem == null ? 1 : 0).All(shirt => shirt.obtained) == true) { return null; }
 
                                 int from = 0;
                                 if (boyShirts[0].Pitem == null)
@@ -632,7 +632,7 @@ namespace Personalization
                         case Type.pant:
                             if (boyPants.Count > 0)
                             {
-                                if (boyPants.All(pant => pant.obtained) == true) { return null; }
+                                if (boyPants.Skip(boyPants[0].Pitem == null ? 1 : 0).All(pant => pant.obtained) == true) { return null; }
 
                                 int from = 0;
                                 if (boyPants[0].Pitem == null)
@@ -663,7 +663,7 @@ namespace Personalization
                         case Type.shoes:
                             if (boyShoes.Count > 0)
                             {
-                                if (boyShoes.All(shoes => shoes.obtained) == true) { return null; }
+                                if (boyShoes.Skip(boyShoes[0].Pitem == null ? 1 : 0).All(shoes => shoes.obtained) == true) { return null; }
 
                                 int from = 0;
                                 if (boyShoes[0].Pitem == null)
@@ -694,7 +694,7 @@ namespace Personalization
                         default:
                             if (boyAccessories.Count > 0)
                             {
-                                if (boyAccessories.All(accessory => accessory.obtained) == true) { return null; }
+                                if (boyAccessories.Skip(boyAccessories[0].Pitem == null ? 1 : 0).All(accessory => accessory.obtained) == true) { return null; }
 
                                 int from = 0;
                                 if (boyAccessories[0].Pitem == null)
@@ -730,7 +730,7 @@ namespace Personalization
                         case Type.hat:
                             if (girlHats.Count > 0)
                             {
-                                if (girlHats.All(hat => hat.obtained) == true) { return null; }
+                                if (girlHats.Skip(girlHats[0].Pitem == null ? 1 : 0).All(hat => hat.obtained) == true) { return null; }
 
                                 int from = 0;
                                 if (girlHats[0].Pitem == null)
@@ -761,7 +761,7 @@ namespace Personalization
                         case Type.hair:
                             if (girlHairs.Count > 0)
                             {
-                                if (girlHairs.All(hair => hair.obtained) == true) { return null; }
+                                if (girlHairs.Skip(girlHairs[0].Pitem == null ? 1 : 0).All(hair => hair.obtained) == true) { return null; }
 
                                 int from = 0;
                                 if (girlHairs[0].Pitem == null)
@@ -792,7 +792,7 @@ namespace Personalization
                         case Type.shirt:
                             if (girlShirts.Count > 0)
                             {
-                                if (girlShirts.All(shirt => shirt.obtained) == true) { return null; }
+                                if (girlShirts.Skip(girlShirts[0].Pitem == null ? 1 : 0).All(shirt => shirt.obtained) == true) { return null; }
                                 int from = 0;
 
                                 if (girlShirts[0].Pitem == null)
@@ -823,7 +823,7 @@ namespace Personalization
                         case Type.pant:
                             if (girlPants.Count > 0)
                             {
-                                if (girlPants.All(pant => pant.obtained) == true) { return null; }
+                                if (girlPants.Skip(girlPants[0].Pitem == null ? 1 : 0).All(pant => pant.obtained) == true) { return null; }
 
                                 int from = 0;
                                 if (girlPants[0].Pitem == null)
@@ -854,7 +854,7 @@ namespace Personalization
                         case Type.shoes:
                             if (girlShoes.Count > 0)
                             {
-                                if (girlShoes.All(shoes => shoes.obtained) == true) { return null; }
+                                if (girlShoes.Skip(girlShoes[0].Pitem == null ? 1 : 0).All(shoes => shoes.obtained) == true) { return null; }
 
                                 int from = 0;
                                 if (girlShoes[0].Pitem == null)
@@ -885,7 +885,7 @@ namespace Personalization
                         default:
                             if (girlAccessories.Count > 0)
                             {
-                                if (girlAccessories.All(accessory => accessory.obtained) == true) { return null; }
+                                if (girlAccessories.Skip(girlAccessories[0].Pitem == null ? 1 : 0).All(accessory => accessory.obtained) == true) { return null; }
                                 int from = 0;
                                 if (girlAccessories[0].Pitem == null)
                                 {
@@ -921,7 +921,7 @@ namespace Personalization
                         case Type.hat:
                             if (robotHats.Count > 0)
                             {
-                                if (robotHats.All(hat => hat.obtained) == true) { return null; }
+                                if (robotHats.Skip(robotHats[0].Pitem == null ? 1 : 0).All(hat => hat.obtained) == true) { return null; }
 
                                 int from = 0;
                                 if (robotHats[0].Pitem == null)
@@ -952,7 +952,7 @@ namespace Personalization
                         case Type.hair:
                             if (robotHairs.Count > 0)
                             {
-                                if (robotHairs.All(hair => hair.obtained) == true) { return null; }
+                                if (robotHairs.Skip(robotHairs[0].Pitem == null ? 1 : 0).All(hair => hair.obtained) == true) { return null; }
                                 int from = 0;
                                 if (robotHairs[0].Pitem == null)
                                 {
@@ -982,7 +982,7 @@ namespace Personalization
                         case Type.shirt:
                             if (robotShirts.Count > 0)
                             {
-                                if (robotShirts.All(shirt => shirt.obtained) == true) { return null; }
+                                if (robotShirts.Skip(robotShirts[0].Pitem == null ? 1 : 0).All(shirt => shirt.obtained) == true) { return null; }
 
                                 int from = 0;
                                 if (robotShirts[0].Pitem == null)
@@ -1013,7 +1013,7 @@ namespace Personalization
                         case Type.pant:
                             if (robotPants.Count > 0)
                             {
-                                if (robotPants.All(pant => pant.obtained) == true) { return null; }
+                                if (robotPants.Skip(robotPants[0].Pitem == null ? 1 : 0).All(pant => pant.obtained) == true) { return null; }
 
                                 int from = 0;
                                 if (robotPants[0].Pitem == null)
@@ -1044,7 +1044,7 @@ namespace Personalization
                         case Type.shoes:
                             if (robotShoes.Count > 0)
                             {
-                                if (robotShoes.All(shoes => shoes.obtained) == true) { return null; }
+                                if (robotShoes.Skip(robotShoes[0].Pitem == null ? 1 : 0).All(shoes => shoes.obtained) == true) { return null; }
 
                                 int from = 0;
                                 if (robotShoes[0].Pitem == null)
@@ -1075,7 +1075,7 @@ namespace Personalization
                         default:
                             if (robotAccessories.Count > 0)
                             {
-                                if (robotAccessories.All(accessory => accessory.obtained) == true) { return null; }
+                                if (robotAccessories.Skip(robotAccessories[0].Pitem == null ? 1 : 0).All(accessory => accessory.obtained) == true) { return null; }
 
                                 int from = 0;
                                 if (robotAccessories[0].Pitem == null)
