@@ -832,6 +832,7 @@ namespace Personalization
                     SetSelector(Inventory.Type.hat);
                 };
 
+                contexBtns[1].gameObject.SetActive(true);
                 ((TextMeshProUGUI)contexBtns[1].targetGraphic).text = "Accesorio";
                 contexts[1] = () =>
                 {
@@ -1558,7 +1559,7 @@ namespace Personalization
             {
                 // Questions 0 to 3 can only be sent once the remaining points read "0", meaning
                 // they are all spent. The light shows the strongest answer color for 1.05 s before
-                // the send. In local mode nothing is sent and the question doesn't advance.
+                // the send. In local mode nothing is sent and the question advances straight away.
                 if (question < 4)
                 {
                     // Questions 1 - 4
@@ -1588,6 +1589,19 @@ namespace Personalization
                                 GameData.Save(null, null, false);
                                 buttonSendQuestion.interactable = true;
                             });
+                        }
+                        else
+                        {
+                            questions[question].SetActive(false);
+                            question++;
+                            questions[question].SetActive(true);
+
+                            GameData.Current.initialQuestions++;
+                            GameData.Current.r = color.r;
+                            GameData.Current.g = color.g;
+                            GameData.Current.b = color.b;
+                            GameData.Save(null, null, false);
+                            buttonSendQuestion.interactable = true;
                         }
                     }
                     else
@@ -1769,6 +1783,8 @@ namespace Personalization
                                                     },
                                                     (nestedObj) => {
                                                         Debug.Log($"Send Hash Error: {(string)nestedObj}");
+                                                        button.interactable = true;
+                                                        blocker.SetActive(false);
                                                         ErrorReceiver.ViewError((string)nestedObj);
                                                     }, headers: headers, timeout: 5, showLoading: false);
                                             }
@@ -1785,7 +1801,7 @@ namespace Personalization
                                                         .ToUlumina1();
                                                 }
                                             }
-                                        }, ()=> { Debug.Log("GameData Save Error"); });
+                                        }, ()=> { Debug.Log("GameData Save Error"); button.interactable = true; blocker.SetActive(false); });
                                     });
 
                                 });
