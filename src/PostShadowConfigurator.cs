@@ -46,6 +46,17 @@ public class PostShadowConfigurator : MonoBehaviour
         mat.SetTexture("_MainTex3", colorRtex);
     }
 
+    private void OnDestroy()
+    {
+        if (mainCamera != null && mainCamera.targetTexture == colorRtex) mainCamera.targetTexture = null;
+        if (obstacleCamera != null && obstacleCamera.targetTexture == rtex) obstacleCamera.targetTexture = null;
+        if (playersCamera != null && playersCamera.targetTexture == rtexPlayers) playersCamera.targetTexture = null;
+
+        if (colorRtex != null) Destroy(colorRtex);
+        if (rtex != null) Destroy(rtex);
+        if (rtexPlayers != null) Destroy(rtexPlayers);
+    }
+
     private void Update()
     {
         Vector2 screenPos = mainCamera.WorldToScreenPoint(this.transform.position);
