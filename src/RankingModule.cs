@@ -254,6 +254,7 @@ public class RankingModule : MinigameUIModule
 
         // Equal points share a rank. For example, 4500 and 4500 both get rank 5, and the next
         // entry gets 6.
+        players[0][2] = "1";
         for(int i = 1; i < players.Count; i++)
         {
             int currentPosition = int.Parse(players[i-1][2]);
