@@ -128,6 +128,18 @@ public class Rest : MonoBehaviour
         }
         catch (WebException exception)
         {
+            if (exception.Response == null)
+            {
+                var message = exception.Message;
+
+                dispatcher.DispatchCall(() =>
+                {
+                    onFail?.Invoke(message);
+                });
+
+                return;
+            }
+
             using (var streamReader = new StreamReader(((HttpWebResponse)exception.Response).GetResponseStream()))
             {
                 var result = streamReader.ReadToEnd();
@@ -183,6 +195,7 @@ public class Rest : MonoBehaviour
 
         int nestLevel = 0;
 
+        response = response.Trim();
         // Strips one outer brace at each end, if present.
         if (response[0] == '{') response = response.Substring(1);
         if (response[response.Length - 1] == '}') response = response.Substring(0, response.Length - 1);
@@ -207,7 +220,7 @@ public class Rest : MonoBehaviour
                 case ':':
                     if (nestLevel == 0)
                     {
-                        key = value;
+                        key = value.Trim();
                         value = "";
                     }
                     else
@@ -219,7 +232,7 @@ public class Rest : MonoBehaviour
                     if (nestLevel == 0)
                     {
                         // A repeated key throws from Dictionary.Add.
-                        dic.Add(key, value);
+                        dic.Add(key, value.Trim());
                         key = "";
                         value = "";
                     }
@@ -244,7 +257,7 @@ public class Rest : MonoBehaviour
 
         // Adds the last pair, because nothing follows it with a comma. An input with no colon
         // yields an empty dictionary.
-        if (key != "") dic.Add(key, value);
+        if (key != "") dic.Add(key, value.Trim());
 
         return dic;
     }
@@ -261,6 +274,7 @@ public class Rest : MonoBehaviour
 
         int nestLevel = 0;
 
+        response = response.Trim();
         if (response[0] == '[') response = response.Substring(1);
         if (response[response.Length - 1] == ']') response = response.Substring(0, response.Length - 1);
 
@@ -279,7 +293,7 @@ public class Rest : MonoBehaviour
                 case ',':
                     if (nestLevel == 0)
                     {
-                        list.Add(item);
+                        list.Add(item.Trim());
                         item = "";
                     }
                     else
@@ -302,7 +316,7 @@ public class Rest : MonoBehaviour
         }
 
         // Adds the trailing element. An empty array "[]" yields an empty list.
-        if (item != "") list.Add(item);
+        if (item.Trim() != "") list.Add(item.Trim());
 
         return list;
     }
