@@ -40,8 +40,8 @@ public class Spawner : MonoBehaviour
 
     public void ClearStock()
     {
-        // Destroys the pooled objects but keeps their entries in the dictionary, so lists keep the
-        // destroyed references.
+        // Destroys the pooled objects and empties their lists, keeping the entries in the
+        // dictionary.
         if (stock is null) return;
         foreach (var manageables in stock.Values)
         {
@@ -51,6 +51,7 @@ public class Spawner : MonoBehaviour
             {
                 Destroy(go);
             }
+            manageables.Clear();
         }
     }
 
