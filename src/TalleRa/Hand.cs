@@ -257,10 +257,11 @@ namespace TalleRa
             // Under seven cards the spacing stays fixed at a seventh of the width; beyond that
             // cards overlap to fit. With 700 width and 10 cards: 600/9 ≈ 66.7.
             float offset = (rect.sizeDelta.x - cardWidth) / (rect.childCount < 7 ? 6f : rect.childCount - 1f);
+            int skipIndex = card._Rect.GetSiblingIndex();
             for (int i = 0; i < rect.childCount; i++)
             {
                 // With include false the given card is skipped so it is not moved into the layout.
-                if (include || i != card._Rect.GetSiblingIndex())
+                if (include || i != skipIndex)
                 {
                     card = rect.GetChild(i).gameObject.GetComponent<Card>();
                     // The curve is sampled from 0 at both ends to 100 in the middle, giving an
