@@ -222,6 +222,7 @@ namespace TalleRa.Net {
         roomName.gameObject.SetActive(true);
       }
       backBtn.gameObject.SetActive(false);
+      nicknames = null;
       PhotonNetwork.LeaveRoom();
     }
 
