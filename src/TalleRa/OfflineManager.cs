@@ -159,8 +159,12 @@ namespace TalleRa
         {
             for (int i = 0; i < n; i++)
             {
-                // This always draws from the top of the deck, child 0. The deck must hold at least
-                // n cards for the whole loop.
+                // This always draws from the top of the deck, child 0. If the deck runs out partway,
+                // the played cards are recycled into it before drawing.
+                if (deck.childCount == 0)
+                    yield return StartCoroutine(AddFieldCardsToDeckCoroutine(delegate () { }));
+                if (deck.childCount == 0)
+                    break;
                 Card card = deck.GetChild(0).gameObject.GetComponent<Card>();
                 card._Rect.SetParent(card._Rect.root);
 
@@ -186,9 +190,9 @@ namespace TalleRa
         private IEnumerator AddFieldCardsToDeckCoroutine(Action output)
         {
             // The count is taken once, and child 0 is taken each time because moving a card out of
-            // the field shifts the rest down.
+            // the field shifts the rest down. The top card, the last child, stays on the field.
             int fieldCards = field.childCount;
-            for (int i = 0; i < fieldCards; i++)
+            for (int i = 0; i < fieldCards - 1; i++)
             {
                 Card card = field.GetChild(0).gameObject.GetComponent<Card>();
                 card._Rect.SetParent(deck, true);
