@@ -191,13 +191,13 @@ namespace TalleRa
 		}
 
 		/// <summary>
-		/// If the deck is empty, the deal is put off until the refill is acknowledged, which is the
+		/// If the deck holds fewer than n cards, the deal is put off until the refill is acknowledged, which is the
 		/// ViewWaiter with 3. Only the nicknames[0] client rebuilds and sends the deck, so the deck
 		/// is shuffled once. The other three deal methods follow the same rule.
 		/// </summary>
 		public void DealToMainPlayerHand(int n, bool flip, System.Action output = null)
 		{
-			if (deck.childCount > 0) StartCoroutine(DealCoroutine(mainPlayerHand, n, flip, output));
+			if (deck.childCount >= n) StartCoroutine(DealCoroutine(mainPlayerHand, n, flip, output));
 			else
 			{
 				Net.View.instance.viewWaiter = new ViewWaiter(3, () => StartCoroutine(DealCoroutine(mainPlayerHand, n, flip, output)));
@@ -207,7 +207,7 @@ namespace TalleRa
 
 		public void DealToRightPlayerHand(int n, bool flip, System.Action output = null)
 		{
-			if (deck.childCount > 0) StartCoroutine(DealCoroutine(rightPlayerHand, n, flip, output));
+			if (deck.childCount >= n) StartCoroutine(DealCoroutine(rightPlayerHand, n, flip, output));
 			else
 			{
 				Net.View.instance.viewWaiter = new ViewWaiter(3, () => StartCoroutine(DealCoroutine(rightPlayerHand, n, flip, output)));
@@ -217,7 +217,7 @@ namespace TalleRa
 
 		public void DealToTopPlayerHand(int n, bool flip, System.Action output = null)
 		{
-			if (deck.childCount > 0) StartCoroutine(DealCoroutine(topPlayerHand, n, flip, output));
+			if (deck.childCount >= n) StartCoroutine(DealCoroutine(topPlayerHand, n, flip, output));
 			else
 			{
 				Net.View.instance.viewWaiter = new ViewWaiter(3, () => StartCoroutine(DealCoroutine(topPlayerHand, n, flip, output)));
@@ -227,7 +227,7 @@ namespace TalleRa
 
 		public void DealToLeftPlayerHand(int n, bool flip, System.Action output = null)
 		{
-			if (deck.childCount > 0) StartCoroutine(DealCoroutine(leftPlayerHand, n, flip, output));
+			if (deck.childCount >= n) StartCoroutine(DealCoroutine(leftPlayerHand, n, flip, output));
 			else
 			{
 				Net.View.instance.viewWaiter = new ViewWaiter(3, () => StartCoroutine(DealCoroutine(leftPlayerHand, n, flip, output)));
@@ -259,12 +259,12 @@ namespace TalleRa
 		}
 
 		/// <summary>
-		/// Moves every field card back into the deck. The count is captured first, and child 0 is
+		/// Moves every field card except the top one, the last child, back into the deck. The count is captured first, and child 0 is
 		/// taken each time because reparenting shrinks the field.
 		/// </summary>
 		IEnumerator AddFieldCardsToDeckCoroutine(System.Action output)
 		{
-			int fieldCards = field.childCount;
+			int fieldCards = field.childCount - 1;
 			for (int i = 0; i < fieldCards; i++)
 			{
 				Card card = field.GetChild(0).gameObject.GetComponent<Card>();
