@@ -41,9 +41,14 @@ public class ThresholdTriggerBehaviour : StateMachineBehaviour
     public override void OnStateUpdate(Animator animator, AnimatorStateInfo stateInfo, int layerIndex)
     {
         var animValue = animator.GetFloat(paramCurveName);
-        // A repeat fires only if over one frame's time has passed since the last trigger, so it
+        // A repeat fires only after the value has left the band since the last trigger, so it
         // fires once per pass through the band, even in a loop.
-        if (animValue >= thresholdBand.x && animValue <= thresholdBand.y && Mathf.Abs(stateInfo.normalizedTime * sampleTime - previousPositiveTime) > Time.deltaTime)
+        var inBand = animValue >= thresholdBand.x && animValue <= thresholdBand.y;
+        if (!inBand)
+        {
+            alreadyTriggered = false;
+        }
+        else if (!alreadyTriggered)
         {
             // The message is sent to the whole hierarchy from the root, named "On" plus the
             // parameter, and no receiver is required.
