@@ -72,9 +72,9 @@ public static class TouchUtils
       if(cam == null)
          return false;
       Ray r = cam.ScreenPointToRay(position);
-      // NameToLayer returns a layer index, not a bit mask, so ~obstacle inverts that index value
-      // itself; the ray's layer set depends on this.
-      LayerMask obstacle = LayerMask.NameToLayer("UI");
+      // GetMask returns a bit mask, so ~obstacle keeps every layer except UI
+      // in the ray's layer set.
+      LayerMask obstacle = LayerMask.GetMask("UI");
       // Drawn for five seconds in the scene view; red marks a press and blue a release.
       Debug.DrawRay(r.origin,r.direction * (cam.farClipPlane + 5),color,5);
       RaycastHit hit = new RaycastHit();
