@@ -51,6 +51,11 @@ namespace TowerBlox
             PlayerController.OnRealeseTower += Fall;
         }
 
+        private void OnDestroy()
+        {
+            PlayerController.OnRealeseTower -= Fall;
+        }
+
         private void Fall()
         {
             if(!gameObject.activeSelf)
@@ -77,12 +82,12 @@ namespace TowerBlox
             {
                 currentPosition = gameObject.transform.localPosition;
                 // Horizontal velocity is cleared every frame so the block drops straight down; the
-                // loop ends once it moves upward, for example after a bounce.
+                // loop ends once it stops falling, for example on coming to rest or after a bounce.
                 rbBlock.velocity = new Vector2(0, rbBlock.velocity.y);
                 rbBlock.constraints = RigidbodyConstraints2D.None;
                 yield return null;
 
-                if (!(rbBlock.velocity.y <= 0))
+                if (!(rbBlock.velocity.y < 0))
                 {
                     break;
                 }
