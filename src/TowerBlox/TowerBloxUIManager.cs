@@ -60,11 +60,12 @@ using UnityEngine;
 
         public override void OnExit(System.Action onExit = null)
         {
-            // Any onExit callback passed in is replaced, so callers' callbacks never run; only the
-            // hook loop sound is stopped.
+            // The hook loop sound is stopped, then any onExit callback passed in is run.
+            System.Action callerExit = onExit;
             onExit = () =>
             {
                 FModHandler.Stop("event:/MiniGameBoxes/LoopGancho");
+                callerExit?.Invoke();
             };
             base.OnExit(onExit);
         }
