@@ -50,6 +50,7 @@ namespace Tubing
         private void OnDisable()
         {
             Dragger.OnPressing -= PressingCount;
+            TubingGameManager.OnStartingGame -= HandleStartingGame;
         }
         private void SetUp()
         {
@@ -66,21 +67,22 @@ namespace Tubing
             _ValveColliderEnabled = false;
             particles.Play();
 
-            // Adds a new handler on every enable without removing it, so re-enabled tubes react to
-            // a game start more than once.
-            TubingGameManager.OnStartingGame += (float waterWaitTime) =>
-            {
-                _ValveColliderEnabled = true;
-                _WaterWaitTime = waterWaitTime;
-                LeanTween.scaleY(pressedIndicator.gameObject, 1f, waterWaitTime);
-                // Begins opening the valve 3 seconds before the wait ends, matching
-                // VALVE_ROT_DURATION so water flows when the wait ends.
-                Invoke("ActivateValve", waterWaitTime - 3);
-            };
+            // Adds the handler on every enable; OnDisable removes it, so each tube reacts to a
+            // game start once.
+            TubingGameManager.OnStartingGame += HandleStartingGame;
 
             Dragger.OnPressing += PressingCount;
 
             pressedIndicator.transform.localScale = new Vector3(1, 0, 1);
+        }
+        private void HandleStartingGame(float waterWaitTime)
+        {
+            _ValveColliderEnabled = true;
+            _WaterWaitTime = waterWaitTime;
+            LeanTween.scaleY(pressedIndicator.gameObject, 1f, waterWaitTime);
+            // Begins opening the valve 3 seconds before the wait ends, matching
+            // VALVE_ROT_DURATION so water flows when the wait ends.
+            Invoke("ActivateValve", waterWaitTime - 3);
         }
         public void ActivateValve()
         {
