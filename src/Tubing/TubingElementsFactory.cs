@@ -84,6 +84,11 @@ namespace Tubing
 
         public Water SpawnWater(Transform position)
         {
+            if (waterSpawner == null)
+            {
+                waterSpawner = GetComponent<WaterSpawner>();
+            }
+
             return waterSpawner.GetWater(position);
         }
 
