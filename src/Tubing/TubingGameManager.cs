@@ -278,6 +278,10 @@ namespace Tubing
         {
             FModAudioManager.TubingOut();
         }
+        private void OnDestroy()
+        {
+            Dragger.OnCheckDrop -= TubesOverlap;
+        }
         #endregion
 
         private void OnDrawGizmos()
