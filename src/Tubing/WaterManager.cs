@@ -69,9 +69,9 @@ namespace Tubing
             FModHandler.Play("event:/MiniGameSewers/OpenWater");
             // A result of -1 on either axis means the first cell lies outside the grid.
             Vector2 startFlowCoordinates = FindStartFlowDirection(startTube._CurrentCoordinates, startTube._CurrentRotationIndex);
-            // The lookup runs before the bounds check below. A -1 coordinate would index out of
-            // range here before the loss branch is reached.
-            MatrixSpace nextTubeSpace = spacesMatrix[(int)startFlowCoordinates.y][(int)startFlowCoordinates.x];
+            // The lookup runs before the bounds check below, so a -1 coordinate yields no space
+            // here and the loss branch handles it.
+            MatrixSpace nextTubeSpace = (startFlowCoordinates.x >= 0 && startFlowCoordinates.y >= 0) ? spacesMatrix[(int)startFlowCoordinates.y][(int)startFlowCoordinates.x] : default;
             Water startWater;
             startWater = SpawnWater(startTube.transform);
             startWater.OnEndingMovement += ContinueFlow;
@@ -227,6 +227,7 @@ namespace Tubing
                 else
                 {
                     finalTubeArrived = true;
+                    CancelInvoke("Paramales");
                     FModHandler.Stop("event:/MiniGameSewers/Water");
                 }
             }
