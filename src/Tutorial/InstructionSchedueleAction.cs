@@ -36,6 +36,7 @@ namespace Tutorial
             {
                 //si hay una cinemática en reproducción, hay que esperar a que acabe para mostrarlo
                 if (cinematics.IsPlaying) ManagerCinematics.OnFinish += CallBanner;
+                else CallBanner();
                 // Destroying the object does not remove the static OnFinish handler, so CallBanner
                 // can still fire afterwards.
                 Destroy(transform.gameObject);
