@@ -140,7 +140,7 @@ public class TutorialPopUpHandler : PopupHandler, ICharacterSuscribe
         (question as City.QuestionPopupHandler).DesactiveteCloseBtn();
         Banner._Instance.DesactiveBlocker();
 
-        City.QuestionRewardPopup.OnOpen += () => { Invoke(nameof(NextBanner), 0.8f); };          
+        City.QuestionRewardPopup.OnOpen += () => { if (this != null) Invoke(nameof(NextBanner), 0.8f); };          
         FModHandler.SetBusVolume("bus:/ObjetosCiudad", 0.2f);
         City.QuestionRewardPopup._Instance.SetClickeable(false);
 
