@@ -71,6 +71,8 @@ namespace UIController
             CancelAll();
 
             //lanza la corrutina de reset
+            if (resetCoroutine != null) StopCoroutine(resetCoroutine);
+            resetCoroutine = null;
             if (resetCoroutine == null) resetCoroutine = StartCoroutine(ResetSequence(true));
         }
         private void ResetWithTime()
@@ -83,6 +85,8 @@ namespace UIController
             CancelAll();
 
             //lanza la corrutina de reset
+            if (resetCoroutine != null) StopCoroutine(resetCoroutine);
+            resetCoroutine = null;
             if (resetCoroutine == null) resetCoroutine = StartCoroutine(ResetSequence());
         }
 
