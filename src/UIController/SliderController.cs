@@ -22,6 +22,7 @@ namespace UIController
         City.QuestionContainer container;
         SimpleDraggable[] answers;
         bool hasAnswered;
+        bool isDragging;
 
         private void Awake()
         {
@@ -39,6 +40,7 @@ namespace UIController
             container.OnAnswersReseted += ActivateAnswers;
             container.OnCancelAnswer += ActivateAnswers;
 
+            isDragging = false;
             CheckChildCount(scrollBar.value);
         }
         private void OnDisable()
@@ -83,7 +85,7 @@ namespace UIController
         }
         void SetActiveScrollRec()
         {
-            scrollRec.enabled = true;
+            scrollRec.enabled = !isDragging;
         }
         void SetDesactiveScrolBar()
         {
@@ -91,10 +93,12 @@ namespace UIController
         }
         void StopScrolling()
         {
+            isDragging = true;
             scrollRec.enabled = false;
         }
         void ResumeScrolling()
         {
+            isDragging = false;
             scrollRec.enabled = true;
         }
         void LateUpdate()
