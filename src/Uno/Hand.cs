@@ -67,7 +67,7 @@ namespace Uno
                     if (i < Count - 1)
                     {
                         Card _nextCard = rect.GetChild(i + 1).gameObject.GetComponent<Card>();
-                        if (localPoint.x >= _card._rect.localPosition.x - _card._rect.sizeDelta.x / 2 && localPoint.x < _nextCard._rect.localPosition.x - _nextCard._rect.sizeDelta.x / 2 && localPoint.y >= rect.localPosition.y - rect.sizeDelta.y / 2 && localPoint.y <= rect.localPosition.y + rect.sizeDelta.y / 2)
+                        if (localPoint.x >= _card._rect.localPosition.x - _card._rect.sizeDelta.x / 2 && localPoint.x < _nextCard._rect.localPosition.x - _nextCard._rect.sizeDelta.x / 2 && localPoint.y >= rect.rect.yMin && localPoint.y <= rect.rect.yMax)
                         {
                             // A nested Canvas with overrideSorting draws the hovered card above
                             // its siblings without changing its sibling order, which the layout
@@ -141,7 +141,7 @@ namespace Uno
                     {
                         // The last card has nothing overlapping it, so its whole width is the hit
                         // area.
-                        if (localPoint.x >= _card._rect.localPosition.x - _card._rect.sizeDelta.x / 2 && localPoint.x <= _card._rect.localPosition.x + _card._rect.sizeDelta.x / 2 && localPoint.y >= rect.localPosition.y - rect.sizeDelta.y / 2 && localPoint.y <= rect.localPosition.y + rect.sizeDelta.y / 2)
+                        if (localPoint.x >= _card._rect.localPosition.x - _card._rect.sizeDelta.x / 2 && localPoint.x <= _card._rect.localPosition.x + _card._rect.sizeDelta.x / 2 && localPoint.y >= rect.rect.yMin && localPoint.y <= rect.rect.yMax)
                         {
                             if (_card.gameObject.GetComponent<Canvas>() == null)
                             {
