@@ -471,20 +471,23 @@ namespace Uno
 
         IEnumerator AwaitCardCoroutine(object[] data)
         {
-            // The card is looked up once only; the loop below does not try again, so it waits the
-            // full 10 s whenever this lookup returns nothing.
+            // The card is looked up again on every frame for up to 10 s until it reaches the hand.
             Card card = Manager.instance._currentPlayer._hand.RemoveCard((string)data[0]);
             float time = Time.time;
             while (card == null && Time.time <= time + 10f)
+            {
                 yield return null;
+                card = Manager.instance._currentPlayer._hand.RemoveCard((string)data[0]);
+            }
             if (card == null)
             {
                 // If the card is still missing, it is searched among all loaded cards by id.
-                Card[] cards = FindObjectsOfType<Card>();
+                Card[] cards = FindObjectsOfType<Card>(true);
                 for (int i = 0; i < cards.Length; i++)
                     if ((string)data[0] == cards[i].id)
                     {
                         card = cards[i];
+                        card.gameObject.SetActive(true);
                         card.Clean(true);
                         break;
                     }
