@@ -52,10 +52,9 @@ namespace UrbanKeeper
                 if(stage >= combinations[i].Pmin && stage <= combinations[i].Pmax)
                 {
                     int resultWindow = UnityEngine.Random.Range(0, combinations[i].Pwindows.childCount);
-                    // The window returned last time is not picked again right away. A combination
-                    // with only one child window would loop here forever once that window had been
-                    // picked.
-                    while(resultWindow == window)
+                    // The window returned last time is not picked again right away, unless the
+                    // combination has only one child window.
+                    while(resultWindow == window && combinations[i].Pwindows.childCount > 1)
                         resultWindow = UnityEngine.Random.Range(0, combinations[i].Pwindows.childCount);
                     window = resultWindow;
                     return combinations[i].Pwindows.GetChild(resultWindow).gameObject;
