@@ -122,6 +122,8 @@ namespace UrbanKeeper
         void MoveFalse()
         {
             canMove = false;
+            sense = Sense.none;
+            ChangeVelocity(Vector2.zero, breakTime);
         }
 
         void DelaydMoveTrue()
@@ -346,7 +348,11 @@ namespace UrbanKeeper
             {
                 // With movement disabled the direction is cleared, so facing stops updating and
                 // the next input starts from none.
-                if (sense != Sense.none) sense = Sense.none;
+                if (sense != Sense.none)
+                {
+                    sense = Sense.none;
+                    ChangeVelocity(Vector2.zero, breakTime);
+                }
             }
 
             //Collider
