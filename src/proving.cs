@@ -88,9 +88,13 @@ public class PersonalizationProving : MonoBehaviour
         lastOptionType = Personalization.Inventory.Type.skin;
         unavailableOptions = new List<Personalization.Inventory.Type>();
         restrictingItemsOfKey = new Dictionary<Personalization.Inventory.Type, List<ProvingItem>>();
-        // Subscribes to a static event and nothing here unsubscribes, so the event keeps a
-        // reference to this component after it is destroyed.
+        // Subscribes to a static event; OnDestroy unsubscribes so the event drops this component.
         Option.OnClickingRestricted += CheckRestriction;
+    }
+
+    private void OnDestroy()
+    {
+        Option.OnClickingRestricted -= CheckRestriction;
     }
 
     #endregion
