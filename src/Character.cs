@@ -791,6 +791,11 @@ public class Character : MonoBehaviour
                 robotHat.GetComponent<MeshFilter>().sharedMesh = (Mesh)inventory[Type.robot, Personalization.Inventory.Type.hat, personalization.hat].Pitem;
                 robotHat.GetComponent<MeshRenderer>().sharedMaterial = inventory[Type.robot, Personalization.Inventory.Type.hat, personalization.hat].material;
             }
+            else
+            {
+                robotHat.GetComponent<MeshFilter>().sharedMesh = null;
+                robotHat.GetComponent<MeshRenderer>().sharedMaterial = null;
+            }
         }
         switch (type)
         {
