@@ -84,9 +84,8 @@ namespace DevourerFight
 
             alive = true;
             
-            // Value 0 is skipped, so a NONE-style first entry is never chosen. Seeding from the
-            // tick count can give the same figure to enemies enabled within the same tick.
-            System.Random rnd = new System.Random((int)DateTime.Now.Ticks);
+            // Value 0 is skipped, so a NONE-style first entry is never chosen.
+            System.Random rnd = new System.Random(UnityEngine.Random.Range(int.MinValue, int.MaxValue));
             faction = (Figures)rnd.Next(1, Enum.GetNames(typeof(Figures)).Length);
             figureData.SetFigure(faction, factionIndicator);
 
@@ -104,7 +103,7 @@ namespace DevourerFight
             // BORN makes the brain run its spawn step on its next tick.
             brain.Paradigm = DevourerBrain.BORN;
 
-            System.Random rng = new System.Random((int)DateTime.Now.Ticks);
+            System.Random rng = new System.Random(UnityEngine.Random.Range(int.MinValue, int.MaxValue));
             gameObject.name = nameBank[rng.Next(nameBank.Length)];
         }
 
