@@ -85,7 +85,7 @@ public static class FModAudioManager
         StopAllSounds();
         FModHandler.SetEventParam("event:/MUSICAS/MusicaHideNSeek", "Pause", 0);
         FModHandler.SetEventParam("event:/MUSICAS/MusicaHideNSeek", "Resultado", 0);
-        FModHandler.Play("event:/MiniGameHideNSeek/AmbHidenSeek/");
+        FModHandler.Play("event:/MiniGameHideNSeek/AmbHidenSeek");
     }
     public static void TubingIn()
     {
@@ -181,7 +181,7 @@ public static class FModAudioManager
     {
         FModHandler.SetEventParam("event:/MUSICAS/MusicaHideNSeek", "Resultado", 0);
         FModHandler.SetEventParam("event:/MUSICAS/MusicaHideNSeek", "Pause", 0);
-        FModHandler.Stop("event:/MiniGameHideNSeek/AmbHidenSeek/");
+        FModHandler.Stop("event:/MiniGameHideNSeek/AmbHidenSeek");
     }
     public static void TubingOut()
     {
