@@ -64,11 +64,10 @@ public class MeshRendererSorter : MonoBehaviour
         int result = 0;
         var renderers = GetRenderers(root);
 
-        // Both lists must be non-empty; when either is empty the base order is 0, giving -2.
-        if (renderers.Item1.Count > 0 && renderers.Item2.Count > 0)
+        if (renderers.Item1.Count > 0 || renderers.Item2.Count > 0)
         {
-            result = Math.Min(renderers.Item1.Select(rend => rend.sortingOrder).Min(),
-                              renderers.Item2.Select(canv => canv.sortingOrder).Min());
+            result = renderers.Item1.Select(rend => rend.sortingOrder)
+                .Concat(renderers.Item2.Select(canv => canv.sortingOrder)).Min();
         }
 
         return result;
