@@ -88,7 +88,7 @@ namespace HideNSeek.Managers
                         new RaiseEventOptions()
                         {
                             Receivers = ReceiverGroup.All
-                        }, SendOptions.SendUnreliable);
+                        }, SendOptions.SendReliable);
             }
         }
 
@@ -139,7 +139,7 @@ namespace HideNSeek.Managers
                 new RaiseEventOptions()
                 {
                     Receivers = ReceiverGroup.MasterClient
-                }, SendOptions.SendUnreliable);
+                }, SendOptions.SendReliable);
         }
 
         public override void SelectMap(int index)
