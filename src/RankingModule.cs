@@ -27,12 +27,10 @@ public class RankingModule : MinigameUIModule
     List<string[]> players;
     bool friendRankingSetted, worldRankingSetted;
 
-    /// <summary>
-    /// endPanel and minigameName are not copied here, so SetUp depends on them being set some other
-    /// way.
-    /// </summary>
     public RankingModule(string moduleName, RankingModule serializedData) : base(moduleName)
     {
+        this.minigameName = serializedData.minigameName;
+        this.endPanel = serializedData.endPanel;
         this.resultPanel = serializedData.resultPanel;
         this.friendsPanel = serializedData.friendsPanel;
         this.worldPanel = serializedData.worldPanel;
