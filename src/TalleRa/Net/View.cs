@@ -230,7 +230,7 @@ namespace TalleRa.Net
                     }
                     else
                     {
-                        Card[] cards = FindObjectsOfType<Card>();
+                        Card[] cards = FindObjectsOfType<Card>(true);
                         for(int i = 0; i < cards.Length; i++)
                         {
                             if(cards[i].GetComponent<Card>().id == (string)data[2])
