@@ -295,6 +295,8 @@ namespace Program.Tests
             Assert.Equal(Figures.left, Stroke(detector, new Vector2(0.8f * w, 0.8f * h), new Vector2(0.2f * w, 0.5f * h), new Vector2(0.8f * w, 0.2f * h)));
             Assert.Equal(Figures.right, Stroke(detector, new Vector2(0.2f * w, 0.8f * h), new Vector2(0.8f * w, 0.5f * h), new Vector2(0.2f * w, 0.2f * h)));
             Assert.Equal(Figures.lightning, Stroke(detector, new Vector2(0.2f * w, 0.9f * h), new Vector2(0.8f * w, 0.7f * h), new Vector2(0.2f * w, 0.5f * h), new Vector2(0.8f * w, 0.3f * h), new Vector2(0.2f * w, 0.1f * h)));
+            // A tap after a figure is no figure.
+            Assert.Equal(Figures.none, Stroke(detector, new Vector2(0.5f * w, 0.5f * h)));
         }
 
         [Fact]
