@@ -421,6 +421,12 @@ namespace Program.Tests
             Assert.True(GameData.Current._DataCompletedLighthouses[0].isCompleted);
             Assert.True(Until(() => Me.Game != null && Me.Game.Contains("\"data_lighthouses\":[{\"index\":0,\"isCompleted\":true}]")));
             Assert.Equal(Message("Lighthouse Answered"), BannerText());
+
+            // One click on the quit button quits once (counted in place of the manager, whose HUD here has no light bars).
+            int quits = 0;
+            LighthousePanel.OnQuitingLighthouse = panel => quits++;
+            t.Panel.transform.parent.Find("Quit").GetComponent<Button>().StandInClick();
+            Assert.Equal(1, quits);
         }
 
         [Fact]
