@@ -390,6 +390,20 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void CombiningWhenTheToolsOnlyItemIsOwnedSaysSoAndUsesNothing()
+        {
+            var s = BuildCraft();
+            Personalization.FlatInventory.instance.hats[1].obtained = true;
+            Drop(s, 0, s.Left);
+            Drop(s, 6, s.Right);
+            s.UI.Combine();
+            Assert.True(Until(() => BannerText() == "Tal parece que ya tienes todos los sombreros disponibles."));
+            StandIn.Run(3f);
+            Assert.Equal(9, Craft.Inventory.instance.Count);
+            Assert.Equal(1, s.Left.childCount);
+        }
+
+        [Fact]
         public void CraftingTutorialRunsItsBannerSequenceOnce()
         {
             SignIn();
