@@ -249,6 +249,19 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void WithoutOverrideTheNetworkCheckStartsOneOfflineRound()
+        {
+            var s = Build(new Vector3(300f, 0f, 0f), 60);
+            var mode = typeof(HSGameStateObserver).GetField("overrideMode", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic);
+            mode.SetValue(Object.FindObjectOfType<HSGameStateObserver>(), System.Enum.ToObject(mode.FieldType, 0));
+            StandIn.Run(1f);
+            Assert.False(HSGameStateObserver._IsOnline);
+            Assert.Equal(3, s.Data._PlayerCount);
+            Assert.Single(Object.FindObjectsOfType<HSPlayer>());
+            Assert.Equal(2, Object.FindObjectsOfType<BotBase>().Length);
+        }
+
+        [Fact]
         public void OfflineRoundTimeOutIsTheHidersWin()
         {
             var s = Build(new Vector3(300f, 0f, 0f), 3);
