@@ -279,6 +279,23 @@ namespace Program.Tests
             Assert.DoesNotContain("1003", Call(LogConfiguration.instance.Ptoken, "GET", "myfriends"));
         }
 
+        [Fact]
+        public void ClearingTheSearchBeforeItsReplyLeavesNoRows()
+        {
+            SignIn();
+            LogConfiguration.instance.Ppersonalization = new Personalization.Personalization { name = "Player#1001", sex = 0 };
+            var (_, finder) = FriendsPanel(ChatPanel());
+            var search = Field<TMP_InputField>(finder, "field");
+            search.text = "Friend";
+            finder.OnValueChanged();
+            search.text = "";
+            finder.OnValueChanged();
+            StandIn.Run(2f);
+            var results = Field<RectTransform>(finder, "friends");
+            Assert.DoesNotContain(results.Cast<Transform>(), row => row.gameObject.activeSelf);
+            Assert.False(Field<RectTransform>(finder, "loader").gameObject.activeSelf);
+        }
+
         /// <summary>A notification row prefab: text, accept, id text, decline; the component gets its parts.</summary>
         static GameObject Row<T>(string name) where T : Component
         {
