@@ -73,6 +73,29 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void PlayLetsANewAccountRetryWhenThePetSaveFails()
+        {
+            var scene = SignIn();
+            // The connection drops just as the default pet is sent.
+            System.Action drop = null;
+            drop = () =>
+            {
+                if (LogConfiguration.instance._Pet?.pet == "none")
+                {
+                    Rest.OnBeginRequest -= drop;
+                    Server.Stop();
+                }
+            };
+            Rest.OnBeginRequest += drop;
+            scene.PlayButton.StandInClick();
+            Assert.True(Until(() => BannerText() == Message("Time Out")));
+            Rest.OnBeginRequest -= drop;
+            Assert.True(scene.PlayButton.interactable);
+            Assert.False(scene.Blocker.activeSelf);
+            Assert.Equal("0 Log In", SceneManager.GetActiveScene().name);
+        }
+
+        [Fact]
         public void AccountLinksOpenTheirPages()
         {
             var scene = LoginScene.Build();
