@@ -386,6 +386,31 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void LocalQuestionnaireAdvancesOnSend()
+        {
+            LocalSave();
+            new GameObject("Log", typeof(LogConfiguration));
+            GameData.Load();
+            var s = BuildScreen();
+            GameData.Current.sexElection = 0;
+            StandIn.Frame();
+            s.Name.text = "Ana";
+            s.UI.ToCustomization();
+            CloseBanners();
+            var drops = s.Questions[0].GetComponent<QuestionPersonalization>()._MyArrayDrops;
+            for (int d = 0; d < 4; d++)
+            {
+                drops[d].value = d + 1;
+            }
+            Assert.Equal("0", s.Points.text);
+            s.Send.onClick.AddListener(s.UI.ToCity);
+            s.Send.StandInClick();
+            Assert.True(Until(() => s.Questions[1].activeSelf));
+            Assert.True(s.Send.interactable);
+            Assert.Equal(1, GameData.Current.initialQuestions);
+        }
+
+        [Fact]
         public void TabsEquipOwnedItemsAndRefuseRestrictedOnes()
         {
             SignIn();
