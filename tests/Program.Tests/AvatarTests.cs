@@ -411,6 +411,21 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void RobotExtrasTabOffersTheAccessoryAfterTheBodyTab()
+        {
+            SignIn();
+            var s = SignedInScreen();
+            StandIn.Frame();
+            s.Manager.Pcharacter = Character.Type.robot;
+            s.UI.Extras(s.Options);
+            s.UI.Body(s.Options);
+            s.UI.Extras(s.Options);
+            var accessory = Field<Button[]>(s.UI, "contexBtns")[1];
+            Assert.True(accessory.gameObject.activeSelf);
+            Assert.Equal("Accesorio", ((TextMeshProUGUI)accessory.targetGraphic).text);
+        }
+
+        [Fact]
         public void TabsEquipOwnedItemsAndRefuseRestrictedOnes()
         {
             SignIn();
