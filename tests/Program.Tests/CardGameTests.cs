@@ -243,6 +243,28 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void TalleRaOfflineDrawPastTheLastDeckCardRecyclesThePlayedCardsAndKeepsTheTopCard()
+        {
+            var t = BuildTalleRa<TalleRa.OfflineManager>();
+            Assert.True(Until(() => t.Manager._GameState == TalleRa.Manager.GameState.unfinished && t.Manager._Turn == TalleRa.Manager.Turn.mainPlayer, 30f));
+            var top = Top(t.Field);
+            while (t.Deck.childCount > 1)
+            {
+                var played = t.Deck.GetChild(0);
+                played.SetParent(t.Field);
+                played.SetAsFirstSibling();
+            }
+
+            int before = t.Hands[0].Count;
+            bool dealt = false;
+            ((TalleRa.OfflineManager)t.Manager).DealToMainPlayerHand(2, true, () => dealt = true);
+            Assert.True(Until(() => dealt, 10f), "the two-card draw did not finish");
+            Assert.Equal(before + 2, t.Hands[0].Count);
+            Assert.Equal(1, t.Field.childCount);
+            Assert.Same(top, Top(t.Field));
+        }
+
+        [Fact]
         public void TalleRaOnlineRoomOfFourHandsOutNicknamesDealsInStepAndAppliesRemoteMoves()
         {
             var lobbyCanvas = new GameObject("Lobby", typeof(RectTransform), typeof(Canvas));
