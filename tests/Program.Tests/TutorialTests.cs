@@ -300,5 +300,22 @@ namespace Program.Tests
             StandIn.Send(edge, "OnTriggerEnter", player.GetComponent<Collider>());
             Assert.Equal(Vector3.one, boundary.localScale);
         }
+
+        [Fact]
+        public void ActionInstructionShowsAtOnceWhenNoCinematicPlays()
+        {
+            SignIn();
+            LoadGameData();
+            UnityEngine.SceneManagement.SceneManager.LoadScene("Tutorial");
+            StandIn.Frame();
+            var player = Player(typeof(BoxCollider));
+            player.gameObject.SetActive(true);
+            TutorialCanvas();
+            Assert.True(Until(() => !Object.FindObjectOfType<ManagerCinematics>().IsPlaying, 5f));
+
+            var schedule = new GameObject("Action Instruction", typeof(Tutorial.InstructionSchedueleAction));
+            StandIn.Send(schedule, "OnTriggerEnter", player.GetComponent<Collider>());
+            Assert.True(Until(() => BannerText() != null && BannerText().StartsWith("Si quieres interactuar"), 5f));
+        }
     }
 }
