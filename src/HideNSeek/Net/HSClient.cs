@@ -148,7 +148,7 @@ namespace HideNSeek.Net
                 0,
                 new string[] { PhotonNetwork.LocalPlayer.UserId },
                 new RaiseEventOptions() { Receivers = ReceiverGroup.All },
-                SendOptions.SendUnreliable
+                SendOptions.SendReliable
             );
 
 
