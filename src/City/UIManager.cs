@@ -1,348 +1,433 @@
 using System;
-using UnityEngine.UI;
-using Attributes;
-using UnityEngine.EventSystems;
-using UnityEngine.SceneManagement;
+using System.Collections;
 using UnityEngine;
-using TMPro;
-using City;
-using Cinemachine;
-using UnityEngine.Networking;
-using UnityEngine.Video;
 using UnityEngine.Events;
-using FMODUnity;
-using Banners;
-using Personalization;
 
 namespace City
 {
-    [Serializable]
-    public class ConfigurationUIModule : ToggleGeneral, IConsistencyDependant
+    /// <summary>
+    /// Central hub for the city screen: buttons raise the OnTurn* actions, and whatever subscribes
+    /// to them opens or closes the panels.
+    /// </summary>
+    public class UIManager : MonoBehaviour, ICharacterSuscribe
     {
-        [SerializeField] private bool useConfiguration = false;
-        [SerializeField] private UnityEngine.RectTransform configurationPanel;
-        [SerializeField] private UnityEngine.UI.Button openConfigurationBtn;
-        [SerializeField] private UnityEngine.UI.Button closeConfigurationBtn;
-        [SerializeField] private GameObject pausePanel;
+        private const string SCENE_REDIRECTOR_PATH = "Scene Redirector";
 
+        [SerializeField]
+        private MapUIModule mapUIModule;
+        [SerializeField]
+        private GoalUIModule goalUIModule;
+        [SerializeField]
+        private ChatUIModule chatUIModule;
+        [SerializeField]
+        private PauseUIModule pauseUIModule;
+        [SerializeField]
+        private MoneyUIModule moneyUIModule;
+        [SerializeField]
+        private FillBarUIModule fillBarUiModule;
+        [SerializeField]
+        private ConfigurationUIModule configurationUIModule;
+        [SerializeField]
+        private ShopUIModule shopUIModule;
+        [SerializeField]
+        private FriendsUIModule friendsUIModule;
+        [SerializeField]
+        private NotificationsUIModule notificationsUIModule;
 
-        // PROPERTIES
-        public RectTransform ConfigurationPanel { get { return this.configurationPanel; } }
-        public Button _OpenConfigurationBtn { get { return this.openConfigurationBtn; } }
-        public Button _CloseConfigurationBtn { get { return this.closeConfigurationBtn; } }
-        public bool UseConfiguration { get { return this.useConfiguration; } }
+        private GoalReward goalReward;
+        private FocusObjectUI focusObjectUI;
 
-
-        // CONSTRUCTORS
-        public ConfigurationUIModule(FocusObjectUI _focusObject, UIManager _uiManager, ConfigurationUIModule serializedData)
-        : base(_focusObject, _uiManager)
-        {
-            this.useConfiguration = serializedData.useConfiguration;
-            this.configurationPanel = serializedData.configurationPanel;
-            this.openConfigurationBtn = serializedData.openConfigurationBtn;
-            this.closeConfigurationBtn = serializedData.closeConfigurationBtn;
-            this.pausePanel = serializedData.pausePanel;
-
-            // Subscribes in the constructor, so each instance built adds another handler to
-            // OnConfigurationOpen.
-            _uiManager.OnConfigurationOpen += this.ToggleObject;
-        }
-
-        // METHODS
-        public override void ToggleObject(RectTransform panelToToggle, bool ignoreTimeScale, bool activeBackground = true, bool unactiveBackground = true)
-        {
-            // The argument is always replaced, so this module only ever toggles its own panel.
-            panelToToggle = this.configurationPanel;
-            base.ToggleObject(panelToToggle, ignoreTimeScale, activeBackground, unactiveBackground);
-        }
-        public override void ToggleObject()
-        {
-            // This default toggle passes false for both background flags, so the dimmer is not
-            // touched.
-            this.ToggleObject(this.configurationPanel, true, false, false);
-        }
-        public override void OutOpenObject()
-        {
-            base.OutOpenObject();
-            this.pausePanel.SetActive(false);
-        }
-        public override void OutCloseObject()
-        {
-            base.OutCloseObject();
-            this.pausePanel.SetActive(true);
-        }
-
-        // CONSISTENCY
-        [RuntimeInitializeOnLoadMethod]
-        public void ConsistencyCheck() {}
-    }
-
-    [Serializable]
-    public class FriendsUIModule : ToggleGeneral, IConsistencyDependant
-    {
-        [SerializeField] private bool useFriends = false;
-        [SerializeField] private UnityEngine.RectTransform friendsPanel;
-        [SerializeField] private UnityEngine.UI.Button openFriendsPanelBtn;
-        [SerializeField] private UnityEngine.UI.Button closeFriendsPanelBtn;
-
-
-        // PROPERTIES
-        public bool _UseFriends { get { return this.useFriends; } set { this.useFriends = value; } }
-        public RectTransform _FriendsPanel { get { return this.friendsPanel; } set { this.friendsPanel = value; } }
-        public Button _OpenFriendsPanelBtn { get { return this.openFriendsPanelBtn; } set { this.openFriendsPanelBtn = value; } }
-        public Button _CloseFriendsPanelBtn { get { return this.closeFriendsPanelBtn; } set { this.closeFriendsPanelBtn = value; } }
-
-
-        // CONSTRUCTORS
-        public FriendsUIModule(FocusObjectUI _focusObject, UIManager _uiManager, FriendsUIModule serializedData)
-        : base(_focusObject, _uiManager)
-        {
-            this.useFriends = serializedData.useFriends;
-            this.friendsPanel = serializedData.friendsPanel;
-            this.openFriendsPanelBtn = serializedData.openFriendsPanelBtn;
-            this.closeFriendsPanelBtn = serializedData.closeFriendsPanelBtn;
-
-            // As with configuration, every constructed instance adds another OnTurnFriends
-            // handler.
-            _uiManager.OnTurnFriends += this.ToggleObject;
-        }
-
-        // METHODS
-        public override void ToggleObject(RectTransform panelToToggle, bool ignoreTimeScale, bool activeBackground = true, bool unactiveBackground = true)
-        {
-            panelToToggle = this.friendsPanel;
-            base.ToggleObject(panelToToggle, ignoreTimeScale, activeBackground, unactiveBackground);
-        }
-        public override void ToggleObject()
-        {
-            this.ToggleObject(this.friendsPanel, true, false, false);
-        }
-        public override void OutOpenObject()
-        {
-            base.OutOpenObject();
-            FocusObjectUI.FocusUIPause();
-        }
-        public override void OutCloseObject()
-        {
-            base.OutCloseObject();
-            FocusObjectUI.UnFocusUIPause();
-        }
-
-        // CONSISTENCY
-        [RuntimeInitializeOnLoadMethod]
-        public void ConsistencyCheck() {}
-    }
-
-    [Serializable]
-    public class FillBarUIModule : IConsistencyDependant
-    {
-        // CONSTANTS
-        private const float COMPLETE_BAR_DURATION = 2.5f;
         /// <summary>
-        /// Each added step is 0.125 of a bar, so 8 steps fill one bar.
+        /// Static, so the last UIManager to wake overwrites it for every reader.
         /// </summary>
-        private float LIGHT_AMOUNT_TO_ADD { get { return 2 * .0625f; } }
+        public static Transform pauseGroup;
 
+        /// <summary>
+        /// The flags are passed through in order as ignoreTimeScale, activeBackground and
+        /// unactiveBackground.
+        /// </summary>
+        public Action<RectTransform, bool, bool, bool> OnTurnMap;
+        public Action<RectTransform, bool, bool, bool> OnTurnGoals;
+        public Action<RectTransform, bool, bool, bool> OnTurnGoalReward;
+        public Action<RectTransform, bool, bool, bool> OnTurnChat;
+        public Action<RectTransform, bool, bool, bool> OnPauseGame;
+        public Action<RectTransform, bool, bool, bool> OnConfigurationOpen;
+        public Action<RectTransform, bool, bool, bool> OnYesNoOpen;
+        public Action<GameObject, Vector2, Vector2, Vector2, Action<GameObject>, bool> OnShowPopUp;
+        public Action OnHidePopUp;
+        public Action<UnityAction> OnScheduleActionActive;
+        public static Action OnActive;
+        public Action OnClearAction;
+        public Action OnUpdateMoney;
+        public Action OnUpdateMoneyWithoutAnimation;
+        public Action OnBarFull;
+        public Action<RectTransform, bool, bool, bool> OnTurnShop;
+        public Action<RectTransform, bool, bool, bool> OnTurnFriends;
+        public Action<RectTransform, bool, bool, bool> OnTurnNotifications;
+        public Action OnEnabled;
 
-        // ATTRIBUTES
-        [SerializeField] private bool useFillBar;
-        [SerializeField] private bool oneKillToFillLighthouse;
-        [SerializeField] private Image[] lightBars;
-        [SerializeField] private ManagerCinematics managerCinematics;
-        [HideInInspector] public bool hasToUnfill = false;
-        private bool fillingFromDevourer = false;
-        public static bool canShowVideo = true;
+        public MapUIModule _MapUIModule => mapUIModule;
+        public FillBarUIModule _FillBarModule => fillBarUiModule;
 
+        public Action OnActiveMovement { get; set; }
+        public Action OnUnactiveMovement { get; set; }
 
-        // PROPERTIES
-        public bool UseFillBar { get { return useFillBar; } }
-        private UIManager uiMananager;
-        public float _CurrentLightAmount { get; private set; }
-        private float lightAmount = 0;
-        public float _LightAmount
+        /// <summary>
+        /// OnEnabled is raised only when subscribers were added before this runs; the first enable
+        /// happens right after Awake, so it can be empty then.
+        /// </summary>
+        private void OnEnable()
         {
-            get
-            {
-                return this._CurrentLightAmount;
-            }
-            set
-            {
-                int barIndex = 0;
-                bool isABarFull = false;
-                LTSeq sequence = LeanTween.sequence(true);
-
-                // The value is clamped to 0..bar count, and each whole unit is one full bar.
-                lightAmount = Mathf.Clamp(value, 0, lightBars.Length);
-
-                for (int i = 0; i < lightBars.Length; i++)
-                {
-                    lightBars[i].fillAmount = 0;
-                }
-                // A strict greater-than keeps exactly 1.0 as a partial last-bar tween. For
-                // example, 2.25 with 3 bars gives one full bar, then 1.25 on the second bar's
-                // tween, which setting fillAmount clamps to 1.
-                while (lightAmount > 1 && lightBars.Length > barIndex)
-                {
-                    GameObject bar = lightBars[barIndex].gameObject;
-                    float duration = COMPLETE_BAR_DURATION / 2;
-
-                    lightAmount--;
-                    sequence.append(LeanTween.value(
-                        bar,
-                        0,
-                        1,
-                        duration
-                    ).setOnUpdate((float delta) =>
-                    {
-                        bar.GetComponent<Image>().fillAmount = delta;
-                    }).setOnComplete(() =>
-                    {
-                        if (!isABarFull)
-                        {
-                            // Guards against OnBarFull firing more than once across the full-bar
-                            // tweens.
-                            isABarFull = true;
-                            this.uiMananager.OnBarFull?.Invoke();
-                        }
-                    }));
-                    barIndex++;
-                }
-                this._CurrentLightAmount = lightAmount;
-                LeanTween.cancel(lightBars[barIndex].gameObject);
-                // Indexes lightBars[barIndex]; once every bar has been filled by the loop,
-                // barIndex equals the length.
-                if (!LeanTween.isTweening(lightBars[barIndex].gameObject))
-                {
-                    sequence.append(LeanTween.value(
-                        lightBars[barIndex].gameObject,
-                        (fillingFromDevourer && barIndex <= 0)? lightAmount - this.LIGHT_AMOUNT_TO_ADD: 0,
-                        lightAmount,
-                        COMPLETE_BAR_DURATION / (lightAmount < 1 ? 1 : 2)
-                    ).setOnUpdate((float delta) =>
-                    {
-                        lightBars[barIndex].fillAmount = delta;
-                    }).setOnComplete(() => 
-                    {
-                        this.fillingFromDevourer = false;
-                        // Puts the count of full bars back into the total before it is written to
-                        // GameData and saved.
-                        lightAmount += barIndex;
-                        if (lightAmount > 1 - this.LIGHT_AMOUNT_TO_ADD && !isABarFull) this.uiMananager.OnBarFull?.Invoke();
-                        GameData.Current._LightAmount = lightAmount;
-                        GameData.Save();
-                    }));
-                }
-            }
+            OnEnabled?.Invoke();
         }
 
-
-        // CONSTRUCTORS
-        public FillBarUIModule(UIManager _uiManager, FillBarUIModule serializedData)
+        /// <summary>
+        /// Removes the entries registered in Awake and ShowPopUp so ExitController does not keep
+        /// calling a destroyed manager.
+        /// </summary>
+        private void OnDestroy()
         {
-            this.uiMananager = _uiManager;
-            this.lightBars = serializedData.lightBars;
-            this.useFillBar = serializedData.useFillBar;
-            this.managerCinematics = serializedData.managerCinematics;
-            this.oneKillToFillLighthouse = serializedData.oneKillToFillLighthouse;
-            this.hasToUnfill = false;
-            this.fillingFromDevourer = false;
-            canShowVideo = true;
-
-            // Going through the setter replays the saved fill with tweens and saves again once
-            // they finish.
-            this._LightAmount = GameData.Current._LightAmount;
-
-            DevourerFight.LighthouseTutorial.OnUnfillBar = () => this.UnfillLightBarTutorial();
+            ExitController.RemoveAction(TogglePauseMenu);
+            ExitController.RemoveAction(HidePopUp);
         }
 
-        // METHODS
-
-        // SUB STABLE
-        public void AddLightAmount()
+        public void TogglePauseMenu()
         {
-            float finalLightAmount = this.lightAmount + this.LIGHT_AMOUNT_TO_ADD;
-            this.fillingFromDevourer = true;
+            TogglePause(pauseUIModule._PauseGroup, true, true, true);
+        }
 
-            // The window is from 1 - 0.125 to 1 + 0.125, so the step that brings the first bar to
-            // about full plays the cinematic instead of updating the bar at once.
-            if (finalLightAmount > 1 - this.LIGHT_AMOUNT_TO_ADD && finalLightAmount < 1 + this.LIGHT_AMOUNT_TO_ADD && canShowVideo)// Case 1 and before video
+        /// <summary>
+        /// The modules must be built before listeners are attached, and listeners must exist before
+        /// ClearActions and UpdateMoney raise events.
+        /// </summary>
+        private void Awake()
+        {
+            InstanceClasses();
+            AddListeners();
+            ClearActions();
+            UpdateMoney();
+            focusObjectUI = transform.GetComponent<FocusObjectUI>();
+            pauseGroup = pauseUIModule._PauseGroup;
+            ExitController.AddAction(TogglePauseMenu);
+        }
+
+        /// <summary>
+        /// Waits 3 real-time seconds, which keeps counting while timeScale is 0, and then lifts the
+        /// application pause.
+        /// </summary>
+        private IEnumerator Resume()
+        {
+            yield return new WaitForSecondsRealtime(3f);
+            PauseGameManager.Instance.Resume(PauseReason.PausedByApplication);
+        }
+
+        /// <summary>
+        /// Each serialized module is swapped for a runtime instance built from itself, and only
+        /// when its Use flag is on; a module that is off stays as the inspector copy.
+        /// </summary>
+        private void InstanceClasses()
+        {
+            FocusObjectUI focusObject = transform.GetComponent<FocusObjectUI>();
+
+            if (mapUIModule.UseMap)
+                mapUIModule = new MapUIModule(focusObject, this, mapUIModule);
+            if (goalUIModule.UseGoals)
+                goalUIModule = new GoalUIModule(focusObject, this, goalUIModule);
+            if (chatUIModule.UseChat)
+                chatUIModule = new ChatUIModule(focusObject, this, chatUIModule);
+            if (pauseUIModule._UsePause)
+                pauseUIModule = new PauseUIModule(focusObject, this, pauseUIModule);
+            if (moneyUIModule.UseMoney)
+                moneyUIModule = new MoneyUIModule(this, moneyUIModule);
+            if (fillBarUiModule.UseFillBar)
+                fillBarUiModule = new FillBarUIModule(this, fillBarUiModule);
+            if (configurationUIModule.UseConfiguration)
+                configurationUIModule = new ConfigurationUIModule(focusObject, this, configurationUIModule);
+            if (shopUIModule._UseShop)
+                shopUIModule = new ShopUIModule(focusObject, this, shopUIModule);
+            if (friendsUIModule._UseFriends)
+                friendsUIModule = new FriendsUIModule(focusObject, this, friendsUIModule);
+            // Notifications and the goal reward are never built in the tutorial scene.
+            if (notificationsUIModule._UseNotifications && !Loading._IsTutorialScene)
+                notificationsUIModule = new NotificationsUIModule(focusObject, this, notificationsUIModule);
+            // This reads goalUIModule._GoalReward even when goals are disabled, so it depends on
+            // that field being assigned in the inspector.
+            if (!Loading._IsTutorialScene)
+                goalReward = new GoalReward(focusObject, this, goalUIModule._GoalReward);
+        }
+
+        private void AddListeners()
+        {
+            if (fillBarUiModule.UseFillBar)
             {
-                string path = null;
-                Character player = GameObject.FindGameObjectWithTag("Player").GetComponent<Character>();
-
-                // Without _FaroTutorial the video branch sets nothing, so this step adds no light.
-                if (GameData.Current._FaroTutorial)
-                {
-                    // Sets Goals
-                    GoalsController.ModifieGoalsValues("_UnlockedLighthouses", 1);
-
-                    switch (player.Ptype)
-                    {
-
-                        case Character.Type.boy:
-                            path = "Videos/3-FaroBoy";
-                            break;
-                        case Character.Type.girl:
-                            path = "Videos/3-FaroGirl";
-                            break;
-                        case Character.Type.robot:
-                            path = "Videos/3-FaroRobot";
-                            break;
-                        default:
-                            path = "Videos/3-FaroRobot";
-                            break;
-
-                    }
-                    managerCinematics.SetVideoAndPlay(Resources.Load<VideoClip>(path), Resources.Load<RenderTexture>("Render Texture/Cinematic RenderTexture"), false, false, false, false, 1f, "event:/MUSICAS/MusicaCinematicaFaro", () =>
-                    {
-                        // The bar updates only when the cinematic's callback runs.
-                        this._LightAmount = finalLightAmount;
-                        DevourerFight.DFGameManager.Instance.Dissolve();
-                    });
-                }
-            }
-            else // Case 2
-            {
-                this._LightAmount = finalLightAmount;
+                // With the fill bar on, DFGameManager.Instance has to exist by this Awake.
+                DevourerFight.DFGameManager.Instance.OnGameWon += fillBarUiModule.AddLightAmount;
             }
 
-            // The flag is reset here, so a false set from outside lasts for one call only.
-            canShowVideo = true;
-        }
-        public void FillFirstBarImmediately()
-        {
-            lightBars[0].fillAmount = 1f;
-        }
-        public void FillAllBars()
-        {
-            // Checks only the last bar; if it is already full, nothing is re-tweened.
-            if (lightBars[lightBars.Length - 1].fillAmount < 1)
+            if (mapUIModule.UseMap)
             {
-                this._LightAmount = lightBars.Length;
+                // RemoveListener is given a new lambda that matches nothing already registered, so
+                // it removes nothing; calling AddListeners again would attach duplicate handlers.
+                mapUIModule._OpenPanelBtn.onClick.RemoveListener(() => ToggleMap(mapUIModule._MapPanel, false, true, true));
+                mapUIModule._OpenPanelBtn.onClick.AddListener(() => ToggleMap(mapUIModule._MapPanel, false, true, true));
+                mapUIModule._ClosePanelBtn.onClick.RemoveListener(() => ToggleMap(mapUIModule._MapPanel, false, true, true));
+                mapUIModule._ClosePanelBtn.onClick.AddListener(() => ToggleMap(mapUIModule._MapPanel, false, true, true));
             }
-        }
-        public void UnfillLightBar()
-        {
-            if (this.hasToUnfill)
+
+            if (goalUIModule.UseGoals)
             {
-                // Removes one whole bar and is allowed only while hasToUnfill is set.
-                this._LightAmount = (lightAmount - 1);
-                this.hasToUnfill = false;
+                goalUIModule._OpenPanelBtn.onClick.RemoveListener(() => ToggleAchivements(goalUIModule._GoalPanel, true, false, false));
+                goalUIModule._OpenPanelBtn.onClick.AddListener(() => ToggleAchivements(goalUIModule._GoalPanel, true, false, false));
+                goalUIModule._ClosePanelBtn.onClick.RemoveListener(() => ToggleAchivements(goalUIModule._GoalPanel, true, false, false));
+                goalUIModule._ClosePanelBtn.onClick.AddListener(() => ToggleAchivements(goalUIModule._GoalPanel, true, false, false));
             }
-        }
-        public void UnfillLightBarTutorial()
-        {
-            // In web save mode the first bar is filled first, so the drain starts visibly full.
-            if (Resources.Load<Configuration>("Configuration").Psave == Configuration.Save.web) lightBars[0].fillAmount = 1.0f;
-            LeanTween.value(lightBars[0].gameObject, 1.0f, 0.0f, 1.25f).setOnUpdate((float value) => { lightBars[0].fillAmount = value; }).setOnComplete(() => {
-                Banners.BannerContainer._Instance.SetOutputMethod("Map Tutorial", 1, null, ExitController.RemoveNone);
-                Banners.BannerContainer._Instance.StartSequence("Map Tutorial");
-                GameData.Current._FaroTutorial = true;
-            });
+
+            if (chatUIModule.UseChat)
+            {
+                chatUIModule._OpenPanelBtn.onClick.RemoveListener(() => ToggleChat(chatUIModule._ChatPanel, true, true, true));
+                chatUIModule._OpenPanelBtn.onClick.AddListener(() => ToggleChat(chatUIModule._ChatPanel, true, true, true));
+                chatUIModule._ClosePanelBtn.onClick.RemoveListener(() => ToggleChat(chatUIModule._ChatPanel, true, true, true));
+                chatUIModule._ClosePanelBtn.onClick.AddListener(() => ToggleChat(chatUIModule._ChatPanel, true, true, true));
+            }
+
+            if (pauseUIModule._UsePause)
+            {
+                pauseUIModule._OpenPauseBtn.onClick.RemoveListener(() => TogglePause(pauseUIModule._PauseGroup, true, true, true));
+                pauseUIModule._OpenPauseBtn.onClick.AddListener(() => TogglePause(pauseUIModule._PauseGroup, true, true, true));
+                pauseUIModule._ClosePauseBtn.onClick.RemoveListener(() => TogglePause(pauseUIModule._PauseGroup, true, true, true));
+                pauseUIModule._ClosePauseBtn.onClick.AddListener(() => TogglePause(pauseUIModule._PauseGroup, true, true, true));
+            }
+
+            if (configurationUIModule.UseConfiguration)
+            {
+                configurationUIModule._OpenConfigurationBtn.onClick.RemoveListener(() => ToggleConfigurationPanel(configurationUIModule.ConfigurationPanel, true, false, false));
+                configurationUIModule._OpenConfigurationBtn.onClick.AddListener(() => ToggleConfigurationPanel(configurationUIModule.ConfigurationPanel, true, false, false));
+                configurationUIModule._CloseConfigurationBtn.onClick.RemoveListener(() => ToggleConfigurationPanel(configurationUIModule.ConfigurationPanel, true, false, false));
+                configurationUIModule._CloseConfigurationBtn.onClick.AddListener(() => ToggleConfigurationPanel(configurationUIModule.ConfigurationPanel, true, false, false));
+            }
+
+            if (shopUIModule._UseShop)
+            {
+                shopUIModule._OpenShopButton.onClick.RemoveListener(() => ToggleShop(shopUIModule._ShopPanel, true, false, false));
+                shopUIModule._OpenShopButton.onClick.AddListener(() => ToggleShop(shopUIModule._ShopPanel, true, false, false));
+                shopUIModule._CloseShopButton.onClick.RemoveListener(() => ToggleShop(shopUIModule._ShopPanel, true, false, false));
+                shopUIModule._CloseShopButton.onClick.AddListener(() => ToggleShop(shopUIModule._ShopPanel, true, false, false));
+            }
+
+            if (friendsUIModule._UseFriends)
+            {
+                friendsUIModule._OpenFriendsPanelBtn.onClick.RemoveListener(() => ToggleFriends(friendsUIModule._FriendsPanel, true, false, false));
+                friendsUIModule._OpenFriendsPanelBtn.onClick.AddListener(() => ToggleFriends(friendsUIModule._FriendsPanel, true, false, false));
+                friendsUIModule._CloseFriendsPanelBtn.onClick.RemoveListener(() => ToggleFriends(friendsUIModule._FriendsPanel, true, false, false));
+                friendsUIModule._CloseFriendsPanelBtn.onClick.AddListener(() => ToggleFriends(friendsUIModule._FriendsPanel, true, false, false));
+            }
+
+            if (notificationsUIModule._UseNotifications)
+            {
+                notificationsUIModule._OpenPanelNotifications.onClick.RemoveListener(() => ToggleNotifications(notificationsUIModule._NotificationsPanel, true, false, false));
+                notificationsUIModule._OpenPanelNotifications.onClick.AddListener(() => ToggleNotifications(notificationsUIModule._NotificationsPanel, true, false, false));
+                notificationsUIModule._ClosePanelNotifications.onClick.RemoveListener(() => ToggleNotifications(notificationsUIModule._NotificationsPanel, true, false, false));
+                notificationsUIModule._ClosePanelNotifications.onClick.AddListener(() => ToggleNotifications(notificationsUIModule._NotificationsPanel, true, false, false));
+            }
+
+            // goalReward is built only outside the tutorial scene, and the same condition guards
+            // its use here.
+            if (!Loading._IsTutorialScene)
+            {
+                goalReward._CloseButtonReward.onClick.RemoveListener(() => ToggleGoalReward(goalReward._GoalRewardPanel, true, false, false));
+                goalReward._CloseButtonReward.onClick.AddListener(() => ToggleGoalReward(goalReward._GoalRewardPanel, true, false, false));
+            }
         }
 
-        // CONSISTENCY
-        [RuntimeInitializeOnLoadMethod]
-        public void ConsistencyCheck() {}
+        private void ToggleGoalReward(RectTransform goalRewardPanel, bool ignoreTimeScale, bool activeBackground, bool unactiveBackground)
+        {
+            OnTurnGoalReward?.Invoke(goalRewardPanel, ignoreTimeScale, activeBackground, unactiveBackground);
+        }
+
+        private void ToggleMap(RectTransform mapPanel, bool ignoreTimeScale, bool activeBackground, bool unactiveBackground)
+        {
+            OnTurnMap?.Invoke(mapPanel, ignoreTimeScale, activeBackground, unactiveBackground);
+        }
+
+        private void ToggleAchivements(RectTransform goalPanel, bool ignoreTimeScale, bool activeBackground, bool unactiveBackground)
+        {
+            OnTurnGoals?.Invoke(goalPanel, ignoreTimeScale, activeBackground, unactiveBackground);
+        }
+
+        private void ToggleChat(RectTransform chatPanel, bool ignoreTimeScale, bool activeBackground, bool unactiveBackground)
+        {
+            OnTurnChat?.Invoke(chatPanel, ignoreTimeScale, activeBackground, unactiveBackground);
+        }
+
+        private void ToggleConfigurationPanel(RectTransform configurationPanel, bool ignoreTimeScale, bool activeBackground, bool unactiveBackground)
+        {
+            OnConfigurationOpen?.Invoke(configurationPanel, ignoreTimeScale, activeBackground, unactiveBackground);
+        }
+
+        private void TogglePause(RectTransform pausePanel, bool ignoreTimeScale, bool activeBackground, bool unactiveBackground)
+        {
+            OnPauseGame?.Invoke(pausePanel, ignoreTimeScale, activeBackground, unactiveBackground);
+        }
+
+        private void ToggleYesNo(RectTransform configurationPanel, bool ignoreTimeScale, bool activeBackground, bool unactiveBackground)
+        {
+            OnYesNoOpen?.Invoke(configurationPanel, ignoreTimeScale, activeBackground, unactiveBackground);
+        }
+
+        private void ToggleShop(RectTransform shopPanel, bool ignoreTimeScale, bool activeBackground, bool unactiveBackground)
+        {
+            // Runs ForceTheSlider before the panel toggles; the shop panel must carry a ShopPopUp
+            // or GetComponent returns null here.
+            StartCoroutine(shopUIModule._ShopPanel.gameObject.GetComponent<ShopPopUp>().ForceTheSlider());
+            OnTurnShop?.Invoke(shopPanel, ignoreTimeScale, activeBackground, unactiveBackground);
+        }
+
+        /// <summary>
+        /// Unlike the button path, this public overload does not run ForceTheSlider.
+        /// </summary>
+        public void ToggleShop()
+        {
+            OnTurnShop?.Invoke(shopUIModule._ShopPanel, true, false, false);
+        }
+
+        public void UpdateShop()
+        {
+            // The stored personalization sex is cast directly to Character.Type, so their numeric
+            // values have to match.
+            shopUIModule._ShopPanel.gameObject.GetComponent<ShopPopUp>().SetPersonalizationItems((Character.Type)LogConfiguration.instance.Ppersonalization.sex);
+        }
+
+        private void ToggleFriends(RectTransform friendsPanel, bool ignoreTimeScale, bool activeBackground, bool unactiveBackground)
+        {
+            OnTurnFriends?.Invoke(friendsPanel, ignoreTimeScale, activeBackground, unactiveBackground);
+        }
+
+        public void ToggleFriends()
+        {
+            OnTurnFriends?.Invoke(friendsUIModule._FriendsPanel, true, false, false);
+        }
+
+        private void ToggleNotifications(RectTransform notificationsPanel, bool ignoreTimeScale, bool activeBackground, bool unactiveBackground)
+        {
+            OnTurnNotifications?.Invoke(notificationsPanel, ignoreTimeScale, activeBackground, unactiveBackground);
+        }
+
+        public void ToggleNotifications()
+        {
+            OnTurnNotifications?.Invoke(notificationsUIModule._NotificationsPanel, true, false, false);
+        }
+
+        public void ToggleMap()
+        {
+            OnTurnMap?.Invoke(mapUIModule._MapPanel, true, false, false);
+        }
+
+        /// <summary>
+        /// Every escClose request adds HidePopUp and every other one adds a placeholder entry, so
+        /// ExitController stacks pop-ups with or without Escape closing.
+        /// </summary>
+        public void ShowPopUp(GameObject prefab, Vector2 customPivot, Vector2 anchorMin, Vector2 anchorMax, Action<GameObject> callback, bool useSamePrefab = false, bool escClose = true)
+        {
+            if (escClose)
+                ExitController.AddAction(HidePopUp);
+            else
+                ExitController.AddNone();
+
+            // Lowers the city objects audio bus to 10% while a pop-up is open; HidePopUp and
+            // JustHidePopUp set it back to full.
+            FModHandler.SetBusVolume("bus:/ObjetosCiudad", 0.1f);
+            OnActive?.Invoke();
+            // Pop-up display is delegated to subscribers, and nothing is shown when no one has
+            // subscribed.
+            OnShowPopUp?.Invoke(prefab, customPivot, anchorMin, anchorMax, callback, useSamePrefab);
+            OnUnactiveMovement?.Invoke();
+            focusObjectUI.FocusUI(true);
+        }
+
+        /// <summary>
+        /// HidePopUp removes both the placeholder and its own exit entry; each removal has nothing
+        /// to match when that kind was never added.
+        /// </summary>
+        public void HidePopUp()
+        {
+            focusObjectUI.UnFocusUI(true, true);
+            OnHidePopUp?.Invoke();
+            OnActiveMovement?.Invoke();
+            FModHandler.SetBusVolume("bus:/ObjetosCiudad", 1f);
+            ExitController.RemoveNone();
+            ExitController.RemoveAction(HidePopUp);
+        }
+
+        /// <summary>
+        /// Hides the pop-up without turning movement back on or touching ExitController entries;
+        /// the caller has to handle both.
+        /// </summary>
+        public void JustHidePopUp(bool focusUI = true)
+        {
+            focusObjectUI.UnFocusUI(focusUI, true);
+            OnHidePopUp?.Invoke();
+            FModHandler.SetBusVolume("bus:/ObjetosCiudad", 1f);
+        }
+
+        public void ScheduleAction(UnityAction action)
+        {
+            OnScheduleActionActive?.Invoke(action);
+        }
+
+        public void ClearActions()
+        {
+            OnClearAction?.Invoke();
+        }
+
+        public void UpdateMoney()
+        {
+            OnUpdateMoney?.Invoke();
+        }
+
+        public void UpdateMoneyWithoutAnimation()
+        {
+            OnUpdateMoneyWithoutAnimation?.Invoke();
+        }
+
+        /// <summary>
+        /// Loads the redirector asset by name on every call; the path must match an asset under a
+        /// Resources folder.
+        /// </summary>
+        public void ToConduction()
+        {
+            Resources.Load<SceneRedirector>(SCENE_REDIRECTOR_PATH).ToConduction();
+        }
+
+        public void ToTowerBlox()
+        {
+            Resources.Load<SceneRedirector>(SCENE_REDIRECTOR_PATH).ToTowerBlox();
+        }
+
+        /// <summary>
+        /// Despite the method name, this goes to the UrbanKeeper scene.
+        /// </summary>
+        public void ToSacks()
+        {
+            Resources.Load<SceneRedirector>(SCENE_REDIRECTOR_PATH).ToUrbanKeeper();
+        }
+
+        public void ToPersonalization()
+        {
+            Resources.Load<SceneRedirector>(SCENE_REDIRECTOR_PATH).ToPersonalization();
+        }
+
+        public void ToPets()
+        {
+            Resources.Load<SceneRedirector>(SCENE_REDIRECTOR_PATH).ToPets();
+        }
+
+        public void FillBarCompletely()
+        {
+            fillBarUiModule.FillFirstBarImmediately();
+        }
+
+        private void OnDisable()
+        {
+        }
     }
 }
