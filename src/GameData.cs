@@ -659,7 +659,7 @@ public class GameData
         }
     }
 
-    void wu(object a)
+    void OnSliceSent(object response)
     {
         SendSlice();
     }
@@ -667,7 +667,7 @@ public class GameData
     /// <summary>
     /// Reports a request error to the player and marks the slice upload as interrupted.
     /// </summary>
-    void wv(object msj)
+    void OnSliceError(object msj)
     {
         Debug.LogError(msj);
         ErrorReceiver.ViewError((String)msj);
