@@ -101,21 +101,19 @@ namespace Tubing
             OnStartingGame?.Invoke(waterWaitTime);
         }
         /// <summary>
-        /// Swaps the grabbed piece with the piece in the space it was dropped on. Despite their
-        /// names, grabbedTubeCoords holds the drop target and droppedTubeCoords holds where the
-        /// grabbed piece came from.
+        /// Swaps the grabbed piece with the piece in the space it was dropped on.
         /// </summary>
         private void TubesOverlap(Transform spaceTransform)
         {
+            Vector2 dropLocationCoords = new Vector2();
             Vector2 grabbedTubeCoords = new Vector2();
-            Vector2 droppedTubeCoords = new Vector2();
             MatrixSpace draggedOverSpace = spaceTransform.GetComponent<MatrixSpace>();
             for (int y = 0; y < spaceMatrix.Count; y++)
             {
                 if (spaceMatrix[y].Contains(draggedOverSpace))
                 {
                     int x = spaceMatrix[y].IndexOf(draggedOverSpace);
-                    grabbedTubeCoords = new Vector2(x, y);
+                    dropLocationCoords = new Vector2(x, y);
                 }
             }
             for (int y = 0; y < tubeMatrix.Count; y++)
@@ -123,13 +121,13 @@ namespace Tubing
                 if (tubeMatrix[y].Contains(_GrabbedTube))
                 {
                     int x = tubeMatrix[y].IndexOf(_GrabbedTube);
-                    droppedTubeCoords = new Vector2(x, y);
+                    grabbedTubeCoords = new Vector2(x, y);
                 }
             }
             #region Getting (grabbedTube's)coordinates, (dropLocationTube's) elements for clarity and (their spaces') for simplicity
-            MatrixSpace grabbedTubeSpace = spaceMatrix[(int)droppedTubeCoords.y][(int)droppedTubeCoords.x];
-            MatrixSpace dropLocationSpace = spaceMatrix[(int)grabbedTubeCoords.y][(int)grabbedTubeCoords.x];
-            Tube droppedTube = (tubeMatrix[(int)grabbedTubeCoords.y][(int)grabbedTubeCoords.x] as Tube);
+            MatrixSpace grabbedTubeSpace = spaceMatrix[(int)grabbedTubeCoords.y][(int)grabbedTubeCoords.x];
+            MatrixSpace dropLocationSpace = spaceMatrix[(int)dropLocationCoords.y][(int)dropLocationCoords.x];
+            Tube droppedTube = (tubeMatrix[(int)dropLocationCoords.y][(int)dropLocationCoords.x] as Tube);
             #endregion
             // A disabled collider marks a placeholder for a locked space or a board frozen after a
             // loss, so no swap happens.
@@ -137,11 +135,11 @@ namespace Tubing
                 return;
 
             //Freeing droppedTube spaces for the new occupations and reassigning the data ~swapping~
+            spaceMatrix[(int)dropLocationCoords.y][(int)dropLocationCoords.x].OnRemove();
             spaceMatrix[(int)grabbedTubeCoords.y][(int)grabbedTubeCoords.x].OnRemove();
-            spaceMatrix[(int)droppedTubeCoords.y][(int)droppedTubeCoords.x].OnRemove();
             droppedTube.OnDrop(grabbedTubeSpace.transform, grabbedTubeSpace, "");
-            tubeMatrix[(int)grabbedTubeCoords.y][(int)grabbedTubeCoords.x] = _GrabbedTube;
-            tubeMatrix[(int)droppedTubeCoords.y][(int)droppedTubeCoords.x] = droppedTube;
+            tubeMatrix[(int)dropLocationCoords.y][(int)dropLocationCoords.x] = _GrabbedTube;
+            tubeMatrix[(int)grabbedTubeCoords.y][(int)grabbedTubeCoords.x] = droppedTube;
 
 
         }
