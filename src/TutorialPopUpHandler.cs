@@ -61,10 +61,10 @@ public class TutorialPopUpHandler : PopupHandler, ICharacterSuscribe
             btnOk = claimT.parent.GetChild(claimT.GetSiblingIndex() + 1);
                        
             var child = btnOk.GetChild(0).gameObject;
-            var child2 = child.GetComponent<RectTransform>().parent;
-            var child3 = child2.gameObject;
+            var okButtonTransform = child.GetComponent<RectTransform>().parent;
+            var okButtonObject = okButtonTransform.gameObject;
 
-            child3.SetActive(true);
+            okButtonObject.SetActive(true);
             child.GetComponent<TextMeshProUGUI>().text = "Cerrar";
 
             if (!btnOk.GetComponent<Button>().interactable)
@@ -72,8 +72,8 @@ public class TutorialPopUpHandler : PopupHandler, ICharacterSuscribe
 
             // Same sibling as btnClose; it is hidden so only the relabelled OK button closes the
             // popup.
-            var cb = claimT.parent.GetChild(claimT.GetSiblingIndex() + 2).gameObject;
-            cb.SetActive(false);
+            var closeButtonObject = claimT.parent.GetChild(claimT.GetSiblingIndex() + 2).gameObject;
+            closeButtonObject.SetActive(false);
 
             // Registered only in this branch, so HidePopUp's use of btnOk and btnClose only runs
             // when both were assigned here.
