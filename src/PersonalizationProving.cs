@@ -175,7 +175,7 @@ public class PersonalizationProving : MonoBehaviour
                 placeHolder = null;
                 // Only the boy branch reads the worn item index from the manager; for the girl and
                 // the robot it stays 0, so the targets lookup below uses index 0 for them.
-                int itemType = 0;
+                int wornItemIndex = 0;
                 switch (character)
                 {
                     case Character.Type.boy:
@@ -183,27 +183,27 @@ public class PersonalizationProving : MonoBehaviour
                         {
                             case Personalization.Inventory.Type.accessorie:
                                 placeHolder = boyAccesories;
-                                itemType = manager.Pboy.accessorie;
+                                wornItemIndex = manager.Pboy.accessorie;
                                 break;
                             case Personalization.Inventory.Type.hair:
                                 placeHolder = hair;
-                                itemType = manager.Pboy.hair;
+                                wornItemIndex = manager.Pboy.hair;
                                 break;
                             case Personalization.Inventory.Type.hat:
                                 placeHolder = hat;
-                                itemType = manager.Pboy.hat;
+                                wornItemIndex = manager.Pboy.hat;
                                 break;
                             case Personalization.Inventory.Type.pant:
                                 placeHolder = boyPant;
-                                itemType = manager.Pboy.pant;
+                                wornItemIndex = manager.Pboy.pant;
                                 break;
                             case Personalization.Inventory.Type.shirt:
                                 placeHolder = boyShirt;
-                                itemType = manager.Pboy.shirt;
+                                wornItemIndex = manager.Pboy.shirt;
                                 break;
                             case Personalization.Inventory.Type.shoes:
                                 placeHolder = boyShoes;
-                                itemType = manager.Pboy.shoes;
+                                wornItemIndex = manager.Pboy.shoes;
                                 break;
                         }
                         break;
@@ -274,14 +274,14 @@ public class PersonalizationProving : MonoBehaviour
                 // item's list must mark the clicked option's sibling index as a target.
                 for (int j = 0; j < requestedRestriction.Count; j++)
                 {
-                    if (requestedRestriction[j].character == character && requestedRestriction[j].targets[itemType])
+                    if (requestedRestriction[j].character == character && requestedRestriction[j].targets[wornItemIndex])
                     {
                         for (int k = 0; k < restrictingOption.Count; k++)
                         {
                             // The clicked option is identified by its position among its siblings,
                             // so reordering options in the hierarchy changes which restriction
                             // entry applies.
-                            if (restrictingOption[k].item == itemType && restrictingOption[k].targets[option.transform.GetSiblingIndex()])
+                            if (restrictingOption[k].item == wornItemIndex && restrictingOption[k].targets[option.transform.GetSiblingIndex()])
                             {
                                 // One flash and one banner are started for every matching pair, so
                                 // several matches start several overlapping flashes.
