@@ -302,18 +302,18 @@ public class MapManager : MonoBehaviour
         // Subtracting -135 adds 135 degrees on z, e.g. from 0 the sprite ends at 135.
         gameobject.transform.localEulerAngles = gameobject.transform.localEulerAngles - new Vector3(0, 0, -135);
 
-        SpriteRenderer test = gameobject.AddComponent<SpriteRenderer>();
+        SpriteRenderer spriteRenderer = gameobject.AddComponent<SpriteRenderer>();
         Sprite spriteResource = Resources.Load<Sprite>(routeImageSprite);
-        test.sprite = spriteResource;
+        spriteRenderer.sprite = spriteResource;
         gameobject.name = nameImage;
-        test.color = colorImg;
-        test.sortingOrder = 1;
+        spriteRenderer.color = colorImg;
+        spriteRenderer.sortingOrder = 1;
 
 
         gameobject.transform.SetParent(parentImgs);
         // Sprites start hidden; OpenMap shows the ones whose point is active.
         gameobject.SetActive(false);
-        return test;
+        return spriteRenderer;
     }
 
 
