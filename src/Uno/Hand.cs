@@ -75,10 +75,10 @@ namespace Uno
                             // pointer events on its own canvas.
                             if (_card.gameObject.GetComponent<Canvas>() == null)
                             {
-                                Canvas s_fcv = _card.gameObject.AddComponent<Canvas>();
-                                s_fcv.overrideSorting = true;
-                                s_fcv.sortingOrder = 1;
-                                s_fcv.additionalShaderChannels = AdditionalCanvasShaderChannels.Normal;
+                                Canvas hoverCanvas = _card.gameObject.AddComponent<Canvas>();
+                                hoverCanvas.overrideSorting = true;
+                                hoverCanvas.sortingOrder = 1;
+                                hoverCanvas.additionalShaderChannels = AdditionalCanvasShaderChannels.Normal;
 
                                 _card.gameObject.AddComponent<GraphicRaycaster>();
                             }
@@ -145,10 +145,10 @@ namespace Uno
                         {
                             if (_card.gameObject.GetComponent<Canvas>() == null)
                             {
-                                Canvas s_fcv = _card.gameObject.AddComponent<Canvas>();
-                                s_fcv.overrideSorting = true;
-                                s_fcv.sortingOrder = 1;
-                                s_fcv.additionalShaderChannels = AdditionalCanvasShaderChannels.Normal;
+                                Canvas hoverCanvas = _card.gameObject.AddComponent<Canvas>();
+                                hoverCanvas.overrideSorting = true;
+                                hoverCanvas.sortingOrder = 1;
+                                hoverCanvas.additionalShaderChannels = AdditionalCanvasShaderChannels.Normal;
 
                                 _card.gameObject.AddComponent<GraphicRaycaster>();
                             }
