@@ -184,7 +184,7 @@ namespace Craft
             drag = false;
         }
 
-        public void Restart(bool disable = false)
+        public void Restart(bool keepHolderActive = false)
         {
             rect.SetParent(parent);
             rect.localPosition = Vector3.zero;
@@ -192,8 +192,8 @@ namespace Craft
             gameObject.name = "Option";
             gameObject.GetComponent<Image>().sprite = null;
 
-            // The holder is left active only when the argument is true, despite its name.
-            parent.gameObject.SetActive(disable);
+            // The holder is left active only when the argument is true.
+            parent.gameObject.SetActive(keepHolderActive);
 
         }
     }
