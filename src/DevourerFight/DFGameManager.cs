@@ -638,12 +638,12 @@ namespace DevourerFight
 		/// Method to remove a devourer from the records
 		/// </summary>
 		/// <param name="devourer">Devourer to unregister</param>
-		public void UnregisterDevourer(Devourer devourer, bool evs = true)
+		public void UnregisterDevourer(Devourer devourer, bool raiseEvents = true)
 		{
 			if (RegisteredDevourers[devourer.faction].Remove(devourer))
 			{
 				int num = 0;
-				if (evs)
+				if (raiseEvents)
 				{
 					onDevourerRemoved?.Invoke(devourer);
 				}
