@@ -80,9 +80,9 @@ namespace Tubing
             _ValveColliderEnabled = true;
             _WaterWaitTime = waterWaitTime;
             LeanTween.scaleY(pressedIndicator.gameObject, 1f, waterWaitTime);
-            // Begins opening the valve 3 seconds before the wait ends, matching
-            // VALVE_ROT_DURATION so water flows when the wait ends.
-            Invoke("ActivateValve", waterWaitTime - 3);
+            // Begins opening the valve VALVE_ROT_DURATION before the wait ends, so water flows
+            // when the wait ends.
+            Invoke("ActivateValve", waterWaitTime - VALVE_ROT_DURATION);
         }
         public void ActivateValve()
         {
