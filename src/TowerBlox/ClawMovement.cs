@@ -63,8 +63,8 @@ namespace TowerBlox
             moveY = new Vector3(transform.localPosition.x, MOVE_Y_RANGE * (goingUp ? 1 : -1), 0);
             
             // The per-frame step is scaled by moveCurve evaluated at the distance from the centre,
-            // from 0 to 1. Dividing by 3 matches MOVE_X_RANGE.
-            transform.localPosition = Vector3.MoveTowards(transform.localPosition, moveX, deltaX * moveCurve.Evaluate(Mathf.Abs(transform.localPosition.x) / 3));
+            // from 0 to 1.
+            transform.localPosition = Vector3.MoveTowards(transform.localPosition, moveX, deltaX * moveCurve.Evaluate(Mathf.Abs(transform.localPosition.x) / MOVE_X_RANGE));
             transform.localPosition = Vector3.MoveTowards(transform.localPosition, moveY, deltaY * moveCurve.Evaluate(Mathf.Abs(transform.localPosition.y) / MOVE_Y_RANGE));
         }
     }
