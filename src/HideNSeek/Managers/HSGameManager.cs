@@ -447,9 +447,7 @@ namespace HideNSeek.Managers
             }
 
             // The map arrangement will be determined by the Editor, so we just pick a random one
-            int rndIdx = random.Next(_Data.maps.Length);
-
-            return rndIdx;
+            return random.Next(_Data.maps.Length);
         }
         public virtual void SelectMap(int index)
         {
