@@ -145,7 +145,7 @@ namespace HideNSeek.Net
 
             
             HSEventManager.RaiseEvent(
-                0,
+                (byte)NetFunctions.OnPlayerConnected,
                 new string[] { PhotonNetwork.LocalPlayer.UserId },
                 new RaiseEventOptions() { Receivers = ReceiverGroup.All },
                 SendOptions.SendReliable
@@ -159,7 +159,7 @@ namespace HideNSeek.Net
 
             BaseFunctionDictionary = new Dictionary<byte, Action<object, object[]>> {
 
-                {2, (sender, args) => {//seeker released from prison
+                {(byte)NetFunctions.Unlock, (sender, args) => {//seeker released from prison
 
                     if(ImSeeker)
                     {
@@ -168,7 +168,7 @@ namespace HideNSeek.Net
 
                 }},
 
-                {5, (sender, args) => {//player captured
+                {(byte)NetFunctions.Capture, (sender, args) => {//player captured
 
                     
                     string[] jailedPlayer = (string[])args[0];
@@ -185,7 +185,7 @@ namespace HideNSeek.Net
 
                 }},
 
-                {7, (sender, args) => {//player released 
+                {(byte)NetFunctions.ReportRelease, (sender, args) => {//player released 
 
                     string[] releasePlayer = (string[])((object[])args[0])[0];
 
@@ -203,12 +203,12 @@ namespace HideNSeek.Net
                     
 
                 }},
-                {9, (sender, args) => {
+                {(byte)NetFunctions.PostReleaseAnounce, (sender, args) => {
                     
                     string[] releasePlayer = (string[])((object[])args[0])[0];
                     _Manager.ReleasePlayer(releasePlayer[0]);
                 }},
-                {10, (sender, args) => {//seeker victory
+                {(byte)NetFunctions.ReportSeekerVictory, (sender, args) => {//seeker victory
                     
                     Debug.Log("Reported seeker victory");
 
@@ -226,7 +226,7 @@ namespace HideNSeek.Net
 
                     hasEnded = true;
                 }},
-                {11, (sender, args) => { //seeker defeat
+                {(byte)NetFunctions.ReportSeekerDefeat, (sender, args) => { //seeker defeat
                     Debug.Log("Reported seeker defeat");
 
                     
@@ -243,7 +243,7 @@ namespace HideNSeek.Net
                     hasEnded = true;
                 }},
 
-                {14, (sender, args) => {//update time
+                {(byte)NetFunctions.ReportTime, (sender, args) => {//update time
 
                     int[] masterTime = (int[])args[0];
 
@@ -256,7 +256,7 @@ namespace HideNSeek.Net
 
                 }},
 
-                {16, (sender, args) =>  {//Select map
+                {(byte)NetFunctions.PullMap, (sender, args) =>  {//Select map
 
                     
 

@@ -31,7 +31,7 @@ namespace HideNSeek.Net
             FunctionDictionary = new Dictionary<byte, Action<object, object[]>>
             {
 
-                {0,(sender, args) => { // On player joined room
+                {(byte)NetFunctions.OnPlayerConnected,(sender, args) => { // On player joined room
 
 
 
@@ -52,7 +52,7 @@ namespace HideNSeek.Net
 
 
                         HSEventManager.RaiseEvent(
-                        (byte)16,
+                        (byte)NetFunctions.PullMap,
                         new int[] { _Manager.SelectMap() },
                         new RaiseEventOptions() { Receivers = ReceiverGroup.All },
                         SendOptions.SendReliable);
@@ -76,7 +76,7 @@ namespace HideNSeek.Net
                         Debug.Log($"Seeker: {newSeeker}");
 
                         HSEventManager.RaiseEvent(
-                        (byte)1,
+                        (byte)NetFunctions.Start,
                         new string[] { newSeeker },
                         new RaiseEventOptions() { Receivers = ReceiverGroup.All },
                         SendOptions.SendReliable);
@@ -87,7 +87,7 @@ namespace HideNSeek.Net
 
                 }},
 
-                {1, (sender, args) => {// start game
+                {(byte)NetFunctions.Start, (sender, args) => {// start game
 
                     StartCoroutine(UpdateTimeCoroutine());
 
@@ -117,7 +117,7 @@ namespace HideNSeek.Net
 
                 }},
 
-                {4, (sender, args) => { //player captured
+                {(byte)NetFunctions.ReportOnCaught, (sender, args) => { //player captured
 
 
                     var capturedPlayer = ((string[])args[0])[0];
@@ -132,7 +132,7 @@ namespace HideNSeek.Net
                         print("Raise confirm player captured");
 
                         HSEventManager.RaiseEvent(
-                        (byte)5,
+                        (byte)NetFunctions.Capture,
                         new string[] { capturedPlayer },
                         new RaiseEventOptions() { Receivers = ReceiverGroup.All },
                         SendOptions.SendReliable);
@@ -145,7 +145,7 @@ namespace HideNSeek.Net
                             {
 
                                 HSEventManager.RaiseEvent(
-                                    (byte)10,
+                                    (byte)NetFunctions.ReportSeekerVictory,
                                     null,
                                     new RaiseEventOptions() { Receivers = ReceiverGroup.All },
                                     SendOptions.SendReliable);
@@ -158,7 +158,7 @@ namespace HideNSeek.Net
 
                 }},
 
-                {6, (sender, args) => { // release
+                {(byte)NetFunctions.Release, (sender, args) => { // release
 
                     var releasedID = ((string[])args[0])[0];
 
@@ -169,7 +169,7 @@ namespace HideNSeek.Net
                         Debug.Log("Released Player");
 
                         HSEventManager.RaiseEvent(
-                            (byte)7,
+                            (byte)NetFunctions.ReportRelease,
                             args,
                             new RaiseEventOptions() { Receivers = ReceiverGroup.All },
                             SendOptions.SendUnreliable);
@@ -180,10 +180,10 @@ namespace HideNSeek.Net
 
                 }},
 
-                {8, (sender, args) => { // report player released
+                {(byte)NetFunctions.PostRelease, (sender, args) => { // report player released
 
                     HSEventManager.RaiseEvent(
-                        (byte)9,
+                        (byte)NetFunctions.PostReleaseAnounce,
                         args,
                         new RaiseEventOptions() { Receivers = ReceiverGroup.All },
                         SendOptions.SendUnreliable);
@@ -191,7 +191,7 @@ namespace HideNSeek.Net
                 }},
 
 
-                {10, (sender, args) => { //seeker victory
+                {(byte)NetFunctions.ReportSeekerVictory, (sender, args) => { //seeker victory
                     
                     Debug.Log("Reported seeker victory");
 
@@ -211,7 +211,7 @@ namespace HideNSeek.Net
                     hasEnded = true;
                 }},
 
-                {11, (sender, args) => { //seeker defeat
+                {(byte)NetFunctions.ReportSeekerDefeat, (sender, args) => { //seeker defeat
                     Debug.Log("Reported seeker defeat");
 
                     
@@ -286,7 +286,7 @@ namespace HideNSeek.Net
                     hasEnded = true;
 
                     HSEventManager.RaiseEvent(
-                        (byte)11,
+                        (byte)NetFunctions.ReportSeekerDefeat,
                         null,
                         new RaiseEventOptions() { Receivers = ReceiverGroup.All },
                         SendOptions.SendReliable);
@@ -297,7 +297,7 @@ namespace HideNSeek.Net
 
             
             HSEventManager.RaiseEvent(
-               (byte)14,
+               (byte)NetFunctions.ReportTime,
                new int[] {_Manager._Minutes, _Manager._Seconds },
                new RaiseEventOptions() { Receivers = ReceiverGroup.All },
                SendOptions.SendUnreliable);
@@ -321,7 +321,7 @@ namespace HideNSeek.Net
         public override void ReportCountDownEnded()
         {
             HSEventManager.RaiseEvent(
-            (byte)2,
+            (byte)NetFunctions.Unlock,
             null,
             new RaiseEventOptions() { Receivers = ReceiverGroup.All },
             SendOptions.SendUnreliable);

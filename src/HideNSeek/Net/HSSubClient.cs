@@ -23,12 +23,12 @@ namespace HideNSeek.Net
             FunctionDictionary = new Dictionary<byte, Action<object, object[]>>
             {
 
-                 {0,(sender, args) => { //Join checker
+                 {(byte)NetFunctions.OnPlayerConnected,(sender, args) => { //Join checker
                     Debug.Log("Joined room successfully");
 
                     }},
 
-                {1, (sender, args) => {// start game
+                {(byte)NetFunctions.Start, (sender, args) => {// start game
 
                     Debug.Log("Game Initialized");
 
