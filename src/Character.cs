@@ -427,11 +427,11 @@ public class Character : MonoBehaviour
                                 if (((GameObject)inventory[type, Personalization.Inventory.Type.shirt, personalization.shirt].Pitem).GetComponent<SkinnedMeshRenderer>().sharedMaterials.Length > 1)
                                 {
                                     Material[] newMaterials = new Material[((GameObject)inventory[type, Personalization.Inventory.Type.shirt, personalization.shirt].Pitem).GetComponent<SkinnedMeshRenderer>().sharedMaterials.Length];
-                                    for (int dog = 0; dog < newMaterials.Length; dog++)
+                                    for (int slot = 0; slot < newMaterials.Length; slot++)
                                     {
-                                        if (newMaterials[dog] == null)
+                                        if (newMaterials[slot] == null)
                                         {
-                                            newMaterials[dog] = materialsConfigurations.Pmaterials[materialsConfigurations.Pconfiguration].PboyConfigurations[cont];
+                                            newMaterials[slot] = materialsConfigurations.Pmaterials[materialsConfigurations.Pconfiguration].PboyConfigurations[cont];
                                         }
                                     }
                                     ((GameObject)inventory[type, Personalization.Inventory.Type.shirt, personalization.shirt].Pitem).GetComponent<SkinnedMeshRenderer>().sharedMaterials = newMaterials;
@@ -454,11 +454,11 @@ public class Character : MonoBehaviour
                                     if (((GameObject)inventory[type, Personalization.Inventory.Type.pant, personalization.pant].Pitem).GetComponent<SkinnedMeshRenderer>().sharedMaterials.Length > 1)
                                     {
                                         Material[] newMaterials = new Material[((GameObject)inventory[type, Personalization.Inventory.Type.pant, personalization.pant].Pitem).GetComponent<SkinnedMeshRenderer>().sharedMaterials.Length];
-                                        for (int cats = 0; cats < newMaterials.Length; cats++)
+                                        for (int slot = 0; slot < newMaterials.Length; slot++)
                                         {
-                                            if (newMaterials[cats] == null)
+                                            if (newMaterials[slot] == null)
                                             {
-                                                newMaterials[cats] = materialsConfigurations.Pmaterials[materialsConfigurations.Pconfiguration].PboyConfigurations[cont];
+                                                newMaterials[slot] = materialsConfigurations.Pmaterials[materialsConfigurations.Pconfiguration].PboyConfigurations[cont];
                                             }
                                         }
                                         ((GameObject)inventory[type, Personalization.Inventory.Type.pant, personalization.pant].Pitem).GetComponent<SkinnedMeshRenderer>().sharedMaterials = newMaterials;
@@ -478,11 +478,11 @@ public class Character : MonoBehaviour
                                 if (((GameObject)inventory[type, Personalization.Inventory.Type.shoes, personalization.shoes].Pitem).GetComponent<SkinnedMeshRenderer>().sharedMaterials.Length > 1)
                                 {
                                     Material[] newMaterials = new Material[((GameObject)inventory[type, Personalization.Inventory.Type.shoes, personalization.shoes].Pitem).GetComponent<SkinnedMeshRenderer>().sharedMaterials.Length];
-                                    for (int dogs = 0; dogs < newMaterials.Length; dogs++)
+                                    for (int slot = 0; slot < newMaterials.Length; slot++)
                                     {
-                                        if (newMaterials[dogs] == null)
+                                        if (newMaterials[slot] == null)
                                         {
-                                            newMaterials[dogs] = materialsConfigurations.Pmaterials[materialsConfigurations.Pconfiguration].PboyConfigurations[cont];
+                                            newMaterials[slot] = materialsConfigurations.Pmaterials[materialsConfigurations.Pconfiguration].PboyConfigurations[cont];
                                         }
                                     }
                                     ((GameObject)inventory[type, Personalization.Inventory.Type.shoes, personalization.shoes].Pitem).GetComponent<SkinnedMeshRenderer>().sharedMaterials = newMaterials;
@@ -503,11 +503,11 @@ public class Character : MonoBehaviour
                                     if (((GameObject)inventory[type, Personalization.Inventory.Type.accessorie, personalization.accessorie].Pitem).GetComponent<SkinnedMeshRenderer>().sharedMaterials.Length > 1)
                                     {
                                         Material[] newMaterials = new Material[((GameObject)inventory[type, Personalization.Inventory.Type.accessorie, personalization.accessorie].Pitem).GetComponent<SkinnedMeshRenderer>().sharedMaterials.Length];
-                                        for (int dogss = 0; dogss < newMaterials.Length; dogss++)
+                                        for (int slot = 0; slot < newMaterials.Length; slot++)
                                         {
-                                            if (newMaterials[dogss] == null)
+                                            if (newMaterials[slot] == null)
                                             {
-                                                newMaterials[dogss] = materialsConfigurations.Pmaterials[materialsConfigurations.Pconfiguration].PboyConfigurations[cont];
+                                                newMaterials[slot] = materialsConfigurations.Pmaterials[materialsConfigurations.Pconfiguration].PboyConfigurations[cont];
                                             }
                                         }
                                         ((GameObject)inventory[type, Personalization.Inventory.Type.accessorie, personalization.accessorie].Pitem).GetComponent<SkinnedMeshRenderer>().sharedMaterials = newMaterials;
