@@ -331,15 +331,14 @@ public class Banner : MonoBehaviour, ICharacterSuscribe
         CloseBanner();
     }
     /// <summary>
-    /// Buttons are disabled even when the call returns early, so a close before the pop-in finishes
-    /// leaves the banner open with dead buttons. Passing isLast true can promote a chained banner
-    /// to last, but never demotes one.
+    /// A close before the pop-in finishes is ignored and leaves the buttons usable. Passing isLast
+    /// true can promote a chained banner to last, but never demotes one.
     /// </summary>
     public void CloseBanner(bool isLast = false)
     {
-        ToggleBtns(false);
-
         if (!isFullyOpened) return;
+
+        ToggleBtns(false);
 
         if (!this.isLast) this.isLast = isLast;
 
