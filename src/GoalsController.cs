@@ -135,8 +135,6 @@ public class GoalsController : MonoBehaviour
                     ChangeValues(i, GameData.Current._AnsweredQuestions);
                     break;
                 case ETypeGoal.Tutorial:
-                    // Tutorial and Personalization both read _Tutorial, so their cards always show
-                    // the same 0 or 1.
                     ChangeValues(i, GameData.Current._Tutorial == true ? 1 : 0);
                     break;
                 case ETypeGoal.ConductionMeters:
@@ -152,7 +150,7 @@ public class GoalsController : MonoBehaviour
                     ChangeValues(i, GameData.Current._TravelTimes);
                     break;
                 case ETypeGoal.Personalization:
-                    ChangeValues(i, GameData.Current._Tutorial == true ? 1 : 0);
+                    ChangeValues(i, GameData.Current.personalizationEnded == true ? 1 : 0);
                     break;
                 case ETypeGoal.Crafting:
                     ChangeValues(i, GameData.Current._CraftingUsed == true ? 1 : 0);
