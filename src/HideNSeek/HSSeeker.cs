@@ -33,7 +33,7 @@ namespace HideNSeek
         /// </summary>
         private void DetectPlayer()
         {
-            if (isLocked)
+            if (isLocked || MonoBehaviourSingleton<PauseGameManager>.Instance.softPaused)
                 return;
 
             float pi = 3.1416f;
