@@ -32,6 +32,7 @@ public class MultiplatformPortrait : MonoBehaviour
 
         pcRoot.SetActive(true);
         UiManager = TouchUtils.currentCanvas.GetComponent<IMinigameLocalUI>();
+        touchableArea = TouchUtils.currentCanvas.transform.Q<RectTransform>("TouchableArea");
     }
 
     private void OnDestroy()
