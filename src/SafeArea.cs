@@ -11,7 +11,7 @@ public class SafeArea : MonoBehaviour
 
     private void Start()
     {
-        parentRectTransform = GetComponentInParent<RectTransform>();
+        parentRectTransform = transform.parent.GetComponent<RectTransform>();
     }
 
     private void Update()
