@@ -29,6 +29,10 @@ namespace Uno
         [SerializeField] private Button leaveBtn;
         #endregion
 
+        // Every room the lobby has listed: joining the lobby lists them all, and each later
+        // update lists only the ones that changed.
+        private readonly Dictionary<string, RoomInfo> listedRooms = new Dictionary<string, RoomInfo>();
+
         public static System.Action onPlayerLeftRoom;
 
         #region Room Methods
@@ -72,10 +76,20 @@ namespace Uno
             leaveBtn.gameObject.SetActive(false);
         }
 
+        public override void OnJoinedLobby()
+        {
+            listedRooms.Clear();
+        }
+
         public override void OnRoomListUpdate(List<RoomInfo> roomList)
         {
-            // The list is rebuilt from scratch each update, with "None" kept at index 0 so that
-            // value 0 means nothing is selected.
+            foreach (RoomInfo room in roomList)
+            {
+                if (room.RemovedFromList) listedRooms.Remove(room.Name); else listedRooms[room.Name] = room;
+            }
+            roomList = new List<RoomInfo>(listedRooms.Values);
+            // The dropdown is rebuilt from the listed rooms each update, with "None" kept at index
+            // 0 so that value 0 means nothing is selected.
             roomsDpd.options.Clear();
             roomsDpd.options.Add(new TMP_Dropdown.OptionData { text = "None" });
 

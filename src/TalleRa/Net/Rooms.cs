@@ -9,10 +9,20 @@ namespace TalleRa.Net {
   /// </summary>
   public class Rooms : MonoBehaviourPunCallbacks {
     private TMP_Dropdown rooms;
+    // Every room the lobby has listed: joining the lobby lists them all, and each later update
+    // lists only the ones that changed.
+    private readonly Dictionary<string, RoomInfo> listedRooms = new Dictionary<string, RoomInfo>();
     private void Awake() {
       rooms = GetComponent<TMP_Dropdown>();
     }
+    public override void OnJoinedLobby() {
+      listedRooms.Clear();
+    }
     public override void OnRoomListUpdate(List<RoomInfo> roomList) {
+      foreach (RoomInfo room in roomList) {
+        if (room.RemovedFromList) listedRooms.Remove(room.Name); else listedRooms[room.Name] = room;
+      }
+      roomList = new List<RoomInfo>(listedRooms.Values);
       rooms.options.Clear();
       rooms.options.Add(new TMP_Dropdown.OptionData() { text = "None" });
       for (int i = 0; i < roomList.Count; i++) {

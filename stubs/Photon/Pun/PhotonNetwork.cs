@@ -277,14 +277,19 @@ namespace Photon.Pun
             return Cloud.Select(r => new RoomInfo(r.Name, r.MaxPlayers, r.PlayerCount)).ToList();
         }
 
-        /// <summary>Sends the room list again on the next frame if the client is in the lobby.</summary>
-        internal static void NotifyLobby()
+        /// <summary>
+        /// Sends the room's change on the next frame if the client is in the lobby. As in the real
+        /// lobby, joining it lists every room, and each later update lists only the rooms that
+        /// changed, a closed one with RemovedFromList.
+        /// </summary>
+        internal static void NotifyLobby(Room room)
         {
             Later(() =>
             {
                 if (State == ClientState.JoinedLobby)
                 {
-                    Callback(t => t.OnRoomListUpdate(RoomList()));
+                    var change = new RoomInfo(room.Name, room.MaxPlayers, room.PlayerCount, !Cloud.Contains(room));
+                    Callback(t => t.OnRoomListUpdate(new List<RoomInfo> { change }));
                 }
             });
         }

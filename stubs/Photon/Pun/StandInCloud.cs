@@ -45,7 +45,7 @@ namespace Photon.Pun
                 room.Add(player);
             }
             PhotonNetwork.Cloud.Add(room);
-            PhotonNetwork.NotifyLobby();
+            PhotonNetwork.NotifyLobby(room);
             return players;
         }
 
@@ -91,7 +91,7 @@ namespace Photon.Pun
                 }
                 if (room != PhotonNetwork.CurrentRoom)
                 {
-                    PhotonNetwork.NotifyLobby();
+                    PhotonNetwork.NotifyLobby(room);
                     return;
                 }
                 foreach (PhotonView view in PhotonNetwork.NetworkViews.Where(v => v.owner == player).ToArray())

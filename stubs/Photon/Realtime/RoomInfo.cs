@@ -8,14 +8,17 @@ namespace Photon.Realtime
     {
         private readonly int playerCount;
 
-        internal RoomInfo(string name, int maxPlayers, int playerCount)
+        internal RoomInfo(string name, int maxPlayers, int playerCount, bool removedFromList = false)
         {
             Name = name;
             MaxPlayers = maxPlayers;
             this.playerCount = playerCount;
+            RemovedFromList = removedFromList;
         }
 
         public string Name { get; }
+        /// <summary>In a lobby update: the room is gone and leaves the list.</summary>
+        public bool RemovedFromList { get; }
         public int MaxPlayers { get; }
         public virtual int PlayerCount => playerCount;
     }
