@@ -58,10 +58,10 @@ public class TimerModule : MinigameUIModule
 
     public override void Execute(string specialID)
     {
-        // TryParse writes ticksCount even on failure, setting it to 0. A "True" or "False" call
-        // therefore clears the configured count.
-        if(int.TryParse(specialID, out ticksCount))
+        // A number replaces the configured count; "True" and "False" leave it as it is.
+        if(int.TryParse(specialID, out int ticks))
         {
+            ticksCount = ticks;
             panel.gameObject.SetActive(true);
         
             OnTimerExecuted?.Invoke(ticksCount, secondsBetweenTicks, unitOfMesurement, null);
