@@ -402,8 +402,8 @@ namespace Tubing
         {
             if(mapReader._FinalTubeCoor.y != 0)
             {
-                _UpperMatrix = (int)mapReader._FinalTubeCoor.x;
                 _LowerMatrix = (int)mainSpacesMatrix._Dimentions.x;
+                _UpperMatrix = (int)mapReader._FinalTubeCoor.x;
             }
             else
             {
