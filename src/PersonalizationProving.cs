@@ -173,8 +173,7 @@ public class PersonalizationProving : MonoBehaviour
             for (int i = 0; i < restrictingItemsOfKey[option.type].Count; i++)
             {
                 placeHolder = null;
-                // Only the boy branch reads the worn item index from the manager; for the girl and
-                // the robot it stays 0, so the targets lookup below uses index 0 for them.
+                // Stays 0 when the character has no slot of the restricting type.
                 int wornItemIndex = 0;
                 switch (character)
                 {
@@ -212,21 +211,27 @@ public class PersonalizationProving : MonoBehaviour
                         {
                             case Personalization.Inventory.Type.accessorie:
                                 placeHolder = girlAccesories;
+                                wornItemIndex = manager.Pgirl.accessorie;
                                 break;
                             case Personalization.Inventory.Type.hair:
                                 placeHolder = hair;
+                                wornItemIndex = manager.Pgirl.hair;
                                 break;
                             case Personalization.Inventory.Type.hat:
                                 placeHolder = hat;
+                                wornItemIndex = manager.Pgirl.hat;
                                 break;
                             case Personalization.Inventory.Type.pant:
                                 placeHolder = girlPant;
+                                wornItemIndex = manager.Pgirl.pant;
                                 break;
                             case Personalization.Inventory.Type.shirt:
                                 placeHolder = girlShirt;
+                                wornItemIndex = manager.Pgirl.shirt;
                                 break;
                             case Personalization.Inventory.Type.shoes:
                                 placeHolder = girlShoes;
+                                wornItemIndex = manager.Pgirl.shoes;
                                 break;
                         }
                         break;
@@ -237,16 +242,20 @@ public class PersonalizationProving : MonoBehaviour
                         {
                             case Personalization.Inventory.Type.accessorie:
                                 placeHolder = robotAccesories;
+                                wornItemIndex = manager.Probot.accessorie;
                                 break;
                             case Personalization.Inventory.Type.hat:
                                 placeHolder = hat;
+                                wornItemIndex = manager.Probot.hat;
                                 break;
 
                             case Personalization.Inventory.Type.shirt:
                                 placeHolder = robotBag;
+                                wornItemIndex = manager.Probot.shirt;
                                 break;
                             case Personalization.Inventory.Type.pant:
                                 placeHolder = robotArmor;
+                                wornItemIndex = manager.Probot.pant;
                                 break;
                         }
                         break;
