@@ -258,12 +258,11 @@ namespace Flappy
             }
             float heightProgress = (Mathf.Lerp(progressionCaps.x, progressionCaps.y, progressionCurve.Evaluate(progressionFactor)));
             _ProgressionValue = heightProgress;
-            // The saved per-width values are only applied on resume. The direct SetFloat below
-            // writes the unscaled value.
+            // The per-width values are saved for the resume after a pause and set at once.
             ceiling.SaveProperty(VELOCITY_NAME, heightProgress / ceilingWidth);
             floor.SaveProperty(VELOCITY_NAME, heightProgress / floorWidth);
-            ceilingMaterial.SetFloat(VELOCITY_NAME, heightProgress);
-            floorMaterial.SetFloat(VELOCITY_NAME, heightProgress);
+            ceilingMaterial.SetFloat(VELOCITY_NAME, heightProgress / ceilingWidth);
+            floorMaterial.SetFloat(VELOCITY_NAME, heightProgress / floorWidth);
         }
         #endregion
     }
