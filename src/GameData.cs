@@ -518,6 +518,15 @@ public class GameData
     public int sexElection = -1;
 
     /// <summary>
+    /// A web load is waiting for its reply.
+    /// </summary>
+    static bool loading;
+    /// <summary>
+    /// The last web load failed, so current holds defaults that must not replace the saved data.
+    /// </summary>
+    static bool loadFailed;
+
+    /// <summary>
     /// Lazy accessor: with no data it starts an asynchronous web Load but still returns the current
     /// value, which is null until the request ends.
     /// </summary>
@@ -525,13 +534,12 @@ public class GameData
     { 
         get 
         {
-            // Each read while current is null starts another request, which is why the callback
-            // warns of a request loop.
-            if(current == null)
+            // Reads while that request is waiting start no other one.
+            if(current == null && !loading)
             {
                 Load(() =>
                 {
-                    Debug.LogError("Loaded Game data from accessor, this will cause a null reference exception and a possible request loop");
+                    Debug.LogError("Loaded Game data from accessor, this will cause a null reference exception");
                 });
             }
             return current; 
@@ -588,30 +596,34 @@ public class GameData
             WebHeaderCollection webHeaderCollection = new WebHeaderCollection();
             // The access token goes in a header built as a single "name:value" string.
             webHeaderCollection.Add($"access-token:" + LogConfiguration.instance.Ptoken);
+            loading = true;
             Rest._Instance.GET("game", obj =>
             {
+                loading = false;
+                loadFailed = false;
                 try
                 {
                     // The response is a wrapper object; the saved data is the JSON text under its
                     // "body" key.
                     string result = Rest.ToDicitionary((string)obj)["body"];
                     current = JsonConvert.DeserializeObject<GameData>(result);
-                    onSuccess?.Invoke();
                 }
                 catch
                 {
-                    // On a parse failure the caller is still told of success, then fresh defaults
-                    // replace the data and are posted so the backend holds a readable object.
+                    // On a parse failure fresh defaults replace the data and are posted so the
+                    // backend holds a readable object; the caller is still told of success.
                     Debug.LogError("The Game data object could not be parsed");
-                    onSuccess?.Invoke();
                     current = new GameData();
                     Save(null, null);
                 }
+                onSuccess?.Invoke();
             },
             obj =>
             {
                 // On a request failure current becomes fresh defaults, so Current stops being
-                // null, but onSuccess is never called.
+                // null, but onSuccess is never called and Save keeps them off the backend.
+                loading = false;
+                loadFailed = true;
                 Debug.Log("Error While loading game data: " + (String)obj);
                 ErrorReceiver.ViewError((String)obj);
                 current = new GameData();
@@ -637,6 +649,12 @@ public class GameData
     {
         if(Resources.Load<Configuration>("Configuration").Psave == Configuration.Save.web)
         {
+            // Defaults that stand in for a failed load are never posted.
+            if(loadFailed)
+            {
+                onError?.Invoke();
+                return;
+            }
             WebHeaderCollection webHeaderCollection = new WebHeaderCollection();
             webHeaderCollection.Add($"access-token:" + LogConfiguration.instance.Ptoken);
             Rest._Instance.POST("game", JsonConvert.SerializeObject(current), obj =>
