@@ -22,6 +22,7 @@ namespace Banners
         /// Position of the next banner to show; info holds the one on screen.
         /// </summary>
         int index;
+        bool autoclose;
 
 
         public Action OnActiveMovement { get; set; }
@@ -30,6 +31,7 @@ namespace Banners
         public void StartSequence(bool autoclose = false)
         {
             index = 0;
+            this.autoclose = autoclose;
             NextBanner(autoclose);
         }
 
@@ -64,14 +66,14 @@ namespace Banners
             info.onOpenMethod = null;
             info.onCloseMethod = null;
             // A callback halts the sequence until something calls NextBanner; without one, the
-            // next banner shows with autoclose false.
+            // next banner shows with the sequence's autoclose.
             if(info?.callback != null)
             {
                 info?.callback.Invoke();
             }
             else
             {
-                NextBanner();
+                NextBanner(autoclose);
             }
         }
     }
