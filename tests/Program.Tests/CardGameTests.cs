@@ -460,6 +460,13 @@ namespace Program.Tests
             var remote = Photon.Pun.StandInCloud.CreateRemoteRoom("Sala", 4, "Beto", "Caro", "Dani");
             Assert.True(Until(() => rooms.options.Count == 2, 5f));
             Assert.Equal("Sala [3/4 Jugadores]", rooms.options[1].text);
+            // A second room opens and closes while we look: the lobby's updates name only that room.
+            var other = Photon.Pun.StandInCloud.CreateRemoteRoom("Otra", 4, "Eva");
+            Assert.True(Until(() => rooms.options.Count == 3, 5f), "the second room is not listed beside the first");
+            Assert.Equal(new[] { "None", "Sala [3/4 Jugadores]", "Otra [1/4 Jugadores]" }, rooms.options.Select(o => o.text));
+            Photon.Pun.StandInCloud.RemovePlayer(other[0]);
+            Assert.True(Until(() => rooms.options.Count == 2, 5f), "the closed room is still listed");
+            Assert.Equal("Sala [3/4 Jugadores]", rooms.options[1].text);
             rooms.value = 1;
             join.StandInClick();
             Assert.True(Until(() => !lobby.gameObject.activeSelf, 5f), "joining the full room did not start the game");

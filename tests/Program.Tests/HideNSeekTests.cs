@@ -361,6 +361,13 @@ namespace Program.Tests
             Click(s.OnlineButton);
             var host = Photon.Pun.StandInCloud.CreateRemoteRoom("Sala", 4, "Ana", "Beto");
             Assert.True(Until(() => s.Rooms.options.Count == 2, 2f), "the room is not listed");
+            // A second room opens and closes while we look: the lobby's updates name only that room.
+            var other = Photon.Pun.StandInCloud.CreateRemoteRoom("Otra", 4, "Eva");
+            Assert.True(Until(() => s.Rooms.options.Count == 3, 2f), "the second room is not listed beside the first");
+            Assert.Equal(new[] { "None", "[2/4] Sala", "[1/4] Otra" }, s.Rooms.options.Select(o => o.text));
+            Photon.Pun.StandInCloud.RemovePlayer(other[0]);
+            Assert.True(Until(() => s.Rooms.options.Count == 2, 2f), "the closed room is still listed");
+            Assert.Equal("[2/4] Sala", s.Rooms.options[1].text);
             s.Rooms.value = 1;
             Click(s.JoinButton);
             Assert.True(Until(() => Photon.Pun.PhotonNetwork.CurrentRoom != null, 2f));
