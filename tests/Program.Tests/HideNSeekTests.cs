@@ -392,6 +392,32 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void OnlineSeekerReportsNoCatchWhileTheGameIsSoftPaused()
+        {
+            var s = Build(new Vector3(300f, 0f, 0f), 120, online: true);
+            Click(s.OnlineButton);
+            var host = Photon.Pun.StandInCloud.CreateRemoteRoom("Sala", 4, "Ana", "Beto");
+            Assert.True(Until(() => s.Rooms.options.Count == 2, 2f), "the room is not listed");
+            s.Rooms.value = 1;
+            Click(s.JoinButton);
+            Assert.True(Until(() => Photon.Pun.PhotonNetwork.CurrentRoom != null, 2f));
+            string me = Photon.Pun.PhotonNetwork.LocalPlayer.UserId;
+
+            // The remote master makes us the seeker; once our countdown is over a hider stands a step away.
+            Photon.Pun.StandInCloud.SendEventFrom(host[0], (byte)NetFunctions.PullMap, new[] { 0 });
+            Photon.Pun.StandInCloud.SendEventFrom(host[0], (byte)NetFunctions.Start, new[] { me });
+            Assert.True(Until(() => s.Data._Player != null && !Locked(s.Data), 3f), "the seeker was not released");
+            var sent = Photon.Pun.StandInCloud.SentEvents;
+            PauseGameManager.Instance.SoftPause(PauseReason.PausedByUser);
+            Photon.Pun.StandInCloud.InstantiateFrom(host[1], "PlayerMock", s.Data._Player.transform.position + Vector3.right * 1.5f, Quaternion.identity, new[] { host[1].UserId });
+            StandIn.Run(1f);
+            Assert.DoesNotContain(sent, e => e.Code == (byte)HSEvents.CAPTURE_HIDER);
+
+            PauseGameManager.Instance.SoftResume(PauseReason.PausedByUser);
+            Assert.True(Until(() => sent.Any(e => e.Code == (byte)HSEvents.CAPTURE_HIDER && ((string[])e.Content)[0] == host[1].UserId), 2f), "the hider was not caught after the pause");
+        }
+
+        [Fact]
         public void OnlineMastersClockEndsTheRoundAsTheSeekersDefeat()
         {
             var s = Build(new Vector3(300f, 0f, 0f), 2, online: true);
