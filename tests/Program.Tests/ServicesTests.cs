@@ -34,11 +34,87 @@ namespace Program.Tests
             Assert.True(Until(() => saved));
             Assert.Contains("\"position\":{\"x\":1.0,\"y\":2.0,\"z\":3.0}", Server.FindAccount("player@example.com").Game);
 
+            // Reads while the data is away start one request, which serves them all.
+            int requests = 0;
+            System.Action count = () => requests++;
+            Rest.OnBeginRequest += count;
             GameData.Unload();
             Assert.Null(GameData.Current);
+            Assert.Null(GameData.Current);
             Assert.True(Until(() => GameData.Current != null));
+            Rest.OnBeginRequest -= count;
+            Assert.Equal(1, requests);
             Assert.Equal(new Vector3(1f, 2f, 3f), GameData.Current._Position);
             Assert.Equal(12, GameData.Current._MaxConductionKilometers);
+            Assert.Equal(4, GameData.Current._TravelTimes);
+        }
+
+        [Fact]
+        public void GameDataLoadCallsBackOnceAndKeepsTheLoadedProgress()
+        {
+            var account = Server.FindAccount("player@example.com");
+            SignIn();
+            LoadGameData();
+            GameData.Current._TravelTimes = 4;
+            bool saved = false;
+            GameData.Save(() => saved = true);
+            Assert.True(Until(() => saved));
+
+            // A caller whose first run fails: the loaded progress stays, here and on the server.
+            int calls = 0;
+            GameData.Load(() =>
+            {
+                if (++calls == 1)
+                {
+                    throw new System.InvalidOperationException("the caller failed");
+                }
+            });
+            Assert.True(Until(() => calls > 0));
+            StandIn.Run(0.5f);
+            Assert.Equal(1, calls);
+            Assert.Equal(4, GameData.Current._TravelTimes);
+            Assert.Contains("\"travel_times\":4", account.Game);
+
+            // A saved game the client cannot read: the caller hears once, with data in place.
+            account.Game = "{\"travel_times\":\"many\"}";
+            GameData.Unload();
+            calls = 0;
+            GameData seen = null;
+            GameData.Load(() =>
+            {
+                calls++;
+                seen = GameData.Current;
+            });
+            Assert.True(Until(() => calls > 0));
+            StandIn.Run(0.5f);
+            Assert.Equal(1, calls);
+            Assert.NotNull(seen);
+        }
+
+        [Fact]
+        public void GameDataFromAFailedLoadIsNotSavedOverTheProgress()
+        {
+            SignIn();
+            LoadGameData();
+            GameData.Current._TravelTimes = 4;
+            bool saved = false;
+            GameData.Save(() => saved = true);
+            Assert.True(Until(() => saved));
+
+            // The server is unreachable for the load, then back for the save.
+            Server.Stop();
+            GameData.Load();
+            Assert.True(Until(() => GameData.Current._TravelTimes == 0));
+            Server.Start(Server.Port);
+            bool failed = false;
+            saved = false;
+            GameData.Save(() => saved = true, () => failed = true);
+            Assert.True(Until(() => saved || failed));
+            Assert.True(failed);
+            Assert.False(saved);
+            Assert.Contains("\"travel_times\":4", Server.FindAccount("player@example.com").Game);
+
+            LoadGameData();
             Assert.Equal(4, GameData.Current._TravelTimes);
         }
 
@@ -88,6 +164,8 @@ namespace Program.Tests
             var container = BannerContainer._Instance;
             container.SetInfo("One Banner", 0, "Hola", TypePose.happy, BannerType.Little);
             container.StartSequence("One Banner");
+            // A tap during the pop-in is ignored; the tap after it still closes the banner.
+            Assert.True(Field<GameObject>(Banner._Instance, "closeBtnLittle").GetComponent<Button>().StandInClick());
             Assert.True(Until(() => BannerText() == "Hola"));
             Assert.Equal("Happy", Field<UnityEngine.UI.Image>(Banner._Instance, "imageRobot").sprite.name);
             TapBanner();
