@@ -138,7 +138,7 @@ namespace Program.Tests
         }
 
         /// <summary>The Flappy scene: the frame, the game manager and the bird.</summary>
-        static (Frame, FlappyBirdUIManager, FBGameManager, FBPlayer) BuildFlappy()
+        static (Frame, FlappyBirdUIManager, FBGameManager, FBPlayer) BuildFlappy(float progressionTimer = 1000f)
         {
             var (f, ui) = BuildFrame<FlappyBirdUIManager>(MiniGameType.FlappyBird);
             LoginScene.Set(ui, "money", Counter("money", f.Money));
@@ -157,7 +157,12 @@ namespace Program.Tests
             LoginScene.Set(manager, "ceilingMaterial", new Material((Shader)null));
             LoginScene.Set(manager, "progressionCurve", AnimationCurve.EaseInOut(0, 0, 1, 1));
             LoginScene.Set(manager, "ADSR", AnimationCurve.EaseInOut(0, 0, 1, 1));
-            LoginScene.Set(manager, "progressionTimer", 1000f);
+            LoginScene.Set(manager, "progressionTimer", progressionTimer);
+            LoginScene.Set(manager, "progressionCaps", new Vector2(2f, 10f));
+            LoginScene.Set(manager, "difficultyIncreaseRate", 0.5f);
+            LoginScene.Set(manager, "difficultyStepDuration", 0.5f);
+            LoginScene.Set(manager, "floorWidth", 4f);
+            LoginScene.Set(manager, "ceilingWidth", 8f);
             managerObject.SetActive(true);
 
             var bird = new GameObject("Bird", typeof(SpriteRenderer), typeof(BoxCollider2D)) { tag = "Player" };
@@ -290,6 +295,26 @@ namespace Program.Tests
             f.WorldTab.StandInClick();
             var slots = f.World.GetComponentsInChildren<RankingSlot>(true);
             Assert.True(Until(() => slots.Any(slot => Field<TextMeshProUGUI>(slot, "nicknameTxt").text == "Player" && Field<TextMeshProUGUI>(slot, "scoreTxt").text == "2")));
+        }
+
+        [Fact]
+        public void AProgressionStepScrollsFloorAndCeilingByTheirWidthsAndAResumeRestoresThatSpeed()
+        {
+            SignIn();
+            var (f, ui, manager, player) = BuildFlappy(1f);
+            var floor = Field<Material>(manager, "floorMaterial");
+            var ceiling = Field<Material>(manager, "ceilingMaterial");
+            Tap();
+            Assert.True(Until(() => manager._ProgressionValue > 0f, 5f));
+            Assert.Equal(manager._ProgressionValue / 4f, floor.GetFloat("_VelX"));
+            Assert.Equal(manager._ProgressionValue / 8f, ceiling.GetFloat("_VelX"));
+
+            f.PauseBtn.StandInClick();
+            Assert.Equal(0f, floor.GetFloat("_VelX"));
+            f.ResumeBtn.StandInClick();
+            Assert.True(Until(() => !PauseGameManager.Instance.paused, 5f));
+            Assert.Equal(manager._ProgressionValue / 4f, floor.GetFloat("_VelX"));
+            Assert.Equal(manager._ProgressionValue / 8f, ceiling.GetFloat("_VelX"));
         }
 
         static GameObject Block(string name)
