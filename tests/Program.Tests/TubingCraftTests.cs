@@ -108,7 +108,8 @@ namespace Program.Tests
             public MinigameTests.Frame Frame;
             public Tubing.TubingGameManager Manager;
             public Tubing.TubingUIManager UI;
-            public Tubing.SpacesMatrixController Grid;
+            public Tubing.SpacesMatrixController Grid, Upper;
+            public TimerPanel Timer;
             public Dragger Dragger;
             public GameObject Transition;
         }
@@ -163,8 +164,11 @@ namespace Program.Tests
             return grid;
         }
 
-        /// <summary>Builds the tubing scene; a later game in the same session passes false to skip the log-in.</summary>
-        private TubingScene BuildTubing(bool signIn = true)
+        /// <summary>
+        /// Builds the tubing scene; a later game in the same session passes false to skip the log-in. lowerGap, when
+        /// given, is the builder's serialized gap column of the lower final row.
+        /// </summary>
+        private TubingScene BuildTubing(bool signIn = true, int? lowerGap = null)
         {
             if (signIn)
             {
@@ -182,7 +186,7 @@ namespace Program.Tests
             LoginScene.Set(ui, "timer", MinigameTests.Module<TimerModule>("timer", ("panel", timerPanel), ("secondsBetweenTicks", 1f), ("ticksCount", 4), ("unitOfMesurement", "")));
             MinigameTests.Ui("Pressed Indicator", frame.Money.transform.parent, typeof(Image)).tag = "Finish";
 
-            var s = new TubingScene { Frame = frame, UI = ui };
+            var s = new TubingScene { Frame = frame, UI = ui, Timer = timerPanel };
             var root = new GameObject("Tubing");
             root.transform.SetParent(frame.Root.transform);
             var factory = new GameObject("Factory", typeof(Tubing.TubingElementsFactory)).transform;
@@ -204,6 +208,7 @@ namespace Program.Tests
 
             s.Grid = Grid<Tubing.SpacesMatrixController>("Main Grid", root.transform, 3, 3, 0f);
             var finals = new[] { Grid<Tubing.SpacesMatrixController>("Upper Grid", root.transform, 3, 1, 4f), Grid<Tubing.SpacesMatrixController>("Lower Grid", root.transform, 3, 1, -2f) };
+            s.Upper = finals[0];
 
             var game = new GameObject("Game");
             game.transform.SetParent(root.transform);
@@ -218,6 +223,10 @@ namespace Program.Tests
             LoginScene.Set(builder, "mainSpacesMatrix", s.Grid);
             LoginScene.Set(builder, "finalTubeSpacesMatrixes", finals);
             LoginScene.Set(builder, "factory", factory.GetComponent<Tubing.TubingElementsFactory>());
+            if (lowerGap != null)
+            {
+                LoginScene.Set(builder, "lowerMatrix", lowerGap.Value);
+            }
             var vertical = new TubePlacementIntructions();
             var horizontal = new TubePlacementIntructions();
             object v = vertical, h = horizontal;
@@ -344,6 +353,30 @@ namespace Program.Tests
             Place(s, true, 1, 2);
             Tap();
             Assert.True(Until(() => s.Transition.activeSelf, 20f));
+        }
+
+        [Fact]
+        public void APauseAndResumeBeforeTheFirstTapCountsTheConfiguredTicks()
+        {
+            var s = BuildTubing();
+            s.Frame.PauseBtn.StandInClick();
+            s.Frame.ResumeBtn.StandInClick();
+            Assert.True(Until(() => !PauseGameManager.Instance.paused, 5f));
+            var label = s.Timer.GetComponentInChildren<TMPro.TextMeshProUGUI>();
+            Assert.True(s.Timer.gameObject.activeSelf);
+            Assert.Equal("4 ", label.text);
+            Assert.True(Until(() => label.text == "1 ", 5f));
+        }
+
+        [Fact]
+        public void TheUpperRowsGapIsAtTheFinalTubesColumnWhenTheSceneLeftTheLowerRowOpen()
+        {
+            var s = BuildTubing(lowerGap: 0);
+            var row = s.Upper._MatrixRows[0];
+            bool Tiled(int x) => Object.FindObjectsOfType<Tubing.Tube>().Any(t => t.name.StartsWith("F Tile") && t.transform.position == row[x].transform.position);
+            Assert.False(Tiled(1));
+            Assert.True(Tiled(0));
+            Assert.True(Tiled(2));
         }
 
         [Fact]
