@@ -189,6 +189,15 @@ namespace Program.Tests
             Assert.Equal(new Vector2(0f, 40f), panel.offsetMin);
             Assert.Equal(new Vector2(0f, -30f), panel.offsetMax);
 
+            // A notch at each side: the 60 px insets stay 30 canvas units, frame after frame, though the panel narrows.
+            Screen.StandInSetSafeArea(new Rect(60f, 80f, 960f, 1780f));
+            for (int frame = 0; frame < 4; frame++)
+            {
+                StandIn.Frame();
+                Assert.Equal(new Vector2(30f, 40f), panel.offsetMin);
+                Assert.Equal(new Vector2(-30f, -30f), panel.offsetMax);
+            }
+
             // The 2D scenery hangs in front of a Cinemachine camera, facing it.
             var camObj = new GameObject("Main Camera") { tag = "MainCamera" };
             var cam = camObj.AddComponent<Camera>();
