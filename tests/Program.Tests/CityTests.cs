@@ -214,11 +214,12 @@ namespace Program.Tests
         static GoalStruct Stage(int goal, int coins) =>
             Module<GoalStruct>(("goalValue", goal), ("moneyValue", coins), ("description", "Viaja " + goal + " veces"));
 
-        [Fact]
-        public void GoalsShowProgressAndClaimingPaysAdvancesAndSaves()
+        /// <summary>
+        /// The goals window as the city holds it: the card prefab, GoalsManagerUI and GoalsController with the given
+        /// goals, and the canvas button that opens it.
+        /// </summary>
+        static GoalsManagerUI GoalsWindow(GoalContainerStruct[] containers, out Button open)
         {
-            Play();
-            GameData.Current._TravelTimes = 1;
             var goals = Go("Goals");
             goals.SetActive(false);
             Go("Content", goals.transform);
@@ -242,25 +243,34 @@ namespace Program.Tests
             LoginScene.Set(label, "awardIconsSprites", new[] { new Sprite(), new Sprite(), new Sprite(), new Sprite() });
             var manager = goals.AddComponent<GoalsManagerUI>();
             goals.AddComponent<GoalsController>();
-            var travel = Module<GoalContainerStruct>(("eTypeGoal", ETypeGoal.TravelPoints), ("myGoal", new[] { Stage(1, 30), Stage(3, 60) }));
             LoginScene.Set(manager, "prefabLabelGoal", card);
-            LoginScene.Set(manager, "goalContainerStructs", new[] { travel });
-            Button open = null;
-            RectTransform panel = null;
-            var ui = City(canvas =>
+            LoginScene.Set(manager, "goalContainerStructs", containers);
+            Button openButton = null;
+            City(canvas =>
             {
                 var ui = canvas.GetComponent<City.UIManager>();
-                panel = Go("Goals Panel", canvas.transform).GetComponent<RectTransform>();
+                var panel = Go("Goals Panel", canvas.transform).GetComponent<RectTransform>();
                 panel.localScale = Vector3.zero;
-                open = Go("Open Goals", canvas.transform).AddComponent<Button>();
+                openButton = Go("Open Goals", canvas.transform).AddComponent<Button>();
                 var reward = Field<City.GoalUIModule>(ui, "goalUIModule")._GoalReward;
                 LoginScene.Set(manager, "goalReward", reward);
-                LoginScene.Set(ui, "goalUIModule", Module<City.GoalUIModule>(("useGoals", true), ("goalPanel", panel), ("openPanelBtn", open),
+                LoginScene.Set(ui, "goalUIModule", Module<City.GoalUIModule>(("useGoals", true), ("goalPanel", panel), ("openPanelBtn", openButton),
                     ("closePanelBtn", Go("Close Goals", canvas.transform).AddComponent<Button>()), ("goalManagerUI", manager), ("goalReward", reward)));
                 LoginScene.Set(ui, "pauseUIModule", Module<City.PauseUIModule>(("pauseGroup", Go("Pause Group", canvas.transform).GetComponent<RectTransform>())));
             });
             goals.SetActive(true);
             StandIn.Frame();
+            open = openButton;
+            return manager;
+        }
+
+        [Fact]
+        public void GoalsShowProgressAndClaimingPaysAdvancesAndSaves()
+        {
+            Play();
+            GameData.Current._TravelTimes = 1;
+            var travel = Module<GoalContainerStruct>(("eTypeGoal", ETypeGoal.TravelPoints), ("myGoal", new[] { Stage(1, 30), Stage(3, 60) }));
+            var manager = GoalsWindow(new[] { travel }, out var open);
 
             open.StandInClick();
             Assert.True(Until(() => manager._MyLabelGoals.Count == 1 && manager._MyLabelGoals[0]._ButtonOn.gameObject.activeSelf));
@@ -274,6 +284,23 @@ namespace Program.Tests
             Assert.Equal(1, travel._Stage);
             Assert.True(Until(() => shown._TextCoins.text == "x60"));
             Assert.False(shown._ButtonOn.gameObject.activeSelf);
+        }
+
+        [Fact]
+        public void PersonalizationGoalFollowsTheEndedPersonalizationNotTheTutorial()
+        {
+            Me.Game = "{\"tutorial\":false,\"personalizationEnded\":true}";
+            Play();
+            var tutorial = Module<GoalContainerStruct>(("eTypeGoal", ETypeGoal.Tutorial), ("myGoal", new[] { Stage(1, 20) }));
+            var personalization = Module<GoalContainerStruct>(("eTypeGoal", ETypeGoal.Personalization), ("myGoal", new[] { Stage(1, 20) }));
+            var manager = GoalsWindow(new[] { tutorial, personalization }, out var open);
+
+            open.StandInClick();
+            Assert.True(Until(() => manager._MyLabelGoals.Count == 2 && !string.IsNullOrEmpty(manager._MyLabelGoals[1]._TextProgres.text)));
+            Assert.Equal("0", manager._MyLabelGoals[0]._TextProgres.text);
+            Assert.False(manager._MyLabelGoals[0]._ButtonOn.gameObject.activeSelf);
+            Assert.Equal("1", manager._MyLabelGoals[1]._TextProgres.text);
+            Assert.True(manager._MyLabelGoals[1]._ButtonOn.gameObject.activeSelf);
         }
 
         /// <summary>Seeds the engine's Random so that the chest's first roll (1..100) passes the test.</summary>
