@@ -123,6 +123,8 @@ namespace Program.Tests
         {
             Play();
             var counter = Hud("3/52");
+            // The counter's own count request is answered before the player answers.
+            StandIn.Run(0.5f);
             var handler = StreetQuestion("q2", "1");
             handler.GetComponent<GameObjectIndexer>().id = "q2";
             var (popup, container, _) = QuestionPopup(buttons: true);

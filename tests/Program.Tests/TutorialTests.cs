@@ -188,7 +188,9 @@ namespace Program.Tests
             LoadGameData();
             GameData.Current._TutorialIndex = 1;
             GameData.Current._TutorialPosition = new Vector3(4f, 0f, 2f);
-            GameData.Save();
+            bool saved = false;
+            GameData.Save(() => saved = true);
+            Assert.True(Until(() => saved));
             GameData.Unload();
             LoadGameData();
             UnityEngine.SceneManagement.SceneManager.LoadScene("Tutorial");

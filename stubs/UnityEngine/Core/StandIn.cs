@@ -29,6 +29,9 @@ namespace UnityEngine
         /// <summary>Raised at the end of Reset, for stand-ins that keep state of their own.</summary>
         public static event Action OnReset;
 
+        /// <summary>How many times Reset ran: work started before a reset must not land after it.</summary>
+        internal static int Resets { get; private set; }
+
         /// <summary>Scene names by build index (LoadScene(int), Scene.buildIndex).</summary>
         public static List<string> BuildScenes { get; set; } = new List<string>();
 
@@ -113,6 +116,7 @@ namespace UnityEngine
         /// </summary>
         public static void Reset(string sceneName = null)
         {
+            Resets++;
             Engine.Reset();
             while (queue.TryDequeue(out _))
             {

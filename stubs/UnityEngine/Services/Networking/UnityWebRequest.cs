@@ -78,7 +78,8 @@ namespace UnityEngine.Networking
             {
                 inFlight++;
             }
-            Task.Run(() => Send(message, operation));
+            int resets = StandIn.Resets;
+            Task.Run(() => Send(message, operation, resets));
             return operation;
         }
 
@@ -94,7 +95,7 @@ namespace UnityEngine.Networking
             }
         }
 
-        private async Task Send(HttpRequestMessage message, UnityWebRequestAsyncOperation operation)
+        private async Task Send(HttpRequestMessage message, UnityWebRequestAsyncOperation operation, int resets)
         {
             long code = 0;
             byte[] body = null;
@@ -123,6 +124,11 @@ namespace UnityEngine.Networking
             message.Dispose();
             StandIn.Enqueue(() =>
             {
+                // A reply to a run that was reset since it was sent is dropped.
+                if (resets != StandIn.Resets)
+                {
+                    return;
+                }
                 responseCode = code;
                 error = failure;
                 if (downloadHandler != null && body != null)
