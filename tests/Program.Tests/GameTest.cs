@@ -34,6 +34,9 @@ namespace Program.Tests
             Dragger.OnCheckDrop = null;
             Tubing.TubingGameManager.OnStartingGame = null;
             Flappy.Obstacle.OnTouched = null;
+            GameData.Unload();
+            typeof(GameData).GetField("loading", Flags).SetValue(null, false);
+            typeof(GameData).GetField("loadFailed", Flags).SetValue(null, false);
             Application.StandInPersistentDataPath = Path.Combine(Path.GetTempPath(), "program-tests", Guid.NewGuid().ToString("N"));
         }
 
