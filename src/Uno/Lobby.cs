@@ -88,6 +88,8 @@ namespace Uno
                 if (room.RemovedFromList) listedRooms.Remove(room.Name); else listedRooms[room.Name] = room;
             }
             roomList = new List<RoomInfo>(listedRooms.Values);
+            // The picked room stays picked by name; once it is gone, "None" is picked.
+            string picked = roomsDpd.value > 0 && roomsDpd.value < roomsDpd.options.Count ? roomsDpd.options[roomsDpd.value].text.Split(" [")[0] : null;
             // The dropdown is rebuilt from the listed rooms each update, with "None" kept at index
             // 0 so that value 0 means nothing is selected.
             roomsDpd.options.Clear();
@@ -102,6 +104,7 @@ namespace Uno
                 }
             }
             
+            roomsDpd.value = Mathf.Max(0, roomsDpd.options.FindIndex(o => o.text.Split(" [")[0] == picked));
             roomsDpd.RefreshShownValue();
         }
 

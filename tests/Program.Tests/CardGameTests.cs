@@ -464,8 +464,10 @@ namespace Program.Tests
             var other = Photon.Pun.StandInCloud.CreateRemoteRoom("Otra", 4, "Eva");
             Assert.True(Until(() => rooms.options.Count == 3, 5f), "the second room is not listed beside the first");
             Assert.Equal(new[] { "None", "Sala [3/4 Jugadores]", "Otra [1/4 Jugadores]" }, rooms.options.Select(o => o.text));
+            rooms.value = 2;
             Photon.Pun.StandInCloud.RemovePlayer(other[0]);
             Assert.True(Until(() => rooms.options.Count == 2, 5f), "the closed room is still listed");
+            Assert.Equal(0, rooms.value);
             Assert.Equal("Sala [3/4 Jugadores]", rooms.options[1].text);
             rooms.value = 1;
             join.StandInClick();

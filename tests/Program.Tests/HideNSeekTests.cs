@@ -365,8 +365,10 @@ namespace Program.Tests
             var other = Photon.Pun.StandInCloud.CreateRemoteRoom("Otra", 4, "Eva");
             Assert.True(Until(() => s.Rooms.options.Count == 3, 2f), "the second room is not listed beside the first");
             Assert.Equal(new[] { "None", "[2/4] Sala", "[1/4] Otra" }, s.Rooms.options.Select(o => o.text));
+            s.Rooms.value = 2;
             Photon.Pun.StandInCloud.RemovePlayer(other[0]);
             Assert.True(Until(() => s.Rooms.options.Count == 2, 2f), "the closed room is still listed");
+            Assert.Equal(0, s.Rooms.value);
             Assert.Equal("[2/4] Sala", s.Rooms.options[1].text);
             s.Rooms.value = 1;
             Click(s.JoinButton);

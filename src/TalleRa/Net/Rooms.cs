@@ -23,6 +23,8 @@ namespace TalleRa.Net {
         if (room.RemovedFromList) listedRooms.Remove(room.Name); else listedRooms[room.Name] = room;
       }
       roomList = new List<RoomInfo>(listedRooms.Values);
+      // The picked room stays picked by name; once it is gone, "None" is picked.
+      string picked = rooms.value > 0 && rooms.value < rooms.options.Count ? rooms.options[rooms.value].text.Substring(rooms.options[rooms.value].text.IndexOf(' ') + 1) : null;
       rooms.options.Clear();
       rooms.options.Add(new TMP_Dropdown.OptionData() { text = "None" });
       for (int i = 0; i < roomList.Count; i++) {
@@ -32,6 +34,7 @@ namespace TalleRa.Net {
           rooms.options.Add(new TMP_Dropdown.OptionData() { text = $"[{roomList[i].PlayerCount}/{roomList[i].MaxPlayers}] {roomList[i].Name}" });
         }
       }
+      rooms.value = System.Math.Max(0, rooms.options.FindIndex(o => o.text.Substring(o.text.IndexOf(' ') + 1) == picked));
       rooms.RefreshShownValue();
     }
   }
