@@ -571,7 +571,7 @@ public class GameData
         {
             return false;
         }
-        for (int s = sliceOffset * sliceSize; s < sliceSize; s++)
+        for (int s = sliceOffset * sliceSize; s < (sliceOffset + 1) * sliceSize; s++)
         {
             // Running past the list's end stops the copy instead of throwing.
             try { slicedlist.Add(inlistgoal[s]); }
